@@ -1,0 +1,17 @@
+namespace Gardaria.Connect
+{
+    /// <summary>
+    /// Backed by a byte with explicit values, so stored or sent numbers stay stable; Native is set
+    /// apart at 100.
+    /// </summary>
+    public enum SocialNetworks : byte
+    {
+        TFD = 0,
+        Facebook = 1,
+        GooglePlus = 2,
+        Twitter = 3,
+        Yahoo = 4,
+        Vkontakte = 5,
+        Native = 100
+    }
+}

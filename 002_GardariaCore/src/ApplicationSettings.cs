@@ -1,0 +1,59 @@
+namespace Gardaria.Core
+{
+    using System.Runtime.Serialization;
+
+    /// <summary>
+    /// Serialized under the default data contract namespace derived from this type's CLR namespace.
+    /// AppEnvironment rewrites older saved data that used a different namespace before reading it.
+    /// </summary>
+    [DataContract]
+    public class ApplicationSettings
+    {
+        [DataMember]
+        public string Language { get; set; }
+
+        [DataMember]
+        public bool AdStatus { get; set; }
+
+        [DataMember]
+        internal bool IsPro { get; set; }
+
+        [DataMember]
+        public bool IsSoundOn { get; set; }
+
+        /// <summary>
+        /// Nullable so that saved data without this member reads back as true.
+        /// DataContractSerializer does not run the constructor, so the default set there would not
+        /// apply.
+        /// </summary>
+        [DataMember]
+        private bool? _animationOn;
+
+        [DataMember]
+        public bool PushRegistered { get; set; }
+
+        /// <summary>
+        /// These defaults apply only to a freshly constructed instance, not to one read from
+        /// storage.
+        /// </summary>
+        public ApplicationSettings()
+        {
+            Language = "en";
+            IsPro = false;
+            AdStatus = true;
+            IsSoundOn = true;
+            AnimationOn = true;
+            PushRegistered = false;
+            CurrentLevel = 1;
+        }
+
+        [DataMember]
+        public int CurrentLevel { get; set; }
+
+        public bool AnimationOn
+        {
+            get { return _animationOn ?? true; }
+            set { _animationOn = value; }
+        }
+    }
+}

@@ -1,0 +1,74 @@
+namespace Gardaria.Core
+{
+    using Gardaria.Commons.Storage;
+    using Gardaria.Core.PushNotifications;
+    using System;
+    using TinyIoC;
+
+    /// <summary>
+    /// Static access point for shared services. Container-backed members are resolved on first
+    /// access and cached for the life of the process.
+    /// </summary>
+    public class Infrastructure
+    {
+        private static GameManager _gameManager;
+        private static WordArchive _wordArchive;
+        private static SimpleStorage _storage;
+        private static Sharer _sharer;
+        private static AuthorizationManager _authorizationManager;
+        
+        /// <summary>
+        /// Resolved once and cached. A later re-registration in the container is not seen after the
+        /// first access.
+        /// </summary>
+        public static SimpleStorage Storage => _storage ?? (_storage = TinyIoCContainer.Current.Resolve<SimpleStorage>());
+
+        public static Sharer Sharer => _sharer ?? (_sharer = TinyIoCContainer.Current.Resolve<Sharer>());
+
+        public static AuthorizationManager AuthorizationManager => _authorizationManager ?? (_authorizationManager = TinyIoCContainer.Current.Resolve<AuthorizationManager>());
+
+        /// <summary>
+        /// Not cached: every access resolves from the container again.
+        /// </summary>
+        public static Common.Storage.AssetManager AssetManager => TinyIoCContainer.Current.Resolve<Common.Storage.AssetManager>();
+
+        /// <summary>
+        /// Created directly rather than resolved, so a container registration for this type is
+        /// ignored.
+        /// </summary>
+        public static GameManager GameManager => _gameManager ?? (_gameManager = new GameManager());
+
+        public static WordArchive WordArchive => _wordArchive ?? (_wordArchive = new WordArchive());
+        
+        /// <summary>
+        /// Occurs when purchasing complete.
+        /// </summary>
+        public static event EventHandler PurchasingComplete;
+
+        public static event EventHandler<PushNotificationEventArgs> PushNotificationReveived;
+
+        /// <summary>
+        /// Raised with a null sender because the event is static. Handlers must read the
+        /// notification from the event args.
+        /// </summary>
+        public static void OnPushNotification(GameNotification notification)
+        {
+            PushNotificationReveived?.Invoke(null, new PushNotificationEventArgs(notification));
+        }
+
+        public static void OnPurchase()
+        {
+            PurchasingComplete?.Invoke(null, EventArgs.Empty);
+        }
+
+        public class PushNotificationEventArgs : EventArgs
+        {
+            public GameNotification GameNotification { get; private set; }
+
+            public PushNotificationEventArgs(GameNotification gameNotification)
+            {
+                GameNotification = gameNotification;
+            }
+        }
+    }
+}

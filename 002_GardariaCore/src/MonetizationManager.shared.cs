@@ -1,0 +1,16 @@
+using Gardaria.Commons.Utilities;
+
+namespace Gardaria.Core
+{
+    /// <summary>
+    /// States a user can be in toward the app rating prompt.
+    /// </summary>
+    public enum RateStatus
+    {
+        WasNotShown,
+        RemindLater,
+        RemindNever,
+        Rated,
+        RateNow
+    }
+}

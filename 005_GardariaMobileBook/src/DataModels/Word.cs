@@ -1,0 +1,10 @@
+namespace Gardaria.MobileBook.DataModels
+{
+    /// <summary>
+    /// A single-text wrapper.
+    /// </summary>
+    internal class Word
+    {
+        public string Txt { get; set; }
+    }
+}

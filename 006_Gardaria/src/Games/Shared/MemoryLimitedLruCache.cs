@@ -1,0 +1,80 @@
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.OS;
+using Android.Runtime;
+using Android.Support.V4.Util;
+using Gardaria.Commons.Log;
+using System;
+
+namespace Gardaria.Games.Shared
+{
+    /// <summary>
+    /// Sizes entries in kilobytes, so the size given to the constructor is a kilobyte budget.
+    /// </summary>
+    public class MemoryLimitedLruCache : LruCache
+    {
+        public MemoryLimitedLruCache(int size) : base(size)
+        {
+        }
+
+        protected override int SizeOf(Java.Lang.Object key, Java.Lang.Object value)
+        {
+            try
+            {
+                // Stays zero when a BitmapDrawable has no bitmap; the size call then runs on a
+                // null handle and lands in the catch.
+                var valueHandle = default(IntPtr);
+                var bitmapDrawable = value as BitmapDrawable;
+                if (bitmapDrawable != null)
+                {
+                    var bitmap = bitmapDrawable.Bitmap;
+                    if (bitmap != null)
+                        valueHandle = bitmap.Handle;
+                }
+                else
+                {
+                    var bitmap = value as Bitmap;
+                    if (bitmap != null)
+                        valueHandle = value.Handle;
+                    else
+                        return 1; // value is not an image?
+                }
+
+                // The byte count is read over JNI rather than through the binding.
+                IntPtr klass = JNIEnv.FindClass("android/graphics/Bitmap");
+                int bitmapSize;
+                // From API 12 the bitmap reports its own byte count; older versions need row bytes
+                // times height.
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.HoneycombMr1)
+                {
+                    var method = JNIEnv.GetMethodID(klass, "getByteCount", "()I");
+                    bitmapSize = JNIEnv.CallIntMethod(valueHandle, method);
+                }
+                else
+                {
+                    var method0 = JNIEnv.GetMethodID(klass, "getRowBytes", "()I");
+                    var method1 = JNIEnv.GetMethodID(klass, "getHeight", "()I");
+                    var r0 = JNIEnv.CallIntMethod(valueHandle, method0);
+                    var r1 = JNIEnv.CallIntMethod(valueHandle, method1);
+                    // For example 1024 row bytes times 768 rows is 786432 bytes, which returns
+                    // 768.
+                    bitmapSize = r0 * r1;
+                }
+
+                // Integer division makes bitmaps under 1 KB count as zero.
+                return bitmapSize / 1024;
+            }
+            catch (Exception e)
+            {
+                Logger.Error(e);
+                // A failed measurement is charged a flat 100 KB.
+                return 100;
+            }
+        }
+
+        protected override void EntryRemoved(bool evicted, Java.Lang.Object key, Java.Lang.Object oldValue, Java.Lang.Object newValue)
+        {
+            base.EntryRemoved(evicted, key, oldValue, newValue);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Gardaria.Common.Enums
+{
+    public enum AppEnum
+    {
+        Tfd,
+        TfdPro,
+        WordHub
+    }
+}

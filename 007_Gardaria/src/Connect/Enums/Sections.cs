@@ -1,0 +1,16 @@
+namespace Gardaria.Connect.Enums
+{
+    /// <summary>
+    /// None is 0, the value of an unset section.
+    /// </summary>
+    public enum Sections
+	{
+		None = 0,
+		Waiting,
+		Active,
+		Completed,
+		Challenges,
+		Friends,
+        SavedGames,
+	}
+}
