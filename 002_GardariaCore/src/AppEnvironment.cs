@@ -1,4 +1,3 @@
-using Gardaria.Commons.IO;
 using Gardaria.Commons.Utilities;
 using Gardaria.Core.Messages;
 using System;

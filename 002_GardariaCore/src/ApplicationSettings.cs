@@ -50,6 +50,12 @@ namespace Gardaria.Core
         [DataMember]
         public int CurrentLevel { get; set; }
 
+        [DataMember]
+        public int FontSize { get; set; }
+
+        [DataMember]
+        public bool IsRemoveAdsBought { get; set; }
+
         public bool AnimationOn
         {
             get { return _animationOn ?? true; }

@@ -1,6 +1,6 @@
 using Gardaria.Connect;
 using Gardaria.Connect.Responses;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.Core.Messages;
 using System;
 using System.ComponentModel;
@@ -525,7 +525,7 @@ namespace Gardaria.Core
 
 		private void SendLevelStat(string token)
 		{
-			PlayerDataLanguage dataLang = AppEnvironment.PlayerData.CurrentLanguage;
+			PlayerData.LanguageSpecific dataLang = AppEnvironment.PlayerData.CurrentLanguage;
          int currentLevel = dataLang.CurrentLevel;
 			// Levels is indexed from zero while CurrentLevel starts at 1; a missing entry gives
 			// zero counts.

@@ -48,6 +48,16 @@ namespace Gardaria.Core
         public static event EventHandler<PushNotificationEventArgs> PushNotificationReveived;
 
         /// <summary>
+        /// Occurs when the ads are switched on or off, e.g. after remove ads is bought.
+        /// </summary>
+        public static event EventHandler AdStateUpdated;
+
+        public static void OnAdStateUpdated()
+        {
+            AdStateUpdated?.Invoke(null, EventArgs.Empty);
+        }
+
+        /// <summary>
         /// Raised with a null sender because the event is static. Handlers must read the
         /// notification from the event args.
         /// </summary>

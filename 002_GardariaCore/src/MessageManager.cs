@@ -1,10 +1,7 @@
 using System;
 using Gardaria.Commons;
-using Gardaria.Commons.Dictionaries;
 using Gardaria.Core.Events;
 using Gardaria.Core.Messages;
-using Gardaria.Core.Models;
-using Gardaria.Core.Models.Archive;
 using TinyIoC;
 using TinyMessenger;
 

@@ -5,7 +5,7 @@ using Gardaria.WordHub;
 using Gardaria.Core;
 using System.Runtime.Serialization;
 using Gardaria.Games.WordHub.Connect;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using TinyIoC;
 
 namespace Gardaria.Core

@@ -1,4 +1,3 @@
-using Gardaria.Commons.Dictionaries;
 using Gardaria.Connect.Responses;
 using Gardaria.Core.Messages;
 using System;

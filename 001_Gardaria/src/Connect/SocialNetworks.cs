@@ -7,8 +7,10 @@ namespace Gardaria.Connect
     public enum SocialNetworks : byte
     {
         TFD = 0,
+        None = TFD,
         Facebook = 1,
         GooglePlus = 2,
+        Google = GooglePlus,
         Twitter = 3,
         Yahoo = 4,
         Vkontakte = 5,

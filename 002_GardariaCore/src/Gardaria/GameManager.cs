@@ -8,7 +8,6 @@ using Gardaria.Connect.Responses;
 using Gardaria.Core;
 using Gardaria.Core.Events;
 using Gardaria.Core.Messages;
-using Gardaria.Common.Http;
 using Gardaria.Data;
 using Gardaria.Games.WordHub.Connect.Connect;
 using Gardaria.Games.WordHub.Connect.Responses;

@@ -37,7 +37,7 @@ namespace Gardaria.Connect
         /// Lenient reverse of GetHostPrefix: unknown or null input gives Dictionary, so a bad value
         /// cannot be told apart from "www".
         /// </summary>
-        public static PageSource GetFromString(string src)
+        public static PageSource GetFromString(this string src)
         {
             switch (src)
             {

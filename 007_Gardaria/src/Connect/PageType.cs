@@ -1,4 +1,3 @@
-using Gardaria.Connect.Helpers;
 
 namespace Gardaria.Connect
 {

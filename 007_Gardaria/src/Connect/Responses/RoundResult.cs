@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Runtime.Serialization;
 using Gardaria.Commons;
-using Gardaria.Connect.Helpers;
 using Newtonsoft.Json;
 
 namespace Gardaria.Connect.Responses
