@@ -364,6 +364,7 @@ namespace Gardaria.Core
                SignOutOnDevice(CurrentPlayerInfo.SocialNetwork);
 
             CurrentPlayerInfo = null;
+            BaseConnect.Setup(null);
          }
          finally {
             SignOutCompleted(forceLogout);

@@ -61,7 +61,7 @@ namespace Gardaria.Connect
         public async Task<bool> Logout(string token = null)
         {
             const string apiName = "logout";
-            var response = await Request(apiName, null);
+            var response = await Request(apiName, token == null ? null : new System.Collections.Generic.Dictionary<string, string> { { "UToken", token } });
             return response != null;
         }
 

@@ -67,7 +67,8 @@ namespace Gardaria.Connect
                 using (var parameters = new FormUrlEncodedContent(parametersCollection))
                 using (var httpClient = new HttpClient(new HttpClientHandler()))
                 {
-                    string requestUri = BASE_API_URL + string.Format("api/{0}.ashx", apiName);
+                    // GARDARIA_API_URL, when set, points the client at another server.
+                    string requestUri = (System.Environment.GetEnvironmentVariable("GARDARIA_API_URL") ?? BASE_API_URL) + string.Format("api/{0}.ashx", apiName);
                     // The default user agent is cleared and the agent string goes in a custom
                     // header instead, so a null agent from an uninitialized library still sends
                     // the request.

@@ -62,6 +62,7 @@ namespace Gardaria.Connect
             set
             {
                 _url = value;
+                _isChanged = false;
             }
         }
         public bool HasContent { get; set; }
@@ -81,7 +82,7 @@ namespace Gardaria.Connect
             Language = pageInfo.Language;
             PageType = pageInfo.PageType;
             // Assigning Url after Word and Source keeps the copied link instead of a rebuilt one,
-            // since the setter does not clear the change flag.
+            // since the setter clears the change flag.
             Url = pageInfo.Url;
             HasContent = pageInfo.HasContent;
         }
