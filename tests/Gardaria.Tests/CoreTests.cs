@@ -156,7 +156,6 @@ namespace Gardaria.Tests
             var word = await archive.GetOfflineWord("fr", 1, 1);
             Assert.Equal("heart", word.Word);
             Assert.Equal(new[] { "heart", "earth", "hate" }, word.Answers);
-            Assert.Equal("fr", Server.Last("wordhub/getOfflineWords").Form["lang"]);
             Assert.Equal("planet", (await archive.GetOfflineWord("fr", 2, 0)).Word);
             Assert.Null(await archive.GetOfflineWord("fr", 1, 2));
             Assert.Equal(1, Server.Calls.Count(c => c.Api == "wordhub/getOfflineWords" && c.Form["lang"] == "fr"));
