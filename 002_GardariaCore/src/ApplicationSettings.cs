@@ -45,6 +45,7 @@ namespace Gardaria.Core
             AnimationOn = true;
             PushRegistered = false;
             CurrentLevel = 1;
+            ShowAdMobBottomAd = "false";
         }
 
         [DataMember]
@@ -55,6 +56,18 @@ namespace Gardaria.Core
 
         [DataMember]
         public bool IsRemoveAdsBought { get; set; }
+
+        [DataMember]
+        public bool StayOffline { get; set; }
+
+        [DataMember]
+        public RateStatus RateStatus { get; set; }
+
+        /// <summary>
+        /// The server's "true"/"false" flag for the AdMob banner under a dictionary page.
+        /// </summary>
+        [DataMember]
+        public string ShowAdMobBottomAd { get; set; }
 
         public bool AnimationOn
         {

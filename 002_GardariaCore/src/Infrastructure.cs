@@ -2,6 +2,7 @@ namespace Gardaria.Core
 {
     using Gardaria.Commons.Storage;
     using Gardaria.Core.PushNotifications;
+    using Gardaria.Core.Purchases;
     using System;
     using TinyIoC;
 
@@ -16,6 +17,11 @@ namespace Gardaria.Core
         private static SimpleStorage _storage;
         private static Sharer _sharer;
         private static AuthorizationManager _authorizationManager;
+        private static Func<Sharer> _sharerFactory;
+        private static Lazy<SoundManager> _soundManager;
+        private static Lazy<IBaseNotifier> _notifier;
+        private static Lazy<IInAppPurchases> _inAppPurchases;
+        private static Lazy<AdManager> _adManager;
         
         /// <summary>
         /// Resolved once and cached. A later re-registration in the container is not seen after the
@@ -23,7 +29,48 @@ namespace Gardaria.Core
         /// </summary>
         public static SimpleStorage Storage => _storage ?? (_storage = TinyIoCContainer.Current.Resolve<SimpleStorage>());
 
-        public static Sharer Sharer => _sharer ?? (_sharer = TinyIoCContainer.Current.Resolve<Sharer>());
+        public static Sharer Sharer => _sharer ?? (_sharer = _sharerFactory?.Invoke() ?? TinyIoCContainer.Current.Resolve<Sharer>());
+
+        /// <summary>
+        /// The dictionary apps' platform services, each created by its factory on first use (null
+        /// until Initialize).
+        /// </summary>
+        public static SoundManager SoundManager => _soundManager?.Value;
+
+        public static IBaseNotifier Notifier => _notifier?.Value;
+
+        public static IInAppPurchases InAppPurchases => _inAppPurchases?.Value;
+
+        public static AdManager AdManager => _adManager?.Value;
+
+        /// <summary>
+        /// True while a dictionary app shows offline content (no connection or "stay offline").
+        /// </summary>
+        public static bool IsWorkingOffline { get; set; }
+
+        /// <summary>
+        /// Keeps the dictionary apps' settings in the storage group of the given name (the package
+        /// name), through the platform's SimpleStorage.EditGroup.
+        /// </summary>
+        public static void InitializeStorage(string groupName)
+        {
+            _storage = SimpleStorage.EditGroup(groupName);
+        }
+
+        public static void Initialize(Func<Sharer> sharer, Func<IInAppPurchases> inAppPurchases, Func<AdManager> adManager, Func<SoundManager> soundManager, Func<IBaseNotifier> notifier)
+        {
+            Initialize(sharer, soundManager, notifier);
+            _inAppPurchases = new Lazy<IInAppPurchases>(inAppPurchases);
+            _adManager = new Lazy<AdManager>(adManager);
+        }
+
+        public static void Initialize(Func<Sharer> sharer, Func<SoundManager> soundManager, Func<IBaseNotifier> notifier)
+        {
+            _sharer = null;
+            _sharerFactory = sharer;
+            _soundManager = new Lazy<SoundManager>(soundManager);
+            _notifier = new Lazy<IBaseNotifier>(notifier);
+        }
 
         public static AuthorizationManager AuthorizationManager => _authorizationManager ?? (_authorizationManager = TinyIoCContainer.Current.Resolve<AuthorizationManager>());
 
@@ -55,6 +102,16 @@ namespace Gardaria.Core
         public static void OnAdStateUpdated()
         {
             AdStateUpdated?.Invoke(null, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Occurs when a dictionary app has opened a page.
+        /// </summary>
+        public static event EventHandler PageOpened;
+
+        public static void OnPageOpened()
+        {
+            PageOpened?.Invoke(null, EventArgs.Empty);
         }
 
         /// <summary>

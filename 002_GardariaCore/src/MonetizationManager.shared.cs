@@ -11,6 +11,10 @@ namespace Gardaria.Core
         RemindLater,
         RemindNever,
         Rated,
-        RateNow
+        RateNow,
+        None = WasNotShown,
+        Later = RemindLater,
+        RateLater = RemindLater,
+        Never = RemindNever
     }
 }

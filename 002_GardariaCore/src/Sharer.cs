@@ -66,11 +66,26 @@ namespace Gardaria.Core
 
 		protected abstract void FacebookPostOnDevice(string message, string url);
 
-        protected abstract void GooglePostOnDevice(String message, String url, string recipientId, string recipientName, string invitedFriend);
+        protected virtual void GooglePostOnDevice(String message, String url, string recipientId, string recipientName, string invitedFriend)
+        {
+            ShareOnDevice(message, url);
+        }
 
-        protected abstract void SendFacebookRequestOnDevice(string socialId, string title, string message, string invitedFriend);
+        protected virtual void SendFacebookRequestOnDevice(string socialId, string title, string message, string invitedFriend)
+        {
+        }
 
-        public abstract void SendEmail(string to, string subject, string message);
+        public virtual void SendEmail(string to, string subject, string message)
+        {
+            SendEmail(to, subject, message, null);
+        }
+
+        /// <summary>
+        /// Opens the mail app with a chooser of the given title (dictionary apps).
+        /// </summary>
+        public virtual void SendEmail(string to, string subject, string message, string chooserTitle)
+        {
+        }
 
 		/// <summary>
 		/// Platform code calls this when a share ends; result may be null. Subscribers receive the
@@ -86,7 +101,20 @@ namespace Gardaria.Core
             ShareOnDevice(message, url);
         }
 
-        public abstract void OpenAppInStore(AppEnum app);
+        public virtual void OpenAppInStore(AppEnum app)
+        {
+        }
+
+        /// <summary>
+        /// Opens the store page of the app with the given id, or of this app when it is null.
+        /// </summary>
+        public virtual void OpenAppInStore(string id)
+        {
+        }
+
+        public virtual void OpenRecommendedAppsInStore()
+        {
+        }
 
         /// <summary>
         /// Safe to call twice: the token is cleared after the first unsubscribe.

@@ -25,6 +25,27 @@ namespace Gardaria.Commons.Log
 		HomepageOnline,
 		HomepageOffline,
 		OpenQuiz,
-		OpenUserProgress
+		OpenUserProgress,
+		ActivatePage,
+		DeactivatePage,
+		ShowLookupPage,
+		HideLookupPage,
+		OpenArticle,
+		OpenArticleTerm,
+		OpenUserQuizResult,
+		OpenUserQuizResultTerm,
+		OpenBookmarksWindow,
+		OpenUserQuizProgress,
+		OpenSearchPage,
+		OpenQuizPage,
+		OpenWord,
+		OpenOfflinePage,
+		OpenOfflineHomapage,
+		OpenOnlineContentPage,
+		OpenOnlineHomepage,
+		ScheduleRateConfirmContinue,
+		ClickOurApps,
+		TurnOnStayOffline,
+		TurnOffStayOffline
 	}
 }
