@@ -142,13 +142,18 @@ namespace AndroidDevice
             foreach (var c in v.Children) foreach (var d in Visible(c)) yield return d;
         }
 
-        internal static string IdName(View v) => v.Id == View.NoId ? null : Platform.Res.NameOf(v.Id);
+        internal static string IdName(View v)
+        {
+            if (v.Id == View.NoId) return null;
+            var name = Platform.Res.NameOf(v.Id);
+            return name != null && Platform.Res.TypeOfId(v.Id).StartsWith("android:") ? "android:" + name.ToLowerInvariant() : name;
+        }
 
         static View Find(string target)
         {
             var all = Visible(Window()).ToList();
             var t = target.TrimStart('#');
-            return all.FirstOrDefault(v => IdName(v) == t)
+            return all.FirstOrDefault(v => IdName(v) == t || IdName(v) == "android:" + t)
                 ?? all.FirstOrDefault(v => v is TextView tv && tv.Text.Trim() == target)
                 ?? all.FirstOrDefault(v => v.ContentDescription == target)
                 ?? all.FirstOrDefault(v => v is TextView tv && string.Equals(tv.Text.Trim(), target, StringComparison.OrdinalIgnoreCase))
@@ -219,7 +224,7 @@ namespace AndroidDevice
             var provider = Platform.ScreenProviders.FirstOrDefault(p => p.Handles(top));
             var custom = provider?.Screen(top);
             if (custom != null) sb.Append(custom.EndsWith("\n") ? custom : custom + "\n");
-            else foreach (var c in top.Window.DecorView.Children) Print(sb, c, 1, null);
+            else foreach (var c in top.Window.Content.Children) Print(sb, c, 1, null);
             if (top is Android.Support.V4.App.FragmentActivity fa && fa.SupportFragmentManager.Fragments.Count > 0)
                 sb.Append("fragments: ").Append(string.Join(", ", fa.SupportFragmentManager.Fragments.Select(f => f.GetType().Name + (f.IsHidden ? " (hidden)" : "")))).Append('\n');
             try
@@ -232,7 +237,7 @@ namespace AndroidDevice
             foreach (var d in Platform.ShownDialogs)
             {
                 sb.Append("dialog: ").Append(d.GetType().Name).Append(d.Title != null ? " \"" + d.Title + "\"" : "").Append('\n');
-                foreach (var c in d.Window.DecorView.Children) Print(sb, c, 1, null);
+                foreach (var c in d.Window.Content.Children) Print(sb, c, 1, null);
             }
             return sb.ToString();
         }

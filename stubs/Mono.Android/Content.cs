@@ -403,8 +403,7 @@ namespace Android.Content.PM
 namespace Android.Content.Res
 {
     public enum Access { Unknown = 0, Random = 1, Streaming = 2, Buffer = 3 }
-    public enum Orientation { Undefined = 0, Portrait = 1, Landscape = 2 }
-    public class Configuration : Java.Lang.Object { public Orientation Orientation { get; set; } = Orientation.Portrait; public Java.Util.Locale Locale => Java.Util.Locale.Default; }
+    public class Configuration : Java.Lang.Object { public Java.Util.Locale Locale => Java.Util.Locale.Default; }
 
     public class Resources : Java.Lang.Object
     {
@@ -547,7 +546,7 @@ namespace Android.OS
         public void PutAll(Bundle b) { foreach (var kv in b.Map) Map[kv.Key] = kv.Value; }
     }
 
-    public enum BuildVersionCodes { Base = 1, IceCreamSandwich = 14, JellyBean = 16, JellyBeanMr1 = 17, JellyBeanMr2 = 18, Kitkat = 19, Lollipop = 21, M = 23, N = 24, O = 26, P = 28, Q = 29 }
+    public enum BuildVersionCodes { Base = 1, Honeycomb = 11, HoneycombMr1 = 12, IceCreamSandwich = 14, JellyBean = 16, JellyBeanMr1 = 17, JellyBeanMr2 = 18, Kitkat = 19, Lollipop = 21, M = 23, N = 24, O = 26, P = 28, Q = 29 }
     public static class Build
     {
         public static string Model => "Stand-in Device";
@@ -766,5 +765,7 @@ namespace Android.Util
         public static int Verbose(string tag, string msg) => W("V", tag, msg);
         public static int Debug(string tag, string format, params object[] args) => W("D", tag, string.Format(format, args));
         public static int Error(string tag, string format, params object[] args) => W("E", tag, string.Format(format, args));
+        public static int Info(string tag, string format, params object[] args) => W("I", tag, string.Format(format, args));
+        public static int Warn(string tag, string format, params object[] args) => W("W", tag, string.Format(format, args));
     }
 }

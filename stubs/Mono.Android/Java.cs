@@ -161,6 +161,9 @@ namespace Android.Runtime
         public static void CallStaticVoidMethod(IntPtr cls, IntPtr method, params JValue[] args) { }
         public static IntPtr CallStaticObjectMethod(IntPtr cls, IntPtr method, params JValue[] args) => IntPtr.Zero;
         public static void CallVoidMethod(IntPtr obj, IntPtr method, params JValue[] args) { }
+        public static int CallIntMethod(IntPtr obj, IntPtr method, params JValue[] args) => 0;
+        public static IntPtr NewGlobalRef(IntPtr p) => p;
+        public static void DeleteGlobalRef(IntPtr p) { }
     }
 
     public class JavaDictionary<K, V> : Dictionary<K, V>, IJavaObject

@@ -257,3 +257,42 @@ namespace Android.Support.V4.App
         public class BigTextStyle : Style { public BigTextStyle BigText(string s) => this; }
     }
 }
+
+namespace Android.Support.V4.Util
+{
+    // A least-recently-used cache bounded by the sum of SizeOf over its entries.
+    public class LruCache : Java.Lang.Object
+    {
+        readonly LinkedList<KeyValuePair<Java.Lang.Object, Java.Lang.Object>> _order = new LinkedList<KeyValuePair<Java.Lang.Object, Java.Lang.Object>>();
+        readonly Dictionary<Java.Lang.Object, LinkedListNode<KeyValuePair<Java.Lang.Object, Java.Lang.Object>>> _map = new Dictionary<Java.Lang.Object, LinkedListNode<KeyValuePair<Java.Lang.Object, Java.Lang.Object>>>();
+        int _size, _max;
+        public LruCache(int maxSize) { _max = maxSize; }
+        protected virtual int SizeOf(Java.Lang.Object key, Java.Lang.Object value) => 1;
+        protected virtual void EntryRemoved(bool evicted, Java.Lang.Object key, Java.Lang.Object oldValue, Java.Lang.Object newValue) { }
+        public int Size() => _size;
+        public int MaxSize() => _max;
+        public Java.Lang.Object Get(Java.Lang.Object key)
+        {
+            if (!_map.TryGetValue(key, out var n)) return null;
+            _order.Remove(n); _order.AddFirst(n);
+            return n.Value.Value;
+        }
+        public Java.Lang.Object Put(Java.Lang.Object key, Java.Lang.Object value)
+        {
+            var old = Remove(key, false, value);
+            var n = _order.AddFirst(new KeyValuePair<Java.Lang.Object, Java.Lang.Object>(key, value));
+            _map[key] = n; _size += SizeOf(key, value);
+            while (_size > _max && _order.Last != null && _order.Last != n) Remove(_order.Last.Value.Key, true, null);
+            return old;
+        }
+        public Java.Lang.Object Remove(Java.Lang.Object key) => Remove(key, false, null);
+        Java.Lang.Object Remove(Java.Lang.Object key, bool evicted, Java.Lang.Object newValue)
+        {
+            if (!_map.TryGetValue(key, out var n)) return null;
+            _map.Remove(key); _order.Remove(n); _size -= SizeOf(key, n.Value.Value);
+            EntryRemoved(evicted, key, n.Value.Value, newValue);
+            return n.Value.Value;
+        }
+        public void EvictAll() { foreach (var k in _map.Keys.ToList()) Remove(k, true, null); }
+    }
+}
