@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Xamarin.Forms;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.MobiDic.Common;
 using Gardaria.MobiDic.DB;
 using Gardaria.MobiDic.Localization;

@@ -68,7 +68,7 @@ namespace Gardaria.MobiDic.Common
             if (IsSpecial)
                 return SpecialPageUrl + (SpecialPageUrl.Contains("?") ? "&" : "?") + "GardariaOpeningSpecialPage=1";
 
-            string pageUrl = IsHomepage() ? "http://www.lexicon.example/_/mdict-hp.aspx" : string.Format("http://ar.lexicon.example/_/mdict.aspx?h=1&word={0}", Utility.UrlEncodeWord(Word));
+            string pageUrl = IsHomepage() ? "http://www.lexicon-portal.example/_/mdict-hp.aspx" : string.Format("http://ar.lexicon-portal.example/_/mdict.aspx?h=1&word={0}", Utility.UrlEncodeWord(Word));
             pageUrl = pageUrl + (pageUrl.Contains("?") ? "&" : "?") + "GardariaUA=" + Utility.GetUrlEncodedUserAgent();
 
             // On iOS a random value is added, so each request address differs.

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Gardaria.Commons.Extensions;
 using Gardaria.Commons.Log;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 
 namespace Gardaria.MobiDic.Common
 {

@@ -1,4 +1,3 @@
-using Gardaria.Crypting;
 using Gardaria.MobiDic.Common;
 using Gardaria.MobiDic.Utils;
 using SQLite.Net.Attributes;

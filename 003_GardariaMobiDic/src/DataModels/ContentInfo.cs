@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Gardaria.Crypting;
 using Gardaria.MobiDic.Common;
 using Gardaria.MobiDic.Utils;
 using SQLite.Net.Attributes;

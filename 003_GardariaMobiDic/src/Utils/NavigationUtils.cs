@@ -1,6 +1,5 @@
-using DependencyTrick;
 using Gardaria.Commons.Log;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.MobiDic.Common;
 using Gardaria.MobiDic.Localization;
 using Gardaria.MobiDic.Pages;
@@ -9,7 +8,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using System.Net.Http;
 using Gardaria.MobiDic.ViewModels;
-using MobiDic.PCL;
 using Gardaria.Core;
 
 namespace Gardaria.MobiDic.Utils

@@ -1,4 +1,3 @@
-using DependencyTrick;
 using Gardaria.Commons.Log;
 using Gardaria.Core;
 using Xamarin.Forms;

@@ -144,11 +144,11 @@ namespace Gardaria.MobiDic.Utils
 
             if (Settings.StayOffline)
             {
-                Logger.Track(TrackEvent.StayInOfflineModeOn);
+                Logger.Track(TrackEvent.StayOffline_TurnOn);
             }
             else
             {
-                Logger.Track(TrackEvent.StayInOfflineModeOff);
+                Logger.Track(TrackEvent.StayOffline_TurnOff);
             }
         }
 
@@ -318,17 +318,17 @@ namespace Gardaria.MobiDic.Utils
         public static void RateUsNow()
         {
             Infrastructure.Sharer.OpenAppInStore(null);
-            Logger.Track(TrackEvent.OpenRatingPage);
+            Logger.Track(TrackEvent.RateUs);
 
             // The status is recorded as rated as soon as the store page is opened.
-            Environment.Current.ApplicationSettings.RateStatus = RateStatus.SeenAndRated;
+            Environment.Current.ApplicationSettings.RateStatus = RateStatus.Rated;
             Environment.Current.SaveApplicationSettings();
         }
 
         public static void OpenRecommendedApps()
         {
             Infrastructure.Sharer.OpenRecommendedAppsInStore();
-            Logger.Track(TrackEvent.OpenRecommendedAppsInStore);
+            Logger.Track(TrackEvent.OpenRecommendedApps);
         }
 
         public static void SendFeedback()
@@ -345,14 +345,14 @@ namespace Gardaria.MobiDic.Utils
             Environment.Current.SaveApplicationSettings();
         }
 
-        public static bool IsSuffix(string word, string suffix)
+        public static bool IsSuffix(this string word, string suffix)
         {
             // The word must be at least two characters longer than the suffix. For example, with
             // suffix "b", "cab" (3 > 2) qualifies but "ab" (2 > 2) does not.
             return word.EndsWith(suffix) && word.Length > suffix.Length + 1;
         }
 
-        public static string RemoveDiacritics(string text)
+        public static string RemoveDiacritics(this string text)
         {
             return PlatformUtils.RemoveDiacritics(text);
         }

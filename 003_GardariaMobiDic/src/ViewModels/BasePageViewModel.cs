@@ -3,11 +3,9 @@
 using System;
 using System.ComponentModel;
 using Gardaria.MobiDic.Common;
-using Gardaria.MobiDic.Eventing.Events;
 using Gardaria.MobiDic.Utils;
 using Gardaria.Core;
-using Gardaria.Core.Infrastructure;
-using Gardaria.MobiDic.Eventing;
+using static Gardaria.Core.Infrastructure;
 using ModernHttpClient;
 using Xamarin.Forms;
 

@@ -1,6 +1,6 @@
 using Gardaria.Commons.Log;
 using Gardaria.Core;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.MobiDic.Common;
 using Gardaria.MobiDic.Localization;
 using Gardaria.MobiDic.Pages;
@@ -9,8 +9,6 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Windows.Input;
-using MobiDic.PCL;
-using DependencyTrick;
 using Xamarin.Forms;
 using Environment = Gardaria.Core.Environment;
 
@@ -161,7 +159,7 @@ namespace Gardaria.MobiDic.ViewModels
 
             OpenHomepageCommand = new Command<string>(p =>
             {
-                App.OpenHomepage(newInstance: false);
+                App.OpenHomepage(isDeepLink: false);
                 // Returns to the previous page after the homepage has been opened in place.
                 GoBack();
             }, p =>
@@ -250,7 +248,7 @@ namespace Gardaria.MobiDic.ViewModels
                             // Makes the page that was open before settings treat itself as changed
                             // when it is shown again.
                             Storage.Put<bool>("IsCurrentPageChanged", true);
-                            Logger.Track(TrackEvent.BuyRemoveAdsProduct);
+                            Logger.Track(TrackEvent.BuyRemoveAds);
                         }
                     }
                 }, error => {
