@@ -22,6 +22,7 @@ namespace AndroidDevice
         readonly string _dataDir;
         public Device(string dataDir = null) { _dataDir = dataDir; }
         public bool Finished => Platform.Activities.Count == 0;
+        public Activity TopActivity => Platform.TopActivity;
 
         // Loads the app, creates its [Application], starts the main launcher activity and returns the first screen.
         public string Start(string appDll)
@@ -29,7 +30,11 @@ namespace AndroidDevice
             Platform.Reset();
             Platform.EnterUiThread();
             Platform.Load(appDll, _dataDir);
-            Environment.SetEnvironmentVariable("HOME", Path.Combine(Platform.DataDir, "files"));
+            // The app's personal folders (Environment.SpecialFolder) live in its data dir, as on Android.
+            var home = Path.Combine(Platform.DataDir, "files");
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            Directory.CreateDirectory(Path.Combine(home, ".local", "share"));
+            Environment.SetEnvironmentVariable("HOME", home);
             Platform.StartApplication();
             var main = Platform.MainLauncher();
             if (main == null) Platform.Emit("device", "no activity with MainLauncher = true");

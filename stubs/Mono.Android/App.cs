@@ -271,7 +271,7 @@ namespace Android.App
             Buttons.RemoveAll(b => b.Which == which);
             Buttons.Add((which, text, (d, w) => handler?.Invoke(d, new DialogClickEventArgs(w))));
         }
-        public override void Show() { Build(); base.Show(); }
+        public override void Show() { if (Window.Content.ChildCount == 0) Build(); base.Show(); }
 
         // The dialog's views: title, message, items, the custom view and the buttons (android:id/button1..3).
         internal void Build()

@@ -165,6 +165,7 @@ namespace AndroidHost
             AppDir = Path.GetDirectoryName(appDll);
             ResourcesDir = Path.Combine(AppDir, "Resources");
             AssetsDir = Path.Combine(AppDir, "Assets");
+            s_nuget = Environment.GetEnvironmentVariable("NUGET_PACKAGES") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".nuget", "packages");
             System.Runtime.Loader.AssemblyLoadContext.Default.Resolving += (ctx, name) => ResolveDependency(appDll, name);
             AppAssembly = Assembly.LoadFrom(appDll);
             var resource = AppTypes().Where(t => t.Name == "Resource" && t.GetNestedTypes().Any(n => n.Name == "Id" || n.Name == "Layout" || n.Name == "String"))
@@ -183,6 +184,7 @@ namespace AndroidHost
             return null;
         }
 
+        static string s_nuget;
         static Assembly ResolveDependency(string appDll, AssemblyName name)
         {
             var local = Path.Combine(Path.GetDirectoryName(appDll), name.Name + ".dll");
@@ -193,7 +195,7 @@ namespace AndroidHost
                 if (path != null && File.Exists(path)) return Assembly.LoadFrom(path);
             }
             catch (Exception) { }
-            var cache = Path.Combine(Environment.GetEnvironmentVariable("NUGET_PACKAGES") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".nuget", "packages"), name.Name.ToLowerInvariant());
+            var cache = Path.Combine(s_nuget, name.Name.ToLowerInvariant());
             if (!Directory.Exists(cache)) return null;
             var found = Directory.GetFiles(cache, name.Name + ".dll", SearchOption.AllDirectories).Where(f => f.Contains(Path.DirectorySeparatorChar + "lib" + Path.DirectorySeparatorChar))
                 .OrderByDescending(f => f.Contains("netstandard2") || f.Contains("net8") || f.Contains("net9") || f.Contains("net10")).ThenByDescending(f => f).FirstOrDefault();
@@ -376,7 +378,7 @@ namespace AndroidHost
         // Resets the host between runs (tests).
         public static void Reset()
         {
-            Stack.Clear(); Dialogs.Clear(); Receivers.Clear(); ScreenProviders.Clear();
+            Stack.Clear(); Dialogs.Clear(); Receivers.Clear(); Android.Views.Inflater.Reset(); Android.Views.ActionMode.Current = null;
             lock (s_queue) s_queue.Clear();
             TakeOutput();
         }

@@ -396,6 +396,7 @@ namespace Android.Views
     {
         static readonly Dictionary<string, Type> s_types = new Dictionary<string, Type>();
         static readonly string[] s_packages = { "Android.Widget.", "Android.Views.", "Android.Webkit." };
+        internal static void Reset() { lock (s_types) s_types.Clear(); }
 
         public static View Inflate(Context ctx, int layout, ViewGroup root, bool attach)
         {
