@@ -55,7 +55,9 @@ namespace AndroidDevice
             var cmd = sp < 0 ? line : line.Substring(0, sp);
             var rest = sp < 0 ? "" : line.Substring(sp + 1).Trim();
             if (cmd.Length == 0 || cmd.StartsWith("#")) return "";
-            Platform.Guard(() => Execute(cmd.ToLowerInvariant(), rest));
+            try { Execute(cmd.ToLowerInvariant(), rest); }
+            catch (DeviceError e) { Platform.Emit("device", e.Message); }
+            catch (Exception e) { Platform.Crash(e); }
             if (cmd == "wait") Platform.Pump(rest.Length > 0 && int.TryParse(rest, out int ms) ? ms : 1000);
             else Platform.Settle();
             var output = Platform.TakeOutput();
@@ -78,7 +80,7 @@ namespace AndroidDevice
                         var v = Find(args[0]);
                         var text = args.Length > 1 ? args[1] : "";
                         if (v is SearchView sv) sv.SetQuery(text, false);
-                        else if (v is SeekBar sb) sb.Drag(int.Parse(text));
+                        else if (v is SeekBar sb) sb.Drag(int.TryParse(text, out int p) ? p : throw new DeviceError("a seek bar takes a number"));
                         else if (v is TextView tv) { tv.RequestFocus(); tv.Text = text; }
                         else Platform.Emit("device", "cannot type into " + Describe(v));
                         break;
@@ -94,8 +96,9 @@ namespace AndroidDevice
                 case "item":
                     {
                         var list = FindList(args[0]);
-                        if (list == null) Platform.Emit("device", "no list " + args[0]);
-                        else if (!list.ClickRow(int.Parse(args[1]))) Platform.Emit("device", "item " + args[1] + " not clickable");
+                        if (list == null) throw new DeviceError("no list " + args[0]);
+                        if (!int.TryParse(args[1], out int n)) throw new DeviceError("usage: item <list> <n>");
+                        if (!list.ClickRow(n)) Platform.Emit("device", "item " + n + " not clickable");
                         break;
                     }
                 case "back": Back(top); break;
@@ -122,6 +125,8 @@ namespace AndroidDevice
                 default: Platform.Emit("device", "unknown command " + cmd); break;
             }
         }
+
+        sealed class DeviceError : Exception { public DeviceError(string message) : base(message) { } }
 
         static string[] Args(string cmd, string rest)
         {
@@ -154,16 +159,28 @@ namespace AndroidDevice
             return name != null && Platform.Res.TypeOfId(v.Id).StartsWith("android:") ? "android:" + name.ToLowerInvariant() : name;
         }
 
+        // A view by id name, text or content description; "text [n]" takes the n-th of several equal ones.
         static View Find(string target)
         {
+            int nth = 1;
+            var m = Regex.Match(target, @"^(.*\S)\s+\[(\d+)\]$");
+            if (m.Success) { target = m.Groups[1].Value; nth = int.Parse(m.Groups[2].Value); }
             var all = Visible(Window()).ToList();
             var t = target.TrimStart('#');
-            return all.FirstOrDefault(v => IdName(v) == t || IdName(v) == "android:" + t)
-                ?? all.FirstOrDefault(v => v is TextView tv && tv.Text.Trim() == target)
-                ?? all.FirstOrDefault(v => v.ContentDescription == target)
-                ?? all.FirstOrDefault(v => v is TextView tv && string.Equals(tv.Text.Trim(), target, StringComparison.OrdinalIgnoreCase))
-                ?? all.FirstOrDefault(v => string.Equals(IdName(v), t, StringComparison.OrdinalIgnoreCase))
-                ?? throw new InvalidOperationException("no view \"" + target + "\" on the screen");
+            var rules = new Func<View, bool>[]
+            {
+                v => IdName(v) == t || IdName(v) == "android:" + t,
+                v => v is TextView tv && tv.Text.Trim() == target,
+                v => v.ContentDescription == target,
+                v => v is TextView tv && string.Equals(tv.Text.Trim(), target, StringComparison.OrdinalIgnoreCase),
+                v => string.Equals(IdName(v), t, StringComparison.OrdinalIgnoreCase),
+            };
+            foreach (var rule in rules)
+            {
+                var found = all.Where(rule).ToList();
+                if (found.Count >= nth) return found[nth - 1];
+            }
+            throw new DeviceError("no view \"" + target + "\"" + (nth > 1 ? " [" + nth + "]" : "") + " on the screen");
         }
 
         static AbsListView FindList(string target)

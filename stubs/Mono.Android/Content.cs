@@ -357,12 +357,20 @@ namespace Android.Content.PM
     {
         internal static readonly PackageManager Instance = new PackageManager();
         public const string FeatureCamera = "android.hardware.camera";
-        // Only the app's own activities answer an intent: no other app is installed on the device.
+        // Besides the app's own activities the device has a browser, the store, a mail app and a dialer.
         public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags)
         {
             var t = Platform.ResolveComponent(intent, typeof(Activity));
-            return t == null ? new List<ResolveInfo>() : new List<ResolveInfo> { new ResolveInfo { ActivityInfo = new ActivityInfo { PackageName = Platform.PackageName, Name = t.FullName } } };
+            if (t != null) return new List<ResolveInfo> { Info(Platform.PackageName, t.FullName) };
+            var scheme = intent.Data?.Scheme?.ToLowerInvariant();
+            var pkg = intent.ComponentClassName != null ? null
+                : intent.Action == Intent.ActionView && (scheme == "http" || scheme == "https") ? "com.android.chrome"
+                : intent.Action == Intent.ActionView && scheme == "market" ? "com.android.vending"
+                : (intent.Action == Intent.ActionSendto || intent.Action == Intent.ActionView) && scheme == "mailto" || intent.Action == Intent.ActionSend ? "com.google.android.gm"
+                : intent.Action == Intent.ActionDial || scheme == "tel" ? "com.android.dialer" : null;
+            return pkg == null || intent.Package != null && intent.Package != pkg ? new List<ResolveInfo>() : new List<ResolveInfo> { Info(pkg, pkg + ".Main") };
         }
+        static ResolveInfo Info(string pkg, string name) => new ResolveInfo { ActivityInfo = new ActivityInfo { PackageName = pkg, Name = name } };
         public ResolveInfo ResolveActivity(Intent intent, PackageInfoFlags flags) => QueryIntentActivities(intent, flags).FirstOrDefault();
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
         {
