@@ -50,23 +50,27 @@ namespace AndroidHost
         public static string TakeOutput() { lock (s_out) { var s = s_out.ToString(); s_out.Clear(); return s; } }
 
         // ---- UI thread, queue and timers ----
-        sealed class Item { public long Due, Seq; public Action Work; public object Token; }
+        sealed class Item { public long Due, Seq; public Action Work; public object Token; public bool Extends; }
         static readonly List<Item> s_queue = new List<Item>();
         static readonly AutoResetEvent s_signal = new AutoResetEvent(false);
         static readonly System.Diagnostics.Stopwatch s_clock = System.Diagnostics.Stopwatch.StartNew();
         static long s_seq;
         static int s_busy;
+        static long s_lastWorkEnd = -100000;
         public static Thread UiThread { get; private set; }
         public static readonly SynchronizationContext Context = new UiContext();
         public static long Now => s_clock.ElapsedMilliseconds;
         public static bool IsUiThread => Thread.CurrentThread == UiThread;
         public static void EnterUiThread() { UiThread = Thread.CurrentThread; SynchronizationContext.SetSynchronizationContext(Context); }
         public static void BeginWork() => Interlocked.Increment(ref s_busy);
-        public static void EndWork() { Interlocked.Decrement(ref s_busy); s_signal.Set(); }
+        public static void EndWork() { s_lastWorkEnd = Now; Interlocked.Decrement(ref s_busy); s_signal.Set(); }
 
+        // Work posted now by the UI thread, or while (or just after) background work such as an HTTP request is
+        // pending, keeps Settle waiting; timer ticks and other posts from other threads run but do not.
         public static void Post(Action work, long delayMs = 0, object token = null)
         {
-            lock (s_queue) s_queue.Add(new Item { Due = Now + Math.Max(0, delayMs), Seq = ++s_seq, Work = work, Token = token });
+            bool extends = delayMs <= 0 && (IsUiThread || Volatile.Read(ref s_busy) > 0 || Now - s_lastWorkEnd < QuietMs);
+            lock (s_queue) s_queue.Add(new Item { Due = Now + Math.Max(0, delayMs), Seq = ++s_seq, Work = work, Token = token, Extends = extends });
             s_signal.Set();
         }
         public static void RunOnUi(Action work) { if (IsUiThread) Guard(work); else Post(work); }
@@ -111,8 +115,8 @@ namespace AndroidHost
             while (Now < cap)
             {
                 var it = TakeDue(out long next);
-                if (it != null) { Guard(it.Work); quiet = Now + QuietMs; continue; }
-                if (Volatile.Read(ref s_busy) > 0) quiet = Now + QuietMs;
+                if (it != null) { Guard(it.Work); if (it.Extends) quiet = Math.Max(quiet, Now + QuietMs); continue; }
+                if (Volatile.Read(ref s_busy) > 0 || Now - s_lastWorkEnd < QuietMs) quiet = Math.Max(quiet, Now + QuietMs);
                 long now = Now;
                 if (now >= quiet) break;
                 s_signal.WaitOne((int)Math.Max(1, Math.Min(Math.Min(quiet, next), cap) - now));
