@@ -12,7 +12,7 @@ using Android.Media;
 using Android.Net;
 using Gardaria.Common.Devices;
 using Gardaria.Core;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.Games.Shared;
 using Gardaria.WordHub.Common;
 using Xamarin.Facebook;

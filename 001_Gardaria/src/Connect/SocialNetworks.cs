@@ -8,12 +8,19 @@ namespace Gardaria.Connect
     {
         TFD = 0,
         None = TFD,
+        Tfd = TFD,
+        WordHub = TFD,
+        Gardaria = TFD,
+        Wsn = TFD,
+        Unknown = TFD,
         Facebook = 1,
         GooglePlus = 2,
         Google = GooglePlus,
         Twitter = 3,
         Yahoo = 4,
         Vkontakte = 5,
-        Native = 100
+        Vk = Vkontakte,
+        Native = 100,
+        System = Native
     }
 }

@@ -4,6 +4,9 @@ namespace Gardaria.Common.Enums
     {
         Tfd,
         TfdPro,
-        WordHub
+        WordHub,
+        TouchFreeDictionaryApp = Tfd,
+        TouchFreeDictionaryProApp = TfdPro,
+        RateApp = WordHub
     }
 }

@@ -1,8 +1,7 @@
 using System;
 using System.Threading.Tasks;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.Core.Messages;
-using Gardaria.Core.Models;
 using Gardaria.WordHub.Common;
 
 namespace Gardaria.Core.Purchases {

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using Gardaria.Core;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.CommonShared;
 using Gardaria.WordHub;
 using Gardaria.WordHub.Common;

@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using Gardaria.Connect.Responses;
 using Gardaria.Core;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.WordHub.Annotations;
 
 namespace Gardaria.WordHub.ViewModel

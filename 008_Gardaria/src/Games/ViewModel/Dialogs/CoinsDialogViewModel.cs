@@ -1,4 +1,3 @@
-using Gardaria.Commons.Strings;
 using Gardaria.Connect.Responses;
 using Gardaria.Core;
 using Gardaria.Core.Messages;

@@ -1,4 +1,3 @@
-using Gardaria.Commons.Strings;
 using Gardaria.Core;
 using Gardaria.WordHub;
 using Gardaria.WordHub.Common;

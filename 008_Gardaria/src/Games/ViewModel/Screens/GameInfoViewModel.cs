@@ -8,7 +8,6 @@ using Gardaria.Core.Messages;
 using Gardaria.Games.WordHub.ViewModel;
 using Gardaria.WordHub;
 using Gardaria.WordHub.Common;
-using Gardaria.WordHub.Exception.Connect;
 using Gardaria.WordHub.ViewModel;
 
 #endregion

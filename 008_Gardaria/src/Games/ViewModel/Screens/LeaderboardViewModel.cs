@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Gardaria.Connect.Enums;
 using Gardaria.Connect.Responses;
 using Gardaria.Core;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.Core.Messages;
 using Gardaria.Games.WordHub.ViewModel;
 using Gardaria.Games.WordHub.ViewModel.Buttons;

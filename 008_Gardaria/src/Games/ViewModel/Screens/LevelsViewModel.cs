@@ -5,7 +5,6 @@ using Gardaria.Core.Messages;
 using Gardaria.Games.ViewModel.Buttons;
 using Gardaria.WordHub;
 using Gardaria.WordHub.Common;
-using Gardaria.WordHub.Components;
 using Gardaria.WordHub.ViewModel;
 
 #endregion

@@ -1,4 +1,4 @@
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.WordHub;
 using Gardaria.WordHub.Common;
 using TinyIoC;

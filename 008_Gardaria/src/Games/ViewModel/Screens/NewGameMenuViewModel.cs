@@ -7,7 +7,7 @@ using Gardaria.Common;
 using Gardaria.Connect;
 using Gardaria.Connect.Enums;
 using Gardaria.Connect.Responses;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.Games.WordHub.Connect.WordHub.Responses;
 using Gardaria.Games.WordHub.ViewModel;
 using Gardaria.Games.WordHub.ViewModel.Buttons;

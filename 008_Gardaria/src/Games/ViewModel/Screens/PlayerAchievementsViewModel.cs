@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.WordHub;
 using Gardaria.WordHub.ViewModel;
 using Android.Graphics.Drawables;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.WordHub;
 using Gardaria.WordHub.ViewModel;
 using Gardaria.Games.WordHub.ViewModel.Buttons;

@@ -6,14 +6,13 @@ using Gardaria.Connect;
 using Gardaria.Connect.Responses;
 using Gardaria.Connect.Enums;
 using Gardaria.Core;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.Core.Messages;
 using Gardaria.Games.WordHub.ViewModel;
 using Gardaria.WordHub;
 using Gardaria.WordHub.Common;
 using Gardaria.WordHub.ViewModel;
 using TinyIoC;
-using ConnectGameLang = Gardaria.Games.WordHub.Connect.Requests.GameLang;
 
 namespace Gardaria.Games.ViewModel.Screens
 {

@@ -1,7 +1,7 @@
 using System;
 using Gardaria.CommonShared;
 using Gardaria.Core;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.Core.Messages;
 using Gardaria.Core.Purchases;
 using Gardaria.Games.ViewModel.Dialogs;

@@ -1,5 +1,5 @@
 using System.IO;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.WordHub.Common;
 
 namespace Gardaria.Games.ViewModel.Screens

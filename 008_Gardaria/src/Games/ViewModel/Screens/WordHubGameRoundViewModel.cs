@@ -8,14 +8,13 @@ using System.Windows.Input;
 using Gardaria.Commons.Animation;
 using Gardaria.Connect.Responses;
 using Gardaria.Core;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.Games.ViewModel.Dialogs;
 using Gardaria.Games.WordHub;
 using Gardaria.Games.WordHub.ViewModel;
 using Gardaria.Games.CommonShared;
 using Gardaria.WordHub;
 using Gardaria.WordHub.Common;
-using Gardaria.Xamarin;
 
 namespace Gardaria.Games.ViewModel.Screens
 {

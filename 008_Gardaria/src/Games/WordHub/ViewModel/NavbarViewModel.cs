@@ -1,7 +1,7 @@
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Gardaria.Core;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.Core.Messages;
 using Gardaria.Games.ViewModel;
 using Gardaria.Games.ViewModel.Dialogs;

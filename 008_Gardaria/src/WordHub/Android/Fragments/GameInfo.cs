@@ -3,14 +3,13 @@ using Android.OS;
 using Android.Runtime;
 using Android.Widget;
 using Android.Views;
-using Gardaria.Games.WordHub.ViewModel.ActionButtonViewModel;
+using static Gardaria.Games.WordHub.ViewModel.ActionButtonViewModel;
 using Gardaria.Connect;
 using Gardaria.Games.WordHub.Droid.Views;
 using Gardaria.WordHub.Android.Helpers;
 using Gardaria.WordHub.Android.Views;
 using Gardaria.Games.ViewModel.Screens;
 using Gardaria.WordHub.Common;
-using Gardaria.Model;
 
 namespace Gardaria.WordHub.Android.Fragments
 {

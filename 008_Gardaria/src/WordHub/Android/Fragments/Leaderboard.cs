@@ -6,7 +6,7 @@ using Android.Content.Res;
 using Android.Graphics;
 using Android.Runtime;
 using Android.Util;
-using Gardaria.GameManager;
+using static Gardaria.GameManager;
 using System.Linq;
 using Android.OS;
 using Android.Views;

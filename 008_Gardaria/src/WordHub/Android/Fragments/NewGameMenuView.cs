@@ -7,7 +7,7 @@ using Android.Widget;
 using Gardaria.Connect;
 using Gardaria.CommonShared;
 using Gardaria.Games.ViewModel.Screens;
-using Gardaria.Games.WordHub.ViewModel.ActionButtonViewModel;
+using static Gardaria.Games.WordHub.ViewModel.ActionButtonViewModel;
 using Gardaria.Games.WordHub.ViewModel.Buttons;
 using Gardaria.WordHub.Android.Adapters;
 using Gardaria.WordHub.Android.Helpers;

@@ -2,7 +2,7 @@ using System;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.Games.WordHub.Droid;
 using Gardaria.WordHub.Common;
 using static Android.Support.V4.App.NotificationCompat;
