@@ -129,11 +129,11 @@ namespace Gardaria
             builder.SetType("text/plain")
                 .SetText(message)
                 .SetContentUrl(Uri.Parse(url))
-                .AddCallToAction(GardariaResources.Current.GetString("games_play"), Uri.Parse(url), "invitingUser=" + AuthorizationManager.CurrentPlayerInfo?.Id);
+                .AddCallToAction(GardariaResources.Current.GetString("games_play"), Uri.Parse(url), "invitingUser=" + Core.Infrastructure.AuthorizationManager.CurrentPlayerInfo?.Id);
 
-            if (AuthorizationManager.CurrentPlayerInfo != null)
+            if (Core.Infrastructure.AuthorizationManager.CurrentPlayerInfo != null)
             {
-                builder.SetContentDeepLinkId("invitingUser=" + AuthorizationManager.CurrentPlayerInfo?.Id);
+                builder.SetContentDeepLinkId("invitingUser=" + Core.Infrastructure.AuthorizationManager.CurrentPlayerInfo?.Id);
             }
             if (!string.IsNullOrWhiteSpace(recipientId))
             {
@@ -171,7 +171,7 @@ namespace Gardaria
                 .SetMessage(message)
                 .SetTitle(title)
                 .SetTo(socialId)
-                .SetData("{\"invitingUser\": " + AuthorizationManager.CurrentPlayerInfo.Id + " }")
+                .SetData("{\"invitingUser\": " + Core.Infrastructure.AuthorizationManager.CurrentPlayerInfo.Id + " }")
                 .Build();
             dialog.Show(content);
         }

@@ -655,7 +655,13 @@ namespace Gardaria
 			ByRank,
 			ByPoints,
 			ByPoints24h,
-			ByPoints14d
+			ByPoints14d,
+			Rating = ByRank,
+			Points = ByPoints,
+			Total = ByRank,
+			Daily = ByPoints24h,
+			Weekly = ByPoints14d,
+			Monthly = ByPoints
 		}
 
 		public void FriendInvited(string uniqueId)

@@ -16,7 +16,7 @@ namespace Gardaria.WordHub
             string resId;
             switch (achievement)
             {
-                case Achievements.Noobie: resId = "achievement_Noobie"; break;
+                case Achievements.WinGame: resId = "achievement_Noobie"; break;
                 case Achievements.FindSeedWord: resId = "achievement_FindSeedWord"; break;
                 case Achievements.FindAllWords: resId = "achievement_FindAllWords"; break;
                 case Achievements.TwitterInvite: resId = "achievement_TwitterInvite"; break;
@@ -48,7 +48,7 @@ namespace Gardaria.WordHub
             string resIcon;
             switch (achievement)
             {
-                case Achievements.Noobie: resIcon = "achievement_noobie"; break;
+                case Achievements.WinGame: resIcon = "achievement_noobie"; break;
                 case Achievements.FindSeedWord: resIcon = "achievement_seven"; break;
                 case Achievements.FindAllWords: resIcon = "achievement_findAllWords"; break;
                 case Achievements.TwitterInvite: resIcon = "achievement_challengeTwitter"; break;

@@ -8,6 +8,10 @@ namespace Gardaria.Connect.Enums
         /// <summary>
         /// 99 leaves room for new known states below it.
         /// </summary>
-        Unknown = 99
+        Unknown = 99,
+        Ok = Normal,
+        None = Normal,
+        GivenUp = GaveUp,
+        Stopped = Expired
     }
 }

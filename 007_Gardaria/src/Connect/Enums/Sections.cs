@@ -12,5 +12,14 @@ namespace Gardaria.Connect.Enums
 		Challenges,
 		Friends,
         SavedGames,
+        MyTurn = Active,
+        OpponentsTurn = Waiting,
+        TheirTurn = Waiting,
+        Games = Completed,
+        Invitations = Friends,
+        StoredGames = SavedGames,
+        Saved = SavedGames,
+        Random = Challenges,
+        New = Challenges,
 	}
 }

@@ -27,7 +27,7 @@ namespace Gardaria.Core.Purchases {
         }
 
         public async Task CheckPurchasedProducts() {
-            if(AuthorizationManager.CurrentPlayerInfo == null) {
+            if(Core.Infrastructure.AuthorizationManager.CurrentPlayerInfo == null) {
                 return;
             }
 
@@ -60,7 +60,7 @@ namespace Gardaria.Core.Purchases {
         }
 
         private void Buy(InAppProduct inAppProduct) {
-            if(AuthorizationManager.CurrentPlayerInfo == null) {
+            if(Core.Infrastructure.AuthorizationManager.CurrentPlayerInfo == null) {
                 return;
             }
 
@@ -68,7 +68,7 @@ namespace Gardaria.Core.Purchases {
         }
 
         private async void ProcessPurchase(InAppReceipt inAppReceipt) {
-            var playerInfo = await AuthorizationManager.SubmitInAppPurchase(inAppReceipt);
+            var playerInfo = await Core.Infrastructure.AuthorizationManager.SubmitInAppPurchase(inAppReceipt);
 
             string proSku = GardariaResources.Current.GetString("sku_pro_version").ToLower();
             if (inAppReceipt.Sku == proSku) {
@@ -82,7 +82,7 @@ namespace Gardaria.Core.Purchases {
 
             _inAppPurchases.ConsumePurchase(inAppReceipt.Sku, inAppReceipt.Receipt);
 
-            AuthorizationManager.Update(playerInfo);
+            Core.Infrastructure.AuthorizationManager.Update(playerInfo);
 
             MessageManager.Send(new PurchaseCompletedMessage(this, inAppReceipt.Receipt));
         }

@@ -215,7 +215,7 @@ namespace Gardaria.WordHub.ViewModel
                     AvatarUrl = _gameInfo.Opponent.AvatarUrl;
                     Title = _gameInfo.Opponent.Name;
                     Opponent = _gameInfo.Opponent;
-                    var text = GetGameStatusText(_gameInfo, AuthorizationManager.CurrentPlayerInfo.Id);
+                    var text = GetGameStatusText(_gameInfo, Core.Infrastructure.AuthorizationManager.CurrentPlayerInfo.Id);
                     if (!string.IsNullOrWhiteSpace(Lang) && Lang != AppEnvironment.PlayerData.CurrentLanguage.PrefferedGameLang)
                         text = GardariaResources.Current.GetImg(GardariaResources.Images.Flag(_gameInfo.Lang)) + text;
                     return text;

@@ -53,7 +53,7 @@ namespace Gardaria.WordHub.ViewModel
             if (_playerInfo != null)
             {
                 // This compares references with the signed-in player's object.
-                Me = PlayerInfo == AuthorizationManager.CurrentPlayerInfo;
+                Me = PlayerInfo == Core.Infrastructure.AuthorizationManager.CurrentPlayerInfo;
                 Name = _playerInfo.Name;
                 try
                 {

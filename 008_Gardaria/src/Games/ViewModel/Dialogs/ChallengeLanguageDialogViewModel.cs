@@ -63,7 +63,7 @@ namespace Gardaria.Games.ViewModel.Dialogs
             {
                 var instance = TinyIoCContainer.Current.Resolve<WordHubGameFlow>();
                 instance.OnMessage(GardariaResources.Current.GetString("invitation_sent"));
-                instance.OnAchievement(Connect.Responses.Achievements.Contender, true);
+                instance.OnAchievement(Connect.Responses.Achievements.TfdInvite, true);
             }
         }
 

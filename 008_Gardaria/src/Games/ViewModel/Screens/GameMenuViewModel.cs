@@ -59,7 +59,7 @@ namespace Gardaria.Games.ViewModel.Screens
         {
             _gameManager = gameManager;
             _gameManager.GamesUpdated += gameManager_GamesUpdated;
-            AuthorizationManager.PropertyChanged += AuthorizationManager_PropertyChanged;
+            Core.Infrastructure.AuthorizationManager.PropertyChanged += AuthorizationManager_PropertyChanged;
             _randomGameViewModel = ChallengesViewModel.CreateRandomChallenge();
 
             _sections = new Dictionary<Sections, GameSection>()
@@ -90,7 +90,7 @@ namespace Gardaria.Games.ViewModel.Screens
         /// </summary>
         void AuthorizationManager_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(AuthorizationManager.CurrentPlayerInfo))
+            if (e.PropertyName == nameof(Core.Infrastructure.AuthorizationManager.CurrentPlayerInfo))
             {
                 DeviceHelper.RunOnUiThread(() =>
                 {
@@ -135,7 +135,7 @@ namespace Gardaria.Games.ViewModel.Screens
         /// </summary>
         void gameManager_GamesUpdated(object sender, UpdateGamesEventArgs e)
         {
-            if (AuthorizationManager.CurrentPlayerInfo == null)
+            if (Core.Infrastructure.AuthorizationManager.CurrentPlayerInfo == null)
             {
                 return;
             }
@@ -155,7 +155,7 @@ namespace Gardaria.Games.ViewModel.Screens
             {
                 // Levels for the preferred language are loaded only after a successful,
                 // non-overlapping update.
-                WordArchive.LoadLevels(AppEnvironment.PlayerData.CurrentLanguage.PrefferedGameLang, AppEnvironment.PlayerData.CurrentLanguage.AvailableLevel);
+                Core.Infrastructure.WordArchive.LoadLevels(AppEnvironment.PlayerData.CurrentLanguage.PrefferedGameLang, AppEnvironment.PlayerData.CurrentLanguage.AvailableLevel);
             }
              
             var gameInfos = e.GameInfos;
@@ -228,7 +228,7 @@ namespace Gardaria.Games.ViewModel.Screens
             timer.Start();
             // Friends are fetched from GameManager only when the snapshot had none. If the fetch
             // also yields null, the Invitations section is left unchanged.
-            friends = friends ?? await GameManager.GetFriends();
+            friends = friends ?? await Core.Infrastructure.GameManager.GetFriends();
             if (friends == null)
             {
                 return;

@@ -169,7 +169,7 @@ namespace Gardaria.Games.ViewModel.Screens
             _lastRequest = request;
             // A start below 1 is clamped to 1 and the count is shrunk to match. For start -15, the
             // count is 25 + (-16) = 9, which returns ranks 1 to 9.
-            var result = await GameManager.GetLeaderboard(_leaderboardType.Value, ShowFriendsOnly, button == LoadButton.Me, start < 1 ? 1 : start, start < 1 ? DefaultCount + (start - 1) : DefaultCount);
+            var result = await Core.Infrastructure.GameManager.GetLeaderboard(_leaderboardType.Value, ShowFriendsOnly, button == LoadButton.Me, start < 1 ? 1 : start, start < 1 ? DefaultCount + (start - 1) : DefaultCount);
             // Another LoadMore began while this one awaited, so this result is discarded and the
             // newer call handles the completion events.
             if (_lastRequest != request) return false;

@@ -69,7 +69,7 @@ namespace Gardaria.Games.ViewModel.Screens
             
             // A friend-list change forces the next FindFriends call to reload even when the search
             // text is unchanged.
-            GameManager.SubscribeFriendListChanged(infos => _friendsChanged = true);
+            Core.Infrastructure.GameManager.SubscribeFriendListChanged(infos => _friendsChanged = true);
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace Gardaria.Games.ViewModel.Screens
         {
             if(LoadingStarted != null)
                 LoadingStarted(this, EventArgs.Empty);
-            var result = await GameManager.GetFriends(_searchString, page, network: network, accessToken: token);
+            var result = await GameManager.GetFriends(_searchString, page, socialNetwork: network, token: token);
             // The flag is cleared even on failure, so a failed reload is not retried by an
             // identical search.
             _friendsChanged = false;
@@ -178,7 +178,7 @@ namespace Gardaria.Games.ViewModel.Screens
         {
         	if (socialNetwork == SocialNetworks.Facebook || socialNetwork == SocialNetworks.GooglePlus)
         	{
-        		AuthorizationManager.SignInOnDevice(socialNetwork, async (networks, s) =>
+        		Core.Infrastructure.AuthorizationManager.SignInOnDevice(socialNetwork, async (networks, s) =>
         			{
         				if (!string.IsNullOrWhiteSpace(s))
         				{

@@ -30,8 +30,8 @@ namespace Gardaria.Games.ViewModel.Screens
                     continue;
 
                 var nameAndDesc = ResourceHelper.GetNameAndDescription(achv);
-                _achievementsButtons.Add(achv, new MenuButtonViewModel(nameAndDesc.Item1, nameAndDesc.Item2, null));
-                _achievementsButtons[achv].Image = ResourceHelper.GetIcon(achv);
+                _achievementsButtons.Add(achv, new MenuButtonViewModel(nameAndDesc.Item1, nameAndDesc.Item2, null, false));
+                _achievementsButtons[achv].Image = ResourceHelper.GetIcon(achv, false);
             }
         }
 
@@ -43,7 +43,7 @@ namespace Gardaria.Games.ViewModel.Screens
             if (achievements != null)
             {
                 UpdateAchievements(achievements.Value);
-                await GameManager.RenewPlayerInfo(AuthorizationManager.CurrentPlayerInfo);
+                await Core.Infrastructure.GameManager.RenewPlayerInfo(AuthorizationManager.CurrentPlayerInfo);
                 // The flags are read again after the renew so the badges reflect the refreshed
                 // player info; the first update shows the cached state while the request is
                 // pending.

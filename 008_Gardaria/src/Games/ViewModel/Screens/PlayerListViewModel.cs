@@ -60,7 +60,7 @@ namespace Gardaria.Games.ViewModel.Screens
 
             // A search text yields an empty list; only the no-search case asks the server.
             if (searchText == null)
-                previousPlayers = await GameManager.GetPreviousPlayers();
+                previousPlayers = await Core.Infrastructure.GameManager.GetPreviousPlayers();
             else
                 previousPlayers = new List<Connect.Responses.PlayerInfo>();
 

@@ -164,9 +164,9 @@ namespace Gardaria.Games.ViewModel.Screens
             // Each action toggles the current state, then SetPlayer relabels the buttons from the
             // updated player info.
             if (_playerInfo.IsBlocked)
-                GameManager.Unblock(_playerInfo);
+                Core.Infrastructure.GameManager.Unblock(_playerInfo);
             else
-                GameManager.Block(_playerInfo);
+                Core.Infrastructure.GameManager.Block(_playerInfo);
 
             SetPlayer();
         }
@@ -174,9 +174,9 @@ namespace Gardaria.Games.ViewModel.Screens
         private void FriendButton_Clicked()
         {
             if (_playerInfo.IsFriend)
-                GameManager.RemoveFriend(_playerInfo);
+                Core.Infrastructure.GameManager.RemoveFriend(_playerInfo);
             else
-                GameManager.AddFriend(_playerInfo);
+                Core.Infrastructure.GameManager.AddFriend(_playerInfo);
 
             SetPlayer();
         }
@@ -194,7 +194,7 @@ namespace Gardaria.Games.ViewModel.Screens
                 var viewModel = TinyIoCContainer.Current.Resolve<GameViewModel>();
                 // The game is started in the language the invitation came with; a null response or
                 // missing game info falls back to the error screen.
-                var resp = await GameManager.StartNewGame(_playerInfo.Id, _playerInfo.InvitationLang);
+                var resp = await Core.Infrastructure.GameManager.StartNewGame(_playerInfo.Id, _playerInfo.InvitationLang);
                 if (resp != null && resp.GameInfo != null)
                 {
                     viewModel.SetGameInfo(resp.GameInfo);
@@ -207,7 +207,7 @@ namespace Gardaria.Games.ViewModel.Screens
 
         private async void DeclineButton_Clicked()
         {
-            await GameManager.DeclineInvitation(_playerInfo.Id);
+            await Core.Infrastructure.GameManager.DeclineInvitation(_playerInfo.Id);
             SetPlayer();
         }
 
@@ -396,7 +396,7 @@ namespace Gardaria.Games.ViewModel.Screens
             {
                 _statisticsLoaded = true;
                 _gameFlow.ViewManager.IsLoading = true;
-                await GameManager.RenewPlayerInfo(_playerInfo);
+                await Core.Infrastructure.GameManager.RenewPlayerInfo(_playerInfo);
                 _gameFlow.ViewManager.IsLoading = false;
             }
 

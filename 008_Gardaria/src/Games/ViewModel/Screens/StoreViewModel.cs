@@ -78,7 +78,7 @@ namespace Gardaria.Games.ViewModel.Screens
             if (AppEnvironment.PlayerData.Coins >= CoinsForPro)
             {
                 _gameFlow.ViewManager.IsLoading = true;
-                await AuthorizationManager.BuyProForCoins();
+                await Core.Infrastructure.AuthorizationManager.BuyProForCoins();
                 _gameFlow.ViewManager.IsLoading = false;
             }
             else
@@ -149,7 +149,7 @@ namespace Gardaria.Games.ViewModel.Screens
         public async void SetTrial(bool on)
         {
             _gameFlow.ViewManager.IsLoading = true;
-            await AuthorizationManager.SetTrial(on);
+            await Core.Infrastructure.AuthorizationManager.SetTrial(on);
             _gameFlow.ViewManager.IsLoading = false;
         }
 

@@ -49,7 +49,7 @@ namespace Gardaria.Games.ViewModel.Screens
             // Set only by LoadUrl. It refreshes the player after pages that may change account
             // data.
             if(_reloadCurrentPlayer)
-                GameManager.RenewPlayerInfo(AuthorizationManager.CurrentPlayerInfo);
+                Core.Infrastructure.GameManager.RenewPlayerInfo(AuthorizationManager.CurrentPlayerInfo);
         }
     }
 }

@@ -214,7 +214,7 @@ namespace Gardaria.Games.ViewModel.Screens
 			}
 			//send trial
 			if (_elapsedMillisecond > 0)
-				AuthorizationManager.RegTrial();
+				Core.Infrastructure.AuthorizationManager.RegTrial();
 
 			// Counts whole seconds of play while _isPlaying holds, starting again from zero on
 			// every Start.
@@ -371,7 +371,7 @@ namespace Gardaria.Games.ViewModel.Screens
 			}
 			ResetHintAnimation ();
 			if(!_isMultiplayer)
-				GameManager.SaveGame (_seedWord, RoundResult, _isUntimed, _stopWatch, finished);
+				Core.Infrastructure.GameManager.SaveGame (_seedWord, RoundResult, _isUntimed, _stopWatch, finished);
 
 			//remove the saved games if finished
 		    if (_isUntimed && finished)
@@ -409,7 +409,7 @@ namespace Gardaria.Games.ViewModel.Screens
 					NoHint?.Invoke (this, EventArgs.Empty);
 				}
 			} else if (!_isMultiplayer || _availableHints > 0) {
-				if (AuthorizationManager.CurrentPlayerInfo == null) {
+				if (Core.Infrastructure.AuthorizationManager.CurrentPlayerInfo == null) {
 					_gameFlow.OnMessage (GardariaResources.Current.GetString ("get_coins_on_login"));
 				} else {
 					var dialog = _gameFlow.ShowDialog<CoinsDialogViewModel> ();
@@ -622,9 +622,9 @@ namespace Gardaria.Games.ViewModel.Screens
 			_isPlaying = false;
 			if (!_isMultiplayer) {
 				if(_isUntimed)
-					GameManager.SaveGame (_seedWord, RoundResult, _isUntimed, _stopWatch, false);
+					Core.Infrastructure.GameManager.SaveGame (_seedWord, RoundResult, _isUntimed, _stopWatch, false);
 				//send trial period
-				AuthorizationManager.RegTrial();
+				Core.Infrastructure.AuthorizationManager.RegTrial();
 			}
 			_animator?.Stop ();
 		}

@@ -66,7 +66,16 @@ namespace Gardaria.Games.WordHub.ViewModel
             White,
             Block,
             Coins,
-            DarkBlue
+            DarkBlue,
+            Primary = Play,
+            Secondary = Challenge,
+            Success = Play,
+            Decline = Block,
+            Dark = DarkBlue,
+            Minor = Gray,
+            TransparetnGrey = Block,
+            CREATE_GAME_BUTTON = Action,
+            CLOSE_BUTTON = Gray
         }
 
         /// <summary>

@@ -77,9 +77,9 @@ namespace Gardaria.Games.WordHub.ViewModel
                 OppRatio = 1;
 
                 if (OppRoundResult != null)
-                    RoundState = RoundState.WaitingOpp;
-                else if(MyRoundResult != null)
                     RoundState = RoundState.MyTurn;
+                else if(MyRoundResult != null)
+                    RoundState = RoundState.WaitingOpp;
                 else
                     RoundState = RoundState.Nothing;
             }
@@ -90,9 +90,9 @@ namespace Gardaria.Games.WordHub.ViewModel
                 if (MyRatio == OppRatio)
                     RoundState = RoundState.Tie;
                 else if (MyRatio > OppRatio)
-                    RoundState = RoundState.HeWon;
-                else
                     RoundState = RoundState.IWon;
+                else
+                    RoundState = RoundState.HeWon;
             }
 
             // One ObjectChanged is raised after all fields are set, with no notification per

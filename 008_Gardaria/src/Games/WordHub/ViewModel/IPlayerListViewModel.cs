@@ -55,5 +55,11 @@ namespace Gardaria.Games.WordHub.ViewModel
       /// The opponent has played their move for this round (not the player).
       /// </summary>
       OppPlayed = 16,
+
+      MyTurn = OppPlayed,
+      WaitingOpp = Played,
+      Tie = Played | OppPlayed | Draw,
+      IWon = Played | OppPlayed | Win,
+      HeWon = Played | OppPlayed | OppWin,
    }
 }

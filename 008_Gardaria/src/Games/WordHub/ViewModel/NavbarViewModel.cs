@@ -78,7 +78,7 @@ namespace Gardaria.Games.WordHub.ViewModel
         /// </summary>
         public void CoinsButton_Clicked()
         {
-            if (AuthorizationManager.CurrentPlayerInfo != null) {
+            if (Core.Infrastructure.AuthorizationManager.CurrentPlayerInfo != null) {
                 _gameFlow.ShowDialog<CoinsDialogViewModel>();
             } else {
                 MessageManager.ShowError(this, GardariaResources.Current.GetString("coins_login_required"));
@@ -128,7 +128,7 @@ namespace Gardaria.Games.WordHub.ViewModel
                 {
                     // CurrentPlayerInfo is dereferenced here without a check, so this branch
                     // assumes a logged-in player whenever a game is shown.
-                    if (gameViewModel.GameInfo.WinnerId == AuthorizationManager.CurrentPlayerInfo.Id)
+                    if (gameViewModel.GameInfo.WinnerId == Core.Infrastructure.AuthorizationManager.CurrentPlayerInfo.Id)
                     {
                         foreground = GardariaResources.Colors.NavbarForegroundWin;
                         title = GardariaResources.Current.GetString("game_you_won");
@@ -146,7 +146,7 @@ namespace Gardaria.Games.WordHub.ViewModel
                 }
                 else if (gameViewModel.GameInfo.NextRoundAvailable)
                 {
-                    title = GameViewModel.GetGameStatusText(gameViewModel.GameInfo, AuthorizationManager.CurrentPlayerInfo.Id);
+                    title = GameViewModel.GetGameStatusText(gameViewModel.GameInfo, Core.Infrastructure.AuthorizationManager.CurrentPlayerInfo.Id);
                 }
                 else
                 {

@@ -33,7 +33,7 @@ namespace Gardaria.WordHub.Android.PushNotifications
 				try
 				{
 					Storage.PutBool("Push_Registered", false);
-					(AuthorizationManager as AndroidAuthorizationManager)?.RegisterPushNotification();
+					(Core.Infrastructure.AuthorizationManager as AndroidAuthorizationManager)?.RegisterPushNotification();
 				}
 				catch { }
 			}

@@ -1,5 +1,6 @@
 using Android.Graphics;
 using Gardaria.Common.Responses;
+using Gardaria.Commons.Utilities;
 using Gardaria.Connect;
 using Gardaria.Connect.Enums;
 using Gardaria.Connect.Responses;
