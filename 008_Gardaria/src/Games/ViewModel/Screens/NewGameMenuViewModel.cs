@@ -98,7 +98,7 @@ namespace Gardaria.Games.ViewModel.Screens
         {
             if(LoadingStarted != null)
                 LoadingStarted(this, EventArgs.Empty);
-            var result = await GameManager.GetFriends(_searchString, page, socialNetwork: network, token: token);
+            var result = await Core.Infrastructure.GameManager.GetFriends(_searchString, page, socialNetwork: network, token: token);
             // The flag is cleared even on failure, so a failed reload is not retried by an
             // identical search.
             _friendsChanged = false;
