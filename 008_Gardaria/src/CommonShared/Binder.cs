@@ -150,7 +150,7 @@ namespace Gardaria.CommonShared {
                     return this;
 
                 BindingPropertyInfo property = null;
-                var setter = _parent.GetSetter<TProperty>(propertyFor, _view);
+                var setter = _parent.GetSetter<TProperty>(propertyFor, _view.TryGetTarget(out var view) ? view : null);
                 if(setter != null) {
                     property = GetBindingPropertyInfo<TProperty>(propertyTo);
                     property.Setter = setter;

@@ -7,6 +7,7 @@ using Gardaria.WordHub.Android.Ads;
 using Android.Net;
 using System;
 using Android.OS;
+using Gardaria;
 
 namespace SplashScreen
 {

@@ -2,8 +2,6 @@ using System;
 using Android.OS;
 using Android.Runtime;
 
-using UrlImageViewHelper;
-using Gardaria.Games.WordHub.Helpers;
 using Android.Graphics;
 using Android.Animation;
 using Android.Views.Animations;

@@ -9,7 +9,6 @@ using Gardaria.WordHub.Android.Helpers;
 using Gardaria.WordHub.Android.Views;
 using Gardaria.Games.WordHub.ViewModel;
 using Gardaria.WordHub.Common;
-using Gardaria.WordHub.Common.Services;
 using TinyIoC;
 
 namespace Gardaria.WordHub.Android.Adapters

@@ -12,8 +12,6 @@ using Gardaria.WordHub.Android.Views;
 namespace Gardaria.WordHub.Android.Adapters
 {
     using Core;
-    using WordHub.Core;
-    using WordHub.Core.Helpers;
 
     /// <summary>
     /// Adapter for the games list. It redraws when the view model finishes loading, and it stays

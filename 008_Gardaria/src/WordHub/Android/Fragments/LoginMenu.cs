@@ -121,12 +121,12 @@ namespace Gardaria.WordHub.Android.Fragments
                     // The social buttons get their view model on the first expand only.
                     if (_loginButtonView.ViewModel == null)
                         _loginButtonView.ViewModel = ViewModel.LoginButtonsViewModel;
-                    _loginDetailsButton.StartAnimation(AnimationUtils.LoadAnimation(Activity, Android.Resource.Animation.FadeIn));
+                    _loginDetailsButton.StartAnimation(AnimationUtils.LoadAnimation(Activity, global::Android.Resource.Animation.FadeIn));
                     Gardaria.Games.WordHub.Droid.Animations.AnimationHelper.SlideDown(_loginButtons);
                 }
                 else
                 {
-                    _loginDetailsButton.StartAnimation(AnimationUtils.LoadAnimation(Activity, Android.Resource.Animation.FadeOut));
+                    _loginDetailsButton.StartAnimation(AnimationUtils.LoadAnimation(Activity, global::Android.Resource.Animation.FadeOut));
                     Gardaria.Games.WordHub.Droid.Animations.AnimationHelper.SlideUp(_loginButtons);
                 }
             }

@@ -7,8 +7,6 @@ using Android.Widget;
 using Android.Views.InputMethods;
 
 using Gardaria.Games.ViewModel.Screens;
-using Gardaria.Games.ViewModel.Smart;
-using Gardaria.Games.ViewModel.UI;
 using Gardaria.Games.WordHub.ViewModel.Buttons;
 using Gardaria.WordHub.Android.Adapters;
 using Gardaria.WordHub.Android.Helpers;

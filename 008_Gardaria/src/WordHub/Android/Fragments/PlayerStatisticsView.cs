@@ -11,16 +11,12 @@ namespace Gardaria.WordHub.Android.Fragments
 	using global::Android.Text.Style;
 	using global::Android.Views;
 	using global::Android.Widget;
-	using UrlImageViewLibrary;
 	using Gardaria.Games.ViewModel.Screens;
 	using Gardaria.Games.WordHub.ViewModel;
-	using Gardaria.WordHub.Android.Extensions;
 	using Gardaria.WordHub.Android.Views;
 	using Gardaria.WordHub.Android.Helpers;
 	using Gardaria.WordHub.Android.Activities;
 	using Gardaria.WordHub.Common;
-	using Gardaria.WordHub.Connect.Manager;
-	using Gardaria.WordHub.Connect.Object.Player;
 
 	/// <summary>
 	/// Profile screen for one player; every value shown is read from the view model, and the view

@@ -5,7 +5,6 @@ using Android.OS;
 using Android.Provider;
 using Gardaria.WordHub.Android.Activities;
 using Gardaria.WordHub.Common;
-using Gardaria.WordHub.ViewModel.Demo;
 
 namespace Gardaria.WordHub.Android.PushNotifications
 {

@@ -8,7 +8,6 @@ using Android.Views.Animations;
 using Android.Widget;
 using Gardaria.CommonShared;
 using Gardaria.Games.WordHub.Droid;
-using Gardaria.WordHub.Android.Utils;
 using Gardaria.WordHub.Interfaces;
 using Java.Lang;
 

@@ -107,7 +107,7 @@ namespace Gardaria.WordHub.Android.Views
 
 
 			_actionButton = _view.FindViewById<Button>(Resource.Id.actionButton);
-			_actionButton.SetButtonStyle();
+			_actionButton.SetButtonStyle(ActionButtonViewModel.ActionButtonType.Action);
 			_buttonStyle = ActionButtonViewModel.ActionButtonType.Action;
 
 			_actionButton.Visibility = ViewStates.Gone;

@@ -10,7 +10,6 @@ using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
 using Gardaria.CommonShared;
-using Gardaria.Games.Levels;
 using Gardaria.Games.ViewModel.Screens;
 using Gardaria.Games.WordHub.Droid.Animations;
 using Gardaria.WordHub.Android.Helpers;
