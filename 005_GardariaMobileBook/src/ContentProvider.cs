@@ -644,7 +644,7 @@ namespace Gardaria.MobileBook
                     }
                 }
             } catch(Exception exc) {
-                Log.Logger.Error(exc,"Error getting suggestions");
+                Commons.Log.Logger.Error(exc,"Error getting suggestions");
                 return null;
             }
         }

@@ -1,5 +1,3 @@
-using Gardaria.MobileBook.Database;
-using Gardaria.MobileBook.I18N;
 using Xamarin.Forms;
 
 namespace Gardaria.MobileBook.AutoBuild

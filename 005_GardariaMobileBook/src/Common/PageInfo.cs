@@ -3,7 +3,6 @@ using System.Globalization;
 using Gardaria.Commons.Log;
 using Gardaria.MobileBook.AutoBuild;
 using Gardaria.MobileBook.DataModels;
-using Gardaria.MobileBook.I18N;
 using Gardaria.MobileBook.Utils;
 using Xamarin.Forms;
 

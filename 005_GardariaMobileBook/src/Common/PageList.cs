@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Gardaria.Commons.Log;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 
 namespace Gardaria.MobileBook.Common
 {

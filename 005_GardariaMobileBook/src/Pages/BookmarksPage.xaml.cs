@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using Gardaria.MobileBook.Common;
 using Gardaria.MobileBook.Utils;
-using Gardaria.MobileBook.Utils.Settings;
 using Gardaria.MobileBook.ViewModels;
 
 namespace Gardaria.MobileBook.Pages

@@ -2,7 +2,6 @@ using System;
 using Gardaria.MobileBook.Common;
 using Xamarin.Forms;
 using Gardaria.MobileBook.Pages;
-using Gardaria.MobileBook.Common.Pages;
 using Gardaria.MobileBook.Localization;
 using Gardaria.MobileBook.DB;
 using Gardaria.Commons.Log;

@@ -1,6 +1,7 @@
 using Gardaria.Core;
 using Gardaria.Commons.Log;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
+using Environment = Gardaria.Core.Environment;
 using Gardaria.MobileBook.AutoBuild;
 using Gardaria.MobileBook.Common;
 using Gardaria.MobileBook.DataModels;
@@ -302,7 +303,7 @@ namespace Gardaria.MobileBook.Utils
         public static void ShareApp()
         {
             var message = GetAppShareMessage();
-            Sharer.Share(message, GardariaLocalizer.GetString("ShareApp"));
+            Infrastructure.Sharer.Share(message, GardariaLocalizer.GetString("ShareApp"));
             Logger.Track(TrackEvent.ShareApp);
         }
 
@@ -310,7 +311,7 @@ namespace Gardaria.MobileBook.Utils
         {
             // The status becomes Rated as soon as the store is opened, whether or not the user
             // actually rates.
-            Sharer.OpenAppInStore(null);
+            Infrastructure.Sharer.OpenAppInStore(null);
             Logger.Track(TrackEvent.ScheduleRateConfirmContinue);
             Environment.Current.ApplicationSettings.RateStatus = RateStatus.Rated;
             Environment.Current.SaveApplicationSettings();
@@ -318,7 +319,7 @@ namespace Gardaria.MobileBook.Utils
 
         public static void OpenRecommendedApps()
         {
-            Sharer.OpenRecommendedAppsInStore();
+            Infrastructure.Sharer.OpenRecommendedAppsInStore();
             Logger.Track(TrackEvent.ClickOurApps);
         }
 
@@ -328,7 +329,7 @@ namespace Gardaria.MobileBook.Utils
             var body = GetFeedbackMessage();
             // The recipient is fixed; the subject carries the app version, and the body starts
             // with two blank lines so the user can type above the device details.
-            Sharer.SendEmail("developer@publisher.example", subject, body, GardariaLocalizer.GetString("SendFeedback"));
+            Infrastructure.Sharer.SendEmail("developer@publisher.example", subject, body, GardariaLocalizer.GetString("SendFeedback"));
             Logger.Track(TrackEvent.SendFeedback);
         }
 
@@ -374,7 +375,7 @@ namespace Gardaria.MobileBook.Utils
             return Guid.NewGuid().ToString().Substring(0, 8);
         }
 
-        public static int StrToIntDef(string s, int def)
+        public static int StrToIntDef(this string s, int def)
         {
             int result;
             if (int.TryParse(s, out result))

@@ -1,6 +1,6 @@
 using Gardaria.Commons.Log;
 using Gardaria.Core;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.MobileBook.Common;
 using Gardaria.MobileBook.Utils;
 using System;

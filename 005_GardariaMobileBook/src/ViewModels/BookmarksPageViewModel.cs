@@ -1,5 +1,5 @@
 using System;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.Commons.Log;
 using Gardaria.MobileBook.Common;
 using Gardaria.MobileBook.Pages;

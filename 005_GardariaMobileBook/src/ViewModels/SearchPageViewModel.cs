@@ -11,7 +11,7 @@ using Gardaria.MobileBook.Pages;
 using Gardaria.MobileBook.Utils;
 
 using Xamarin.Forms;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.MobileBook.DB;
 using System.Threading;
 using Gardaria.Commons.Log;
