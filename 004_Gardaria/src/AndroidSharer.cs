@@ -9,6 +9,7 @@ using Gardaria.MobiDic.Localization;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
+using Activity = Android.App.Activity;
 
 namespace Gardaria
 {

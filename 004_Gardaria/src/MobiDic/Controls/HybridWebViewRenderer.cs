@@ -25,6 +25,8 @@ using Xamarin.Forms.Platform.Android;
 
 using Controls = Gardaria.MobiDic.Controls;
 
+[assembly: ExportRenderer(typeof(Gardaria.MobiDic.Controls.HybridWebView), typeof(Gardaria.MobiDic.Controls.HybridWebViewRenderer))]
+
 
 namespace Gardaria.MobiDic.Controls
 {
@@ -175,6 +177,27 @@ namespace Gardaria.MobiDic.Controls
             sb.Append("}");
 
             Inject(sb.ToString());
+        }
+
+        private void Unbind(HybridWebView oldElement)
+        {
+            if (oldElement == null)
+                return;
+
+            oldElement.JavaScriptLoadRequested = null;
+            oldElement.LoadFromContentRequested = null;
+            oldElement.LoadContentRequested = null;
+            oldElement.GetHtmlContentRequested = null;
+            oldElement.Navigating -= OnNavigating;
+        }
+
+        protected override void OnElementPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            base.OnElementPropertyChanged(sender, e);
+
+            // An online page comes as a new Uri; the html of an offline page through LoadContentRequested.
+            if (e.PropertyName == HybridWebView.UriProperty.PropertyName && Element.Uri != null)
+                Load(Element.Uri);
         }
 
         private void Bind()

@@ -28,7 +28,7 @@ namespace Gardaria.MobiDic.Droid
 
         private App _applicationInstance;
         private SQLite_Android _provider;
-		protected Android.Gms.Common.Apis.GoogleApiClient GoogleApiClient;
+		protected Android.Gms.Common.Apis.IGoogleApiClient GoogleApiClient;
 		private Android.Net.Uri _previousPageUri;
 
 		public AndroidInAppPurchases AndroidInAppPurchases
@@ -78,6 +78,7 @@ namespace Gardaria.MobiDic.Droid
                 // On a later run the file already exists, so no copy is started and the flag is
                 // set straight from the file check.
                 _applicationInstance.IsDbInitialized = Provider.IsDbFileExist();
+                if (_applicationInstance.IsDbInitialized) _applicationInstance.OnDbInitialized();
 
                 if (!_applicationInstance.IsDbInitialized)
                 {
@@ -105,7 +106,7 @@ namespace Gardaria.MobiDic.Droid
 
 			if (!string.IsNullOrEmpty(Constants.FREE_APP_NAME))
             {
-                GoogleApiClient = new GoogleApiClient.Builder(this)
+                GoogleApiClient = new GoogleApiClientBuilder(this)
                     .AddApi(Android.Gms.AppIndexing.AppIndex.API).Build();
                 _applicationInstance.PageChanged += OnApplicationPageChanged;
                 ProcessExternalIntent(this.Intent);
@@ -189,7 +190,7 @@ namespace Gardaria.MobiDic.Droid
 
 		protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
 		{
-			AndroidInAppPurchases.OnActivityResult(requestCode, resultCode, data);
+			AndroidInAppPurchases?.OnActivityResult(requestCode, resultCode, data);
 		}
 
         private void AndroidEnvironment_UnhandledExceptionRaiser(object sender, RaiseThrowableEventArgs e)
@@ -202,7 +203,7 @@ namespace Gardaria.MobiDic.Droid
 
         protected override void OnDestroy()
         {
-            AndroidInAppPurchases.Disconnect();
+            AndroidInAppPurchases?.Disconnect();
 
             if (_applicationInstance != null)
             {
@@ -309,11 +310,11 @@ namespace Gardaria.MobiDic.Droid
 			RunOnUiThread(() => {
 				if (string.IsNullOrEmpty(word))
 				{
-					App.OpenHomepage(preventDelay: true);
+					App.OpenHomepage(isDeepLink: true);
 				}
 				else
 				{
-					App.SearchText(word, preventDelay: true);
+					App.SearchText(word, isDeepLink: true);
 				}
 			});
 		}

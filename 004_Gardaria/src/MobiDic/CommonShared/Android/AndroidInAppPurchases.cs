@@ -7,6 +7,9 @@ using Gardaria.MobiDic.Droid.AutoBuild;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
+using Gardaria.Core.Messages;
+using TinyIoC;
 using Xamarin.InAppBilling;
 
 namespace Gardaria.MobiDic.CommonShared.Android
@@ -264,13 +267,7 @@ namespace Gardaria.MobiDic.CommonShared.Android
 
         private static InAppProduct CreateProduct(Product nativeProduct)
         {
-            return new InAppProduct
-            {
-                NativeProduct = nativeProduct,
-                Price = nativeProduct.Price,
-                Title = nativeProduct.Title,
-                Sku = nativeProduct.ProductId
-            };
+            return new InAppProduct(nativeProduct.ProductId, nativeProduct, nativeProduct.Title, nativeProduct.Price);
         }
         #endregion
 
@@ -281,6 +278,37 @@ namespace Gardaria.MobiDic.CommonShared.Android
         {
 
         }
+
+        #region IInAppPurchases (the callback methods above, as Core asks for them)
+        public Task<InAppProduct[]> GetInAppProduct(params string[] sku)
+        {
+            var result = new TaskCompletionSource<InAppProduct[]>();
+            GetInAppProduct(sku.FirstOrDefault(), p => result.TrySetResult(new[] { p }), e => result.TrySetResult(new InAppProduct[0]));
+            return result.Task;
+        }
+
+        public void Buy(InAppProduct product)
+        {
+            BuyProduct(product, done => TinyIoCContainer.Messenger.Publish(new PurchaseReceivedMessage(this, new InAppReceipt(product.Sku, null))), e => Logger.Error("Buy " + product.Sku + ": " + e));
+        }
+
+        public Task<InAppReceipt[]> GetPurchases()
+        {
+            var result = new TaskCompletionSource<InAppReceipt[]>();
+            GetPurchasedProducts(skus => result.TrySetResult(skus.Select(s => new InAppReceipt(s, null)).ToArray()), e => result.TrySetResult(new InAppReceipt[0]));
+            return result.Task;
+        }
+
+        public void ConsumePurchase(string sku, string token)
+        {
+        }
+
+        // Owned products come with GetPurchases; there is nothing to restore first.
+        public Task<bool> RestoreProducts()
+        {
+            return Task.FromResult(true);
+        }
+        #endregion
 
         public void Dispose()
         {
