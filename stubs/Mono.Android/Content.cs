@@ -383,6 +383,7 @@ namespace Android.Content.PM
         {
             var meta = new Bundle();
             foreach (var m in Platform.AppAssembly?.GetCustomAttributes(typeof(MetaDataAttribute), false).OfType<MetaDataAttribute>() ?? Enumerable.Empty<MetaDataAttribute>()) meta.PutString(m.Name, m.Value);
+            foreach (var m in Platform.ManifestMetaData()) meta.PutString(m.Key, m.Value);
             return new ApplicationInfo { PackageName = packageName, MetaData = meta };
         }
         public bool HasSystemFeature(string name) => false;

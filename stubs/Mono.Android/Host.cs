@@ -181,11 +181,22 @@ namespace AndroidHost
             Directory.CreateDirectory(Path.Combine(DataDir, "files"));
         }
 
-        static string ManifestPackage()
+        static string ManifestPackage() => (string)Manifest()?.Root.Attribute("package");
+
+        static XDocument Manifest()
         {
             foreach (var p in new[] { Path.Combine(AppDir, "AndroidManifest.xml"), Path.Combine(AppDir, "Properties", "AndroidManifest.xml") })
-                if (File.Exists(p)) return (string)XDocument.Load(p).Root.Attribute("package");
+                if (File.Exists(p)) return XDocument.Load(p);
             return null;
+        }
+
+        // The <meta-data> entries of the manifest's <application>.
+        internal static IEnumerable<KeyValuePair<string, string>> ManifestMetaData()
+        {
+            XNamespace android = "http://schemas.android.com/apk/res/android";
+            return Manifest()?.Root.Element("application")?.Elements("meta-data")
+                .Select(e => new KeyValuePair<string, string>((string)e.Attribute(android + "name"), (string)e.Attribute(android + "value")))
+                ?? Enumerable.Empty<KeyValuePair<string, string>>();
         }
 
         static string s_nuget;

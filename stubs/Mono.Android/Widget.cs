@@ -190,9 +190,11 @@ namespace Android.Widget
     }
     public class ToggleButton : CompoundButton
     {
-        public ToggleButton(Context c) : base(c) { } public ToggleButton(Context c, IAttributeSet a) : base(c, a) { } public ToggleButton(IntPtr h, JniHandleOwnership t) : base(h, t) { }
-        public string TextOn { get; set; }
-        public string TextOff { get; set; }
+        public ToggleButton(Context c) : base(c) { Text = TextOff; } public ToggleButton(Context c, IAttributeSet a) : base(c, a) { Text = Checked ? TextOn : TextOff; } public ToggleButton(IntPtr h, JniHandleOwnership t) : base(h, t) { }
+        // Like Android's, the button shows "ON" or "OFF" unless told otherwise.
+        public string TextOn { get; set; } = "ON";
+        public string TextOff { get; set; } = "OFF";
+        public override bool Checked { get => base.Checked; set { base.Checked = value; Text = value ? TextOn : TextOff; } }
     }
     public class RadioButton : CompoundButton
     {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -18,22 +19,26 @@ namespace Gardaria.Tests
 
         public static string Bin(string project, string dll) => Path.Combine(Root, project, "bin", "Debug", "net10.0", dll);
 
-        /// <summary>Starts the app on the device, sends the commands and returns all it printed.</summary>
+        /// <summary>
+        /// Starts the app on the device with the commands in a file as its input, and returns all it
+        /// printed.
+        /// </summary>
         public static string OnDevice(string appDll, string dataDir, IDictionary<string, string> env, params string[] commands)
         {
-            var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+            var input = Path.Combine(dataDir, "commands.txt");
+            File.WriteAllLines(input, commands.Append("quit"));
+            var start = new ProcessStartInfo("bash") { RedirectStandardOutput = true, RedirectStandardError = true };
+            start.ArgumentList.Add("-c");
+            start.ArgumentList.Add("exec dotnet \"$0\" \"$1\" < \"$2\"");
             start.ArgumentList.Add(Bin("stubs/AndroidDevice", "AndroidDevice.dll"));
             start.ArgumentList.Add(appDll);
+            start.ArgumentList.Add(input);
             start.Environment["ANDROID_DATA_DIR"] = dataDir;
             foreach (var pair in env ?? new Dictionary<string, string>())
                 start.Environment[pair.Key] = pair.Value;
             using (var process = Process.Start(start))
             {
                 var error = process.StandardError.ReadToEndAsync();
-                foreach (var command in commands)
-                    process.StandardInput.WriteLine(command);
-                process.StandardInput.WriteLine("quit");
-                process.StandardInput.Close();
                 var output = process.StandardOutput.ReadToEndAsync();
                 if (!process.WaitForExit(120000))
                     process.Kill(true);

@@ -1,22 +1,56 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Gardaria.Tests
 {
     /// <summary>
-    /// WordHub's jobs, each run from the app's start on the device, as a player would.
+    /// WordHub's jobs, each run from the app's start on the device, as a player would, against the
+    /// game-server stand-in.
     /// </summary>
-    public class WordHubTests
+    public class WordHubTests : IClassFixture<GameServerProcess>
     {
         private static readonly string App = Apps.Bin("008_Gardaria", "Gardaria.WordHub.dll");
+        private readonly GameServerProcess _server;
 
-        private static string Run(params string[] commands) => Apps.OnDevice(App, Apps.NewDataDir(), null, commands);
+        public WordHubTests(GameServerProcess server)
+        {
+            _server = server;
+        }
+
+        private string Run(string dataDir, params string[] commands) => RunAs("player", dataDir, commands);
+
+        private string RunAs(string socialUser, string dataDir, params string[] commands)
+        {
+            var env = new Dictionary<string, string> { ["GARDARIA_API_URL"] = _server.Url, ["GARDARIA_SOCIAL_USER"] = socialUser };
+            return Apps.OnDevice(App, dataDir, env, commands);
+        }
+
+        /// <summary>The screens printed after each command, the first one being the start.</summary>
+        private static string[] Steps(string output)
+        {
+            Assert.DoesNotContain("crash:", output);
+            return output.Split("\n> ");
+        }
+
+        /// <summary>The fragments line of a screen: the shown fragment comes without "(hidden)".</summary>
+        private static string Fragments(string step) => Regex.Match(step, "^fragments: (.*)$", RegexOptions.Multiline).Groups[1].Value;
+
+        private static string Shown(string step) => Fragments(step).Split(", ").Single(f => !f.EndsWith("(hidden)"));
+
+        private static string[] Register(string name, string email) => new[]
+        {
+            "tap login_details_button", "tap RegisterButton", "type editTextName " + name,
+            "type editTextEmail " + email, "type editTextPassword secret1", "tap buttonSubmit",
+        };
 
         [Fact]
         public void Start_ShowsTheLoginMenu_RegisterOpensTheEmailScreen_BackReturns()
         {
-            var output = Run("tap login_details_button", "tap RegisterButton", "back");
-            var steps = output.Split("\n> ");
+            var steps = Steps(Run(Apps.NewDataDir(), "tap login_details_button", "tap RegisterButton", "back"));
             Assert.StartsWith("activity: MainActivity", steps[0]);
             Assert.Contains("fragments: LoginMenu", steps[0]);
             Assert.Contains("Button #PlayOffline \"Play timed\"", steps[0]);
@@ -24,7 +58,61 @@ namespace Gardaria.Tests
             Assert.Contains("RadioButton #buttonRegister [x] \"Register\"", steps[2]);
             Assert.Contains("EditText #editTextName", steps[2]);
             Assert.Contains("fragments: LoginMenu, LoginTfd (hidden)", steps[3]);
-            Assert.DoesNotContain("crash:", output);
+        }
+
+        [Fact]
+        public void RegisterByEmail_ShowsTheGamesList()
+        {
+            var steps = Steps(Run(Apps.NewDataDir(), Register("Ann", "ann@example.com")));
+            Assert.Equal("GameMenu", Shown(steps[6]));
+            Assert.Contains("TextView #HeaderTitle \"Challenges\"", steps[6]);
+            Assert.Contains("\"Play with a random opponent\"", steps[6]);
+        }
+
+        [Fact]
+        public void SignOut_ThenLogInAgain_AWrongPasswordShowsTheError()
+        {
+            var dataDir = Apps.NewDataDir();
+            Steps(Run(dataDir, Register("Ben", "ben@example.com")));
+            var steps = Steps(Run(dataDir, "tap btnSettings", "tap Sign out", "tap login_details_button", "tap E-mail",
+                "type editTextEmail ben@example.com", "type editTextPassword wrong12", "tap buttonSubmit",
+                "type editTextPassword secret1", "tap buttonSubmit"));
+            Assert.Equal("GameMenu", Shown(steps[0]));
+            Assert.Equal("LoginMenu", Shown(steps[2]));
+            Assert.Contains("toast: Wrong e-mail or password.", steps[7]);
+            Assert.Equal("LoginTfd", Shown(steps[7]));
+            Assert.Equal("GameMenu", Shown(steps[9]));
+        }
+
+        [Fact]
+        public void FacebookSignIn_ShowsTheGamesList()
+        {
+            var steps = Steps(RunAs("dora", Apps.NewDataDir(), "tap login_details_button", "tap Facebook"));
+            Assert.Equal("GameMenu", Shown(steps[2]));
+            var login = new HttpClient().PostAsync(_server.Url + "api/loginFacebook.ashx",
+                new FormUrlEncodedContent(new Dictionary<string, string> { ["accessToken"] = "test-dora" })).Result.Content.ReadAsStringAsync().Result;
+            Assert.Contains("\"Name\":\"dora\"", login);
+        }
+
+        [Fact]
+        public void ChangeLanguage_TheServerKeepsThePlayersLanguage()
+        {
+            var dataDir = Apps.NewDataDir();
+            Steps(Run(dataDir, Register("Eve", "eve@example.com")));
+            Steps(Run(dataDir, "tap btnSettings", "tap Language", "tap Spanish"));
+            var login = new HttpClient().PostAsync(_server.Url + "api/login.ashx",
+                new FormUrlEncodedContent(new Dictionary<string, string> { ["email"] = "eve@example.com", ["psw"] = "secret1" })).Result.Content.ReadAsStringAsync().Result;
+            Assert.Contains("\"PreferredGameLang\":\"es\"", login);
+        }
+
+        [Fact]
+        public void SoundOff_ARoundStartsWithoutSounds()
+        {
+            Assert.Contains("sound: startsound", Run(Apps.NewDataDir(), "tap PlayOffline"));
+            var steps = Steps(Run(Apps.NewDataDir(), "tap btnSettings", "tap ON", "back", "tap PlayOffline"));
+            Assert.Contains("ToggleButton [ ] \"OFF\"", steps[2]);
+            Assert.Equal("Game", Shown(steps[4]));
+            Assert.DoesNotContain("sound:", string.Join("\n> ", steps));
         }
     }
 }

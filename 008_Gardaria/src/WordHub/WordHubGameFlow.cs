@@ -29,6 +29,7 @@ namespace Gardaria.WordHub
         private GameViewModel _selectedGame;
         private GameRoundItemViewModel _selectedRound;
         private int _offlineLevel;
+        private readonly Gardaria.Games.WordHub.RateUsReminder _rateUsReminder = new Gardaria.Games.WordHub.RateUsReminder();
 
         public WordHubGameFlow()
         {
@@ -74,11 +75,15 @@ namespace Gardaria.WordHub
         #region Navigation
 
         /// <summary>
-        /// The signed-in player starts on the games list, anyone else on the login menu.
+        /// A stored player's session is restored first; the signed-in player starts on the games
+        /// list, anyone else on the login menu.
         /// </summary>
-        public void StartFlow()
+        public async void StartFlow()
         {
             ViewManager.InitializeViewer();
+            var player = Infrastructure.AuthorizationManager.CurrentPlayerInfo;
+            if (player != null)
+                await Infrastructure.AuthorizationManager.RestoreActiveSession(player);
             ShowMenu();
         }
 
@@ -87,6 +92,7 @@ namespace Gardaria.WordHub
             var view = ViewManager.GetView<T>();
             if (view == null)
                 return;
+            TinyIoCContainer.Current.Resolve<PlayerViewModel>("CurrentPlayer").PlayerInfo = Infrastructure.AuthorizationManager.CurrentPlayerInfo;
             init?.Invoke(view.ViewModel);
             ViewManager.ShowView(view);
         }
@@ -326,6 +332,10 @@ namespace Gardaria.WordHub
                 ViewManager.IsLoading = false;
                 if (!sent)
                     OnMessage(GardariaResources.Current.GetString("error_no_internet"));
+                // A game that this round completed counts for the rate-us reminder.
+                var gameInfo = sent ? await Infrastructure.GameManager.GetGame(SelectedGame.Id) : null;
+                if (gameInfo != null && gameInfo.IsCompleted)
+                    _rateUsReminder.GameOver(gameInfo.WinnerId == Infrastructure.AuthorizationManager.CurrentPlayerInfo?.Id, false);
                 DeviceHelper(() => ShowGameInfo(SelectedGame));
                 return;
             }
@@ -335,14 +345,21 @@ namespace Gardaria.WordHub
                 return;
             }
             AppEnvironment.PlayerData.AddPlayedGame(untimed, result.FoundWords.Count, seed.Answers.Length, _offlineLevel);
+            // A finished offline game counts as won for the rate-us reminder.
+            _rateUsReminder.GameOver(true, true);
             var round = new GameRoundItemViewModel(GardariaResources.Current.GetString("game_round_over")) { Seed = seed.Word, TotalWords = seed.Answers.Length, Lang = result.Lang };
             round.Update(result, null, true, null);
             DeviceHelper(() => ShowRoundInfo(round));
         }
 
+        /// <summary>
+        /// A call pauses the screen; one that comes during a round earns the ReceiveCall achievement.
+        /// </summary>
         public void CallReceived()
         {
             ViewManager.ActiveView?.Pause();
+            if (PlayingRound)
+                OnAchievement(Achievements.ReceiveCall, true);
         }
 
         #endregion
@@ -360,10 +377,14 @@ namespace Gardaria.WordHub
             ViewManager.ShowMessage(message);
         }
 
+        /// <summary>
+        /// Adds the achievement to the player; it is announced only when the player did not have it.
+        /// </summary>
         public void OnAchievement(Achievements achievement, bool show)
         {
+            var had = Infrastructure.AuthorizationManager.CurrentPlayerInfo?.Statistics?.Achievements.HasFlag(achievement) ?? false;
             Infrastructure.GameManager.UpdateCurrentPlayer(0, achievement);
-            if (show)
+            if (show && !had)
                 OnMessage(GardariaResources.Current.GetString("achievement_unlocked", ResourceHelper.GetNameAndDescription(achievement).Item1));
         }
 
