@@ -89,9 +89,36 @@ namespace Gardaria.Tests
         {
             var steps = Steps(RunAs("dora", Apps.NewDataDir(), "tap login_details_button", "tap Facebook"));
             Assert.Equal("GameMenu", Shown(steps[2]));
-            var login = new HttpClient().PostAsync(_server.Url + "api/loginFacebook.ashx",
-                new FormUrlEncodedContent(new Dictionary<string, string> { ["accessToken"] = "test-dora" })).Result.Content.ReadAsStringAsync().Result;
-            Assert.Contains("\"Name\":\"dora\"", login);
+            Assert.Contains("\"Name\":\"dora\"", Post("loginFacebook", ("accessToken", "test-dora")));
+        }
+
+        [Fact]
+        public void WebSignIn_TheAuthCallbackSignsInWithItsToken()
+        {
+            var token = Post("registration", ("email", "gil@example.com"), ("psw", "secret1"), ("Name", "Gil"));
+            token = Regex.Match(token, "\"Token\":\"(\\w+)\"").Groups[1].Value;
+            var steps = Steps(Run(Apps.NewDataDir(), "tap login_details_button", "tap Twitter", "intent wordhub://auth/twitter?token=" + token, "tap gamemenu_statistics"));
+            Assert.Contains("intent: android.intent.action.VIEW https://secure.lexicon.example/api/loginExt.ashx?", steps[2]);
+            Assert.Contains("callback=wordhub%3A%2F%2Fauth%2Ftwitter", steps[2]);
+            Assert.Equal("GameMenu", Shown(steps[3]));
+            Assert.Contains("TextView #playerNameView \"Gil\"", steps[4]);
+        }
+
+        [Fact]
+        public void EmailScreen_SubmitWaitsForValidFields_ForgotPasswordOpensItsPage()
+        {
+            var steps = Steps(Run(Apps.NewDataDir(), "tap login_details_button", "tap E-mail", "type editTextEmail annexample.com",
+                "type editTextPassword abcde", "type editTextEmail ann@example.com", "type editTextPassword abcd", "type editTextPassword abcde", "tap forgotPasswordButton"));
+            Assert.Contains("Button #buttonSubmit \"Log in\" (disabled)", steps[4]);
+            Assert.Contains("Button #buttonSubmit \"Log in\" (disabled)", steps[6]);
+            Assert.Contains("Button #buttonSubmit \"Log in\"\n", steps[7]);
+            Assert.Contains("WebView url=https://wordhub.example/forgot-password?email=ann%40example.com", steps[8]);
+        }
+
+        private string Post(string api, params (string Key, string Value)[] form)
+        {
+            var content = new FormUrlEncodedContent(form.ToDictionary(f => f.Key, f => f.Value));
+            return new HttpClient().PostAsync(_server.Url + "api/" + api + ".ashx", content).Result.Content.ReadAsStringAsync().Result;
         }
 
         [Fact]
@@ -100,9 +127,7 @@ namespace Gardaria.Tests
             var dataDir = Apps.NewDataDir();
             Steps(Run(dataDir, Register("Eve", "eve@example.com")));
             Steps(Run(dataDir, "tap btnSettings", "tap Language", "tap Spanish"));
-            var login = new HttpClient().PostAsync(_server.Url + "api/login.ashx",
-                new FormUrlEncodedContent(new Dictionary<string, string> { ["email"] = "eve@example.com", ["psw"] = "secret1" })).Result.Content.ReadAsStringAsync().Result;
-            Assert.Contains("\"PreferredGameLang\":\"es\"", login);
+            Assert.Contains("\"PreferredGameLang\":\"es\"", Post("login", ("email", "eve@example.com"), ("psw", "secret1")));
         }
 
         [Fact]
