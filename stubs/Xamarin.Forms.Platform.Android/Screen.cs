@@ -173,7 +173,8 @@ namespace Xamarin.Forms.Platform.Android
             if (html == null)
                 return null;
             var text = Regex.Replace(html, "<(script|style|head)[^>]*>.*?</\\1>", " ", RegexOptions.Singleline | RegexOptions.IgnoreCase);
-            text = Regex.Replace(Regex.Replace(text, "<[^>]*>", " "), "\\s+", " ").Trim();
+            text = Regex.Replace(text, @"</?(p|div|br|li|ul|ol|h\d|tr|td|th|table|footer|header|section)\b[^>]*>", " ", RegexOptions.IgnoreCase);
+            text = Regex.Replace(Regex.Replace(text, "<[^>]*>", ""), "\\s+", " ").Trim();
             return WebUtility.HtmlDecode(text);
         }
 
