@@ -115,6 +115,17 @@ namespace Gardaria.Tests
             Assert.Contains("WebView url=https://wordhub.example/forgot-password?email=ann%40example.com", steps[8]);
         }
 
+        [Fact]
+        public void Settings_HowToPlayShowsItsText_RateOpensTheStore()
+        {
+            var steps = Steps(Run(Apps.NewDataDir(), "tap btnSettings", "tap How to play", "back", "tap btnSettings", "tap Rate the app"));
+            Assert.Contains("dialog: SettingsDialog", steps[1]);
+            Assert.Equal("WebViewer", Shown(steps[2]));
+            Assert.Contains("\"How to play Tap the letters", steps[2]);
+            Assert.Equal("LoginMenu", Shown(steps[3]));
+            Assert.Contains("intent: android.intent.action.VIEW market://details?id=com.gardaria.wordhub", steps[5]);
+        }
+
         private string Post(string api, params (string Key, string Value)[] form)
         {
             var content = new FormUrlEncodedContent(form.ToDictionary(f => f.Key, f => f.Value));
