@@ -1,6 +1,7 @@
 // Stand-in for the Android platform (Mono.Android): Android.Views - View and ViewGroup trees, the layout inflater
 // that builds them from the app's Resources/layout/*.xml, Window, menus, input events; Android.Views.Animations,
-// Android.Views.InputMethods and Android.Animation (animations end at once and call their listeners).
+// Android.Views.InputMethods and Android.Animation (animations end at once and call their listeners; long value
+// animators, i.e. clocks, run in real time).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -196,7 +197,8 @@ namespace Android.Views
         internal virtual IEnumerable<View> Children => Enumerable.Empty<View>();
         internal IEnumerable<View> Traverse() { yield return this; foreach (var c in Children) foreach (var d in c.Traverse()) yield return d; }
 
-        // Attaching to a window gives the view a size (its layout size, or its parent's) and calls OnSizeChanged once.
+        // Attaching to a window gives the view a size (its layout size, or its parent's when that is 0 as with a weight, or
+        // match/wrap) before its children, and calls OnSizeChanged once.
         internal void DispatchAttached(bool attach)
         {
             if (Attached == attach) return;
@@ -208,8 +210,8 @@ namespace Android.Views
                 int h = Size(LayoutParameters?.Height ?? -1, p?.Height ?? Resources.App.DisplayMetrics.HeightPixels);
                 Platform.Guard(OnAttachedToWindow);
                 ViewAttachedToWindow?.Invoke(this, new ViewAttachedToWindowEventArgs(this));
-                foreach (var c in Children.ToList()) c.DispatchAttached(true);
                 if (w != Width || h != Height) SetFrame(w, h);
+                foreach (var c in Children.ToList()) c.DispatchAttached(true);
             }
             else
             {
@@ -218,7 +220,7 @@ namespace Android.Views
                 ViewDetachedFromWindow?.Invoke(this, new ViewDetachedFromWindowEventArgs(this));
             }
         }
-        static int Size(int spec, int parent) => spec >= 0 ? spec : parent;
+        static int Size(int spec, int parent) => spec > 0 ? spec : parent;
         void SetFrame(int w, int h)
         {
             int ow = Width, oh = Height;
@@ -854,7 +856,7 @@ namespace Android.Animation
         public virtual void SetInterpolator(ITimeInterpolator i) { }
         public void AddListener(IAnimatorListener l) => _listeners.Add(l);
         public void RemoveAllListeners() => _listeners.Clear();
-        // Starts at once on the UI queue: start, final values, end (an endless repeat stays running).
+        // Starts at once on the UI queue: start, then Run (final values, end; an endless repeat stays running).
         public virtual void Start()
         {
             IsRunning = true;
@@ -863,10 +865,10 @@ namespace Android.Animation
                 if (!IsRunning) return;
                 AnimationStart?.Invoke(this, EventArgs.Empty);
                 foreach (var l in _listeners.ToList()) l.OnAnimationStart(this);
-                Apply();
-                if (!Endless) Finish();
+                Run();
             });
         }
+        internal virtual void Run() { Apply(); if (!Endless) Finish(); }
         internal virtual void Apply() { }
         void Finish() { if (!IsRunning) return; IsRunning = false; AnimationEnd?.Invoke(this, EventArgs.Empty); foreach (var l in _listeners.ToList()) l.OnAnimationEnd(this); }
         public virtual void Cancel() { if (!IsRunning) return; AnimationCancel?.Invoke(this, EventArgs.Empty); foreach (var l in _listeners.ToList()) l.OnAnimationCancel(this); Finish(); }
@@ -896,10 +898,37 @@ namespace Android.Animation
         public new ValueAnimator SetDuration(long ms) { Duration = ms; return this; }
         public void AddUpdateListener(IAnimatorUpdateListener l) => _updates.Add(l);
         public void RemoveAllUpdateListeners() { _updates.Clear(); Update = null; }
-        internal override void Apply()
+        // One of RealTimeMs or longer (a clock, such as a round's countdown) runs in real time on the UI queue after its
+        // start delay: linear updates every TickMs, the end at its duration; Cancel/End stop it. Shorter ones end at once.
+        const long RealTimeMs = 5000, TickMs = 100;
+        int _run;
+        internal override void Run()
         {
-            if (Values == null || Values.Length == 0) return;
-            AnimatedValue = Java.Lang.Object.Wrap(Values[Values.Length - 1]);
+            if (Endless || Duration < RealTimeMs || Values == null || Values.Length == 0) { base.Run(); return; }
+            int run = ++_run;
+            long start = Platform.Now + StartDelay;
+            Action tick = null;
+            tick = () =>
+            {
+                if (!IsRunning || run != _run) return;
+                float f = (Platform.Now - start) / (float)Duration;
+                if (f >= 1) { End(); return; }
+                Set(ValueAt(Math.Max(0, f)));
+                Platform.Post(tick, TickMs, this);
+            };
+            Platform.Post(tick, StartDelay, this);
+        }
+        object ValueAt(float f)
+        {
+            int n = Values.Length - 1, i = Math.Min(Math.Max(n - 1, 0), (int)(f * n));
+            if (n == 0) return Values[0];
+            float a = Convert.ToSingle(Values[i]), v = a + (Convert.ToSingle(Values[i + 1]) - a) * (f * n - i);
+            return Values[0] is int ? (object)(int)Math.Round(v) : v;
+        }
+        internal override void Apply() { if (Values != null && Values.Length > 0) Set(Values[Values.Length - 1]); }
+        void Set(object value)
+        {
+            AnimatedValue = Java.Lang.Object.Wrap(value);
             Update?.Invoke(this, new AnimatorUpdateEventArgs(this));
             foreach (var l in _updates.ToList()) l.OnAnimationUpdate(this);
         }

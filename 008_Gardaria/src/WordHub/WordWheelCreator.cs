@@ -32,7 +32,8 @@ namespace Gardaria.WordHub
         private Stack<ILetter> _selectedLetters = new Stack<ILetter>();
         /// <summary>
         /// Maps the letter index to the position the view creates it at; the letter's Position then
-        /// picks its char and color.
+        /// picks its char and color. The first seven entries reorder seven letters, so shorter
+        /// words keep their order.
         /// </summary>
         private int[] _WordHubLettersMapping = { 0, 1, 2, 4, 6, 5, 3, 7, 8, 9, 10, 11 };
 
@@ -92,7 +93,7 @@ namespace Gardaria.WordHub
                 var corner = Math.PI * 2 / (lettersCount - 1); // angle between letters
                 for (int i = 0; i < lettersCount; i++)
                 {
-                    var letter = _view.CreateLetter(_WordHubLettersMapping[i],
+                    var letter = _view.CreateLetter(lettersCount < 7 ? i : _WordHubLettersMapping[i],
                         delegate(ILetter l) { OnLetterClicked(l); });
 
                     //calculate location

@@ -40,6 +40,7 @@ namespace Gardaria.WordHub.Android.Fragments
         private IAnimator _animator;
         private GameStatusBar _gameStatusBar;
         private WordWheelCreator _wordwheelCreator;
+        private bool _showingLetters;
 
         private readonly float[] _bubbleWidths = {
             0.25f, 0.33f, 0.4f, 0.6f
@@ -75,6 +76,7 @@ namespace Gardaria.WordHub.Android.Fragments
                     _wordwheel = _view.FindViewById<WordwheelView>(Resource.Id.wordwheel);
                     _inputFieldView = _view.FindViewById<InputField>(Resource.Id.et_user_input);
                     _inputFieldView.Click += _inputFieldView_Click;
+                    _inputFieldView.TextChanged += InputField_TextChanged;
                     _gameStatusBar = new GameStatusBar(_view);
                     _gameProgress = _view.FindViewById<Circle>(Resource.Id.gameProgress);
                     _foundWordsContainer = _view.FindViewById<GridView>(Resource.Id.found_words);
@@ -106,9 +108,25 @@ namespace Gardaria.WordHub.Android.Fragments
             _wordwheelCreator.UnselectAll();
         }
 
+        /// <summary>
+        /// Typed letters (a keyboard) pick the wheel's letters as taps do; letters the wheel lacks
+        /// are dropped, and the field then shows the picked ones.
+        /// </summary>
+        private void InputField_TextChanged(object sender, global::Android.Text.TextChangedEventArgs e)
+        {
+            var typed = _inputFieldView.Text ?? "";
+            if (_showingLetters || typed.Equals(ViewModel.InputText, StringComparison.OrdinalIgnoreCase))
+                return;
+            _wordwheelCreator.UnselectAll();
+            foreach (var c in typed)
+                _wordwheelCreator.Select(c);
+        }
+
         private void WordwheelCreator_SelectedLettersChanged(object sender, WordWheelCreator.SelectedLettersChangedEventArgs e)
         {
+            _showingLetters = true;
             _inputFieldView.Text = e.Letters?.ToUpper();
+            _showingLetters = false;
             var score = ViewModel.SetInputText(e.Letters?.ToUpper());
             // A positive score marks an accepted word: the wheel is disabled and cleared so the
             // same letters cannot be submitted again during the bubble animation.
@@ -306,6 +324,7 @@ namespace Gardaria.WordHub.Android.Fragments
             _wordwheel = null;
 
             _inputFieldView.Click -= _inputFieldView_Click;
+            _inputFieldView.TextChanged -= InputField_TextChanged;
             _inputFieldView?.Dispose();
             _inputFieldView = null;
 
