@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Gardaria.Common.Enums;
@@ -320,8 +321,8 @@ namespace Gardaria.WordHub
         }
 
         /// <summary>
-        /// Online rounds go to the server and back to the game; offline rounds count for the level
-        /// and show their answers.
+        /// Online rounds go to the server, finished offline rounds count for the level; then the
+        /// round's answers show, and the navbar's Done leads on to the game (or the menu).
         /// </summary>
         public async void OnRoundOver(RoundResult result, SeedWord seed, bool untimed, bool finished)
         {
@@ -336,19 +337,25 @@ namespace Gardaria.WordHub
                 var gameInfo = sent ? await Infrastructure.GameManager.GetGame(SelectedGame.Id) : null;
                 if (gameInfo != null && gameInfo.IsCompleted)
                     _rateUsReminder.GameOver(gameInfo.WinnerId == Infrastructure.AuthorizationManager.CurrentPlayerInfo?.Id, false);
-                DeviceHelper(() => ShowGameInfo(SelectedGame));
-                return;
+                if (!sent)
+                {
+                    DeviceHelper(() => ShowGameInfo(SelectedGame));
+                    return;
+                }
             }
-            if (!finished)
+            else if (!finished)
             {
                 DeviceHelper(ShowMenu);
                 return;
             }
-            AppEnvironment.PlayerData.AddPlayedGame(untimed, result.FoundWords.Count, seed.Answers.Length, _offlineLevel);
-            // A finished offline game counts as won for the rate-us reminder.
-            _rateUsReminder.GameOver(true, true);
+            else
+            {
+                AppEnvironment.PlayerData.AddPlayedGame(untimed, result.FoundWords.Count, seed.Answers.Length, _offlineLevel);
+                // A finished offline game counts as won for the rate-us reminder.
+                _rateUsReminder.GameOver(true, true);
+            }
             var round = new GameRoundItemViewModel(GardariaResources.Current.GetString("game_round_over")) { Seed = seed.Word, TotalWords = seed.Answers.Length, Lang = result.Lang };
-            round.Update(result, null, true, null);
+            round.Update(result, SelectedGame?.Rounds?.ElementAtOrDefault(result.RoundNumber - 1)?.OpponentResult, SelectedGame?.GameInfo?.IsCompleted ?? true, SelectedGame?.Id);
             DeviceHelper(() => ShowRoundInfo(round));
         }
 
