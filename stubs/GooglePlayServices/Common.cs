@@ -69,8 +69,17 @@ namespace Android.Gms.Common.Apis
     }
 
     // Connecting completes on the UI thread after the caller returns; a disconnect drops a pending connect.
-    internal sealed class GoogleApiClient : Java.Lang.Object, IGoogleApiClient
+    public sealed class GoogleApiClient : Java.Lang.Object, IGoogleApiClient
     {
+        internal GoogleApiClient() { }
+        // The newer builder form, as MobiDic calls it.
+        public class Builder : Java.Lang.Object
+        {
+            readonly GoogleApiClientBuilder _builder;
+            public Builder(Context context) { _builder = new GoogleApiClientBuilder(context); }
+            public Builder AddApi(Api api) { _builder.AddApi(api); return this; }
+            public GoogleApiClient Build() => (GoogleApiClient)_builder.Build();
+        }
         internal readonly List<IGoogleApiClientConnectionCallbacks> Callbacks = new List<IGoogleApiClientConnectionCallbacks>();
         int _attempt;
         public bool IsConnected { get; private set; }

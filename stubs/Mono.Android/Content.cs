@@ -122,6 +122,8 @@ namespace Android.Content
         public string ClassName { get; }
     }
 
+    public class ActivityNotFoundException : Java.Lang.RuntimeException { public ActivityNotFoundException() { } public ActivityNotFoundException(string message) : base(message) { } }
+
     public class Intent : Java.Lang.Object, IParcelable
     {
         public const string ActionMain = "android.intent.action.MAIN", ActionView = "android.intent.action.VIEW", ActionSend = "android.intent.action.SEND",

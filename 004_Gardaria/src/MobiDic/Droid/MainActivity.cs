@@ -28,7 +28,7 @@ namespace Gardaria.MobiDic.Droid
 
         private App _applicationInstance;
         private SQLite_Android _provider;
-		protected Android.Gms.Common.Apis.IGoogleApiClient GoogleApiClient;
+		protected Android.Gms.Common.Apis.GoogleApiClient GoogleApiClient;
 		private Android.Net.Uri _previousPageUri;
 
 		public AndroidInAppPurchases AndroidInAppPurchases
@@ -106,7 +106,7 @@ namespace Gardaria.MobiDic.Droid
 
 			if (!string.IsNullOrEmpty(Constants.FREE_APP_NAME))
             {
-                GoogleApiClient = new GoogleApiClientBuilder(this)
+                GoogleApiClient = new GoogleApiClient.Builder(this)
                     .AddApi(Android.Gms.AppIndexing.AppIndex.API).Build();
                 _applicationInstance.PageChanged += OnApplicationPageChanged;
                 ProcessExternalIntent(this.Intent);
