@@ -88,10 +88,9 @@ namespace Gardaria.Games.ViewModel.Screens
 
         private async Task FindFriends(SocialNetworks network, string token)
         {
-            // Load increments _page itself, and the post-increment here adds one more, so the next
-            // scroll page skips a number.
+            // Load moves _page on to the next page itself.
             _page = 0;
-            await Load(_page++, network, token);
+            await Load(_page, network, token);
         }
 
         private async Task<bool> Load(int page, SocialNetworks network = SocialNetworks.WordHub, string token = null)

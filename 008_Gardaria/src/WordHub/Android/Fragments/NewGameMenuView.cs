@@ -225,12 +225,13 @@ namespace Gardaria.WordHub.Android.Fragments
 			{
 				_progressBar.Visibility = ViewStates.Gone;
 				_moreButton.Visibility = ViewModel.FooterLeftButton.IsVisible ? ViewStates.Visible : ViewStates.Gone;
-				// With no message text, both footer pieces are removed. Otherwise the text view
-				// replaces the progress footer.
+				// With no message text, the text view is removed, and the progress footer too
+				// unless it holds the More button. Otherwise the text view replaces the footer.
 				if (string.IsNullOrWhiteSpace(ViewModel.Text))
 				{
 					_footerView.RemoveView(_footerText);
-					_footerView.RemoveView(_footer);
+					if (!ViewModel.FooterLeftButton.IsVisible)
+						_footerView.RemoveView(_footer);
 				}
 				else
 				{
