@@ -648,6 +648,7 @@ namespace Gardaria
             public const int round_rating = 0x7f0900cb;
             public const int settings_about = 0x7f0900d3;
             public const int settings_language = 0x7f0900d0;
+            public const int settings_privacy = 0x7f0900ed;
             public const int settings_rate = 0x7f0900d4;
             public const int settings_rules = 0x7f0900d2;
             public const int settings_signout = 0x7f0900d5;

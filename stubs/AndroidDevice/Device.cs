@@ -1,6 +1,6 @@
 // Stand-in for an Android device: loads an app built against the Mono.Android stand-in, starts its Application and
-// main launcher activity, and runs typed commands (screen, tap, type, enter, item, back, menu, intent, push, wait,
-// quit), returning what the app sent to the outside and the screen after each command.
+// main launcher activity, and runs typed commands (screen, tap, type, enter, item, back, menu, intent, push, call,
+// wait, quit), returning what the app sent to the outside and the screen after each command.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -69,7 +69,7 @@ namespace AndroidDevice
             var top = Platform.TopActivity;
             var provider = top == null ? null : Platform.ScreenProviders.FirstOrDefault(p => p.Handles(top));
             var args = Args(cmd, rest);
-            if (provider != null && Platform.ShownDialogs.Count == 0 && ActionMode.Current == null && cmd != "intent" && cmd != "push" && cmd != "wait" && cmd != "quit" && cmd != "screen"
+            if (provider != null && Platform.ShownDialogs.Count == 0 && ActionMode.Current == null && cmd != "intent" && cmd != "push" && cmd != "call" && cmd != "wait" && cmd != "quit" && cmd != "screen"
                 && provider.Run(top, cmd, args)) return;
             switch (cmd)
             {
@@ -119,6 +119,18 @@ namespace AndroidDevice
                             intent.PutExtra(eq < 0 ? pair.Trim() : pair.Substring(0, eq).Trim(), eq < 0 ? "" : pair.Substring(eq + 1));
                         }
                         Platform.SendBroadcast(intent, true);
+                        break;
+                    }
+                case "call":
+                    {
+                        // An incoming call rings over the app (which is paused) and ends unanswered; the app hears it
+                        // through its phone state listeners and is resumed.
+                        var phone = (Android.Telephony.TelephonyManager)Application.Context.GetSystemService(Context.TelephonyService);
+                        bool resumed = top?.State == Activity.Resumed;
+                        foreach (var l in phone.Listeners.ToList()) l.OnCallStateChanged(Android.Telephony.CallState.Ringing, rest);
+                        if (resumed) top.Perform(Activity.Started);
+                        foreach (var l in phone.Listeners.ToList()) l.OnCallStateChanged(Android.Telephony.CallState.Idle, rest);
+                        if (resumed) top.Perform(Activity.Resumed);
                         break;
                     }
                 case "quit": foreach (var a in Platform.Activities.ToList()) a.Finish(); break;

@@ -10,7 +10,7 @@ namespace AndroidDevice
         {
             if (args.Length < 1)
             {
-                Console.Error.WriteLine("usage: AndroidDevice <app.dll>   (commands on stdin: screen, tap, type, enter, item, back, menu, intent, push, wait, quit)");
+                Console.Error.WriteLine("usage: AndroidDevice <app.dll>   (commands on stdin: screen, tap, type, enter, item, back, menu, intent, push, call, wait, quit)");
                 return 2;
             }
             var device = new Device();

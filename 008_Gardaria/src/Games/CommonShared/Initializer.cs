@@ -48,6 +48,10 @@ namespace Gardaria.Games.CommonShared
             TinyIoCContainer.Current.Register(Core.Infrastructure.GameManager);
             TinyIoCContainer.Current.Register(new WordHubGameFlow());
             TinyIoCContainer.Current.Register<InAppStore>().AsSingleton();
+            // The sharer and the store act on messages (share and purchase requests), so they are
+            // created now rather than on first use, which could come after the first request.
+            _ = Core.Infrastructure.Sharer;
+            _ = InAppStore.Current;
 
             // The app name has to be set before BaseConnect.Initialize, which receives the
             // user-agent getter.

@@ -1,14 +1,14 @@
 // Billing stand-in: the Google Play billing the app would use is not in the tree, so this class
 // answers as the store would for a player who never pays. Product data comes from the plain price
 // table below; every purchase ends unpaid (as if cancelled) unless a test's own call set
-// TestPurchases to approve that SKU. Nothing else may set it.
+// TestPurchases to approve that SKU. Nothing else may set it. The device prints each purchase as
+// "billing: buy <sku>: unpaid" (or ": paid").
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
-using Android.Util;
 using Gardaria.Core.Messages;
 using Gardaria.Core.Purchases;
 using TinyIoC;
@@ -55,9 +55,10 @@ namespace Gardaria.Games.Google
                 return;
             }
             var paid = TestPurchases?.Invoke(product.Sku) ?? false;
+            // The store's purchase screen is shown to the player as the device prints it.
+            AndroidHost.Platform.Emit("billing", "buy " + product.Sku + (paid ? ": paid" : ": unpaid"));
             if (!paid)
             {
-                Log.Info("GooglePlayInAppPurchases", "Purchase of " + product.Sku + " not completed (unpaid).");
                 return;
             }
             var receipt = new InAppReceipt(product.Sku, "test-" + Guid.NewGuid().ToString("N"));

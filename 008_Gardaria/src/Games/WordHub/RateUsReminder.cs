@@ -63,10 +63,15 @@ namespace Gardaria.Games.WordHub
             // two offline games.
             if(data.PostponeDate == null && data.OnlineGamesPlayed < 1 && data.OfflineGamesPlayed < 2)
                 return;
+            // After a postponement the winner is asked again once PostponeGames games were
+            // played since the answer and PostponeDays days have passed.
             if (data.PostponeDate != null)
             {
                 var games = data.OfflineGamesPlayed + data.OnlineGamesPlayed;
+                if (games < PostponeGames || data.PostponeDate.Value.AddDays(PostponeDays) > DateTime.UtcNow)
+                    return;
             }
+            DeviceHelper.RunOnUiThread(ShowReminder);
         }
 
         public void ShowReminder()

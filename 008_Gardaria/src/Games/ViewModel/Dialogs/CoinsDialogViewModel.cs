@@ -105,6 +105,7 @@ namespace Gardaria.Games.ViewModel.Dialogs
             Gardaria.CommonShared.DeviceHelper.RunOnUiThread(() =>
             {
                 InstantSocialButtons.SetShareButtons(shareStatusChangedMessage.Content);
+                OnObjectChanged();
             });
         }
 

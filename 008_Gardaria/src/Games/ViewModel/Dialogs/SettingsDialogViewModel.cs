@@ -11,7 +11,8 @@ using TinyIoC;
 namespace Gardaria.Games.ViewModel.Dialogs
 {
     /// <summary>
-    /// The settings menu: sound, game language, store, the help texts, rating and signing out.
+    /// The settings menu: sound, game language, store, the help and privacy texts, recommended apps,
+    /// rating and signing out.
     /// The buttons are rebuilt on every OnShow, so they follow the sign-in state.
     /// </summary>
     public class SettingsDialogViewModel : BaseDialogViewModel
@@ -44,6 +45,8 @@ namespace Gardaria.Games.ViewModel.Dialogs
                 Button("settings_store", () => _gameFlow.Show<StoreViewModel>()),
                 Button("settings_rules", () => _gameFlow.Show<WebViewerViewModel>(vm => vm.LoadContent(resources.GetString("settings_rules"), "rules.html"))),
                 Button("settings_about", () => _gameFlow.Show<WebViewerViewModel>(vm => vm.LoadContent(resources.GetString("settings_about"), "about.html"))),
+                Button("settings_privacy", () => _gameFlow.ShowDialog<WebViewDialogViewModel>().LoadContent(resources.GetString("settings_privacy"), "privacy.html")),
+                Button("recommendedApp_Title", () => _gameFlow.Show<RecommendedAppsViewModel>()),
                 Button("settings_rate", () => _gameFlow.OpenApp(AppEnum.RateApp)),
             };
             if (Infrastructure.AuthorizationManager.CurrentPlayerInfo != null)

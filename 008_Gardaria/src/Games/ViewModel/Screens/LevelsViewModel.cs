@@ -111,9 +111,9 @@ namespace Gardaria.Games.ViewModel.Screens
                 if (_wordsFound == value) return;
                 _wordsFound = value;
                 // With no words counted the ratio stays 0 instead of dividing by zero; for example
-                // 30 found of 120 gives 0.25, which the "##%" format shows as "25%".
+                // 30 found of 120 gives 0.25, which the "0%" format shows as "25%" (and 0 as "0%").
                 var progress = _totalWords == 0 ? 0 : (float)_wordsFound / _totalWords;
-                WordsFoundLabel = GardariaResources.Current.GetNounString("levels_words_found", _wordsFound, _totalWords, progress.ToString("##%"));
+                WordsFoundLabel = GardariaResources.Current.GetNounString("levels_words_found", _wordsFound, _totalWords, progress.ToString("0%"));
                 OnPropertyChanged();
             }
         }
@@ -198,9 +198,9 @@ namespace Gardaria.Games.ViewModel.Screens
                     timedGamesPlayed, untimedGamesPlayed, timedWordsFound, untimedWordsFound,
                     !savedGameLevel.HasValue || savedGameLevel.Value == (i + 1));
 
-                // Gets called after gamesPlayed has added this level, so it receives the running
-                // total for levels 1 through i + 1, not this level alone.
-                var wordsPerLevel = await Core.Infrastructure.WordArchive.GetTotalWords(Core.AppEnvironment.PlayerData.CurrentLanguage.PrefferedGameLang, i + 1, gamesPlayed);
+                // Counts the words of the entries played in this level alone, as offline games
+                // take the level's entries in order.
+                var wordsPerLevel = await Core.Infrastructure.WordArchive.GetTotalWords(Core.AppEnvironment.PlayerData.CurrentLanguage.PrefferedGameLang, i + 1, timedGamesPlayed + untimedGamesPlayed);
                 _totalWords += wordsPerLevel;
             }
 

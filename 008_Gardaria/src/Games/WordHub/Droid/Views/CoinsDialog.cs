@@ -75,6 +75,8 @@ namespace Gardaria.Games.WordHub.Droid.Views
             _freeText1.TextFormatted = Html.FromHtml(vm.GetFreeCoinsText1 ?? "", this, null);
             _freeText2.TextFormatted = Html.FromHtml(vm.GetFreeCoinsText2 ?? "", this, null);
             _avatar.SetImageBitmap(vm.AvatarUrl, vm.DefaultAvatar);
+            // The instant row drops the networks already shared to.
+            _instantSocialButtons.Refresh();
         }
 
         public Drawable GetDrawable(string source)
