@@ -88,13 +88,18 @@ namespace Gardaria.Tests
             var right = answers.Where(w => !answers.Any(a => a != w && w.StartsWith(a))).Take(2).ToArray();
             var wrong = new string(answers.Last().Reverse().ToArray());
             Assert.DoesNotContain(answers, a => wrong.StartsWith(a));
-            var output = Run(Apps.NewDataDir(), "tap PlayOffline", "wait 1500", "type et_user_input " + right[0], "type et_user_input " + right[1], "type et_user_input " + wrong, "back", "tap Yes");
+            // The second word is tapped on the wheel, letter by letter ("tap E [2]" is the second E).
+            var taps = right[1].ToUpperInvariant().Select((c, i) => "tap " + c + " [" + (right[1].ToUpperInvariant().Take(i).Count(x => x == c) + 1) + "]").ToArray();
+            var output = Run(Apps.NewDataDir(), new[] { "tap PlayOffline", "wait 1500", "type et_user_input " + right[0] }.Concat(taps)
+                .Concat(new[] { "type et_user_input " + wrong, "back", "tap Yes" }).ToArray());
             var start = Step(output, "tap PlayOffline");
             Assert.Equal("Game", Shown(start));
             Assert.Equal(answers.Last().Length, Letters(start).Length);
             Assert.True(Seconds(Step(output, "wait 1500")) < Seconds(start), "the clock runs");
             Assert.Equal(ScoreByLength[right[0].Length].ToString(), Text(Step(output, "type et_user_input " + right[0]), "scoreView"));
+            Assert.Equal(right[1].Substring(0, 1).ToUpperInvariant(), Text(Step(output, taps[0]), "et_user_input"));
             var score = ScoreByLength[right[0].Length] + ScoreByLength[right[1].Length];
+            Assert.Equal(score.ToString(), Text(Step(output, taps.Last()), "scoreView"));
             var afterWrong = Step(output, "type et_user_input " + wrong);
             Assert.Equal(score.ToString(), Text(afterWrong, "scoreView"));
             Assert.Equal("2", Text(afterWrong, "wordCounter"));
