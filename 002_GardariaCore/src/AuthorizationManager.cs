@@ -423,6 +423,8 @@ namespace Gardaria.Core
 			{
 				CurrentPlayerInfo.ShareStatus = shareStatuses.Value;
 				Update(CurrentPlayerInfo);
+				// A first share earns coins on the server, so the balance is fetched again.
+				Update(await Authorization.GetUser(null));
 			}
 		}
 

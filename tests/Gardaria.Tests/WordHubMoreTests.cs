@@ -216,6 +216,7 @@ namespace Gardaria.Tests
             var instant = Step(output, "wait 500").Split("LinearLayout #coins_instant_buttons")[1].Split("TextView #coins_free_text2")[0];
             Assert.Contains("\"Facebook\"", instant);
             Assert.DoesNotContain("\"Twitter\"", instant);
+            Assert.Contains("TextView #textCoins \"60\"", Step(output, "wait 500"));
             var server = Api("login", "email", me.Email, "psw", "secret1");
             Assert.Equal(60, server.GetProperty("Coins").GetInt32());
             Assert.Equal(16, server.GetProperty("ShareStatus").GetInt32());
