@@ -1,7 +1,5 @@
 using Gardaria.Commons;
-using Gardaria.Commons.Drawing;
 using Gardaria.Commons.Log;
-using Gardaria.Commons.MVVM;
 using Gardaria.Commons.Storage;
 using Gardaria.Commons.Utilities;
 using Gardaria.Core;

@@ -20,9 +20,10 @@ using Object = Java.Lang.Object;
 using View = Android.Views.View;
 using WebView = Android.Webkit.WebView;
 using Gardaria.Core;
-using Gardaria.Core.Infrastructure;
 using ClipData = Android.Content.ClipData;
 using System.Threading;
+
+[assembly: ExportRenderer(typeof(Gardaria.MobileBook.Controls.HybridWebView), typeof(Gardaria.MobileBook.Controls.HybridWebViewRenderer))]
 
 namespace Gardaria.MobileBook.Controls
 {
@@ -290,7 +291,7 @@ namespace Gardaria.MobileBook.Controls
                     return;
 
                 Device.BeginInvokeOnMainThread(() => { 
-                    SoundManager.Play(url);
+                    Infrastructure.SoundManager.Play(url);
                 });
             }
         }
@@ -565,6 +566,18 @@ namespace Gardaria.MobileBook.Controls
 
         }
         #endregion
+
+        private void Unbind(HybridWebView oldElement)
+        {
+            if (oldElement == null)
+                return;
+
+            oldElement.JavaScriptLoadRequested = null;
+            oldElement.LoadFromContentRequested = null;
+            oldElement.LoadContentRequested = null;
+            oldElement.GetHtmlContentRequested = null;
+            oldElement.Navigating -= OnNavigating;
+        }
 
         private void Bind()
         {

@@ -6,7 +6,6 @@ using Gardaria.MobileBook.Droid.Flurry;
 using Gardaria.MobileBook.Droid;
 using Android.Content;
 using Gardaria.MobileBook.CommonShared;
-using Gardaria.MobileBook.Constants;
 using System.Threading.Tasks;
 using Xamarin;
 using System.Threading;

@@ -229,7 +229,7 @@ namespace Gardaria.MobileBook.Droid
 
         private bool IsDeepLinkingEnabled()
         {
-            return !string.IsNullOrEmpty(AppSettings.AppProtocol);
+            return !string.IsNullOrEmpty(AutoBuild.AndroidAppConfig.DeepLinkAppScheme);
         }
 
         protected override void OnNewIntent(Android.Content.Intent intent)
@@ -251,7 +251,7 @@ namespace Gardaria.MobileBook.Droid
             {
                 // Matches links whose scheme starts with the app protocol and whose host is "go";
                 // a null scheme or host throws and is treated as no match.
-                return uri.Scheme.ToLower().StartsWith(AppSettings.AppProtocol) 
+                return uri.Scheme.ToLower().StartsWith(AutoBuild.AndroidAppConfig.DeepLinkAppScheme) 
                     && uri.Host.ToLower() == "go";
             }
             catch
@@ -271,8 +271,8 @@ namespace Gardaria.MobileBook.Droid
             try
             {
                 // The host test uses EndsWith, so subdomains of the app host also match.
-                return uri.Scheme.ToLower() == AppSettings.SiteProtocol &&
-                    uri.Host.ToLower().EndsWith(AppSettings.AppHost);
+                return uri.Scheme.ToLower() == AutoBuild.AndroidAppConfig.DeepLinkWebScheme &&
+                    uri.Host.ToLower().EndsWith(AutoBuild.AndroidAppConfig.DeepLinkWebHost);
             }
             catch
             {

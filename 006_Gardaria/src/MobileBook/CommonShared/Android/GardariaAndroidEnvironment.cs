@@ -5,7 +5,6 @@ using Android.OS;
 using Android.Webkit;
 using Android.Widget;
 using Gardaria.Commons.Log;
-using Gardaria.Commons.MVVM;
 using Gardaria.Commons.Utilities;
 using Gardaria.Core;
 using Gardaria.MobileBook.Localization;

@@ -5,6 +5,8 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Gardaria.MobileBook.Controls.GardariaNavigationPage), typeof(Gardaria.MobileBook.Droid.Controls.GardariaNavigationPageRenderer))]
+
 namespace Gardaria.MobileBook.Droid.Controls
 {
 	/// <summary>

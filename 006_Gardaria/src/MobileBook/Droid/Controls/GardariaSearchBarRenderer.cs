@@ -11,6 +11,8 @@ using Android.Graphics.Drawables;
 using Android.Graphics;
 using Gardaria.MobileBook.Controls;
 
+[assembly: ExportRenderer(typeof(Gardaria.MobileBook.Controls.GardariaSearchBar), typeof(Gardaria.MobileBook.Droid.Controls.GardariaSearchBarRenderer))]
+
 namespace Gardaria.MobileBook.Droid.Controls
 {
 	public class GardariaSearchBarRenderer : SearchBarRenderer

@@ -5,6 +5,8 @@ using Gardaria.MobileBook.Localization;
 using Gardaria.MobileBook.Utils;
 using System;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Gardaria.MobileBook.Droid.Platform.DatePickerWindow_Android))]
+
 namespace Gardaria.MobileBook.Droid.Platform
 {
 	public class DatePickerWindow_Android: IDatePickerWindow

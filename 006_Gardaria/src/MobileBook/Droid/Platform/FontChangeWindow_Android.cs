@@ -8,7 +8,8 @@ using Gardaria.MobileBook.Utils;
 using Gardaria.Core;
 using Android.Views;
 using Java.Lang;
-using Gardaria.Core.UI;
+
+[assembly: Xamarin.Forms.Dependency(typeof(Gardaria.MobileBook.Droid.Platform.FontChangeWindow_Android))]
 
 namespace Gardaria.MobileBook.Droid.Platform
 {

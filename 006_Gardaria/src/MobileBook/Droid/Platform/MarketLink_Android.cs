@@ -2,6 +2,8 @@ using System;
 using Gardaria.MobileBook.Utils;
 using Gardaria.Core;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Gardaria.MobileBook.Droid.Platform.MarketLink_Android))]
+
 namespace Gardaria.MobileBook.Droid.Platform
 {
 	public class MarketLink_Android : IMarketLink

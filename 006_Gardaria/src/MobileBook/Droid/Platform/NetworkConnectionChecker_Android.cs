@@ -2,6 +2,8 @@ using Android.Content;
 using Android.Net;
 using Gardaria.MobileBook.Modes;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Gardaria.MobileBook.Droid.Platform.NetworkConnectionChecker_Android))]
+
 namespace Gardaria.MobileBook.Droid.Platform
 {
 	public class NetworkConnectionChecker_Android : INetworkConnectionChecker

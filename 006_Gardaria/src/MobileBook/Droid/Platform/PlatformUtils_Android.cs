@@ -6,6 +6,8 @@ using Gardaria.MobileBook.Common;
 using Gardaria.MobileBook.Utils;
 using Gardaria.Core;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Gardaria.MobileBook.Droid.Platform.PlatformUtils_Android))]
+
 namespace Gardaria.MobileBook.Droid.Platform
 {
 	public class PlatformUtils_Android : IPlatformUtils

@@ -6,9 +6,11 @@ using SQLite.Net.Platform.XamarinAndroid;
 using Xamarin.Forms;
 using Android.App;
 using Android.OS;
-using Gardaria.Core.Infrastructure;
+using static Gardaria.Core.Infrastructure;
 using Gardaria.Commons.Log;
 using Gardaria.MobileBook.Localization;
+
+[assembly: Xamarin.Forms.Dependency(typeof(Gardaria.MobileBook.Droid.Platform.SQLite_Android))]
 
 namespace Gardaria.MobileBook.Droid.Platform
 {
