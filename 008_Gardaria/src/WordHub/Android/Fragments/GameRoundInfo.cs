@@ -93,9 +93,6 @@ namespace Gardaria.WordHub.Android.Fragments
 										  _view.FindViewById<TextView>(Resource.Id.gameRoundInfo_player1_label));
 				_avatar2 = new AvatarView(_view.FindViewById<ImageView>(Resource.Id.gameRoundInfo_player2_image),
 										  _view.FindViewById<TextView>(Resource.Id.gameRoundInfo_player2_label));
-				_ratingText.Text = ViewModel.Labels.Rating;
-				_foundWordsText.Text = ViewModel.Labels.Result;
-				_scoreText.Text = ViewModel.Labels.Points;
 				_lookupDescription.Text = ViewModel.LookUpHint;
 				// _hintsLabel must be found here before bindings run, because the
 				// HintsLabelVisible setter reads it directly.
@@ -137,6 +134,9 @@ namespace Gardaria.WordHub.Android.Fragments
 																? ViewStates.Visible
 																: ViewStates.Gone)
 				.Add(() => ShowOppResult, () => ViewModel.IsOpponentAnswersVisible)
+				.Add(() => _ratingText.Text, () => ViewModel.Labels.Rating)
+				.Add(() => _foundWordsText.Text, () => ViewModel.Labels.Result)
+				.Add(() => _scoreText.Text, () => ViewModel.Labels.Points)
 				.Add(() => _myTotalWords.Text, () => ViewModel.Labels.Total) 
 				.Add(() => _oppTotalWords.Text, () => ViewModel.Labels.Total)
 				.Add(() => _myFoundWords.Text, () => ViewModel.MyStatistics.Result) 
