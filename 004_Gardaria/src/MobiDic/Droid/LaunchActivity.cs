@@ -9,7 +9,7 @@ using Gardaria.MobiDic.CommonShared;
 namespace Gardaria.MobiDic.Droid
 {
     using Xamarin;
-    using Flurry;
+    using Gardaria.MobileBook.Droid.Flurry;
 
     [Activity(Label = "Arabic", MainLauncher = true, Theme = "@android:style/Theme.NoTitleBar",
               ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]

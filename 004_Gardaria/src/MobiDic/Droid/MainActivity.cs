@@ -14,7 +14,7 @@ using Gardaria.MobiDic.CommonShared.Android;
 using Gardaria.MobiDic.Common;
 using Gardaria.MobiDic.ResourceProvider;
 using Gardaria.MobiDic.Droid.Platform;
-using Gardaria.MobiDic.Droid.Flurry;
+using Gardaria.MobileBook.Droid.Flurry;
 using Xamarin;
 using Xamarin.Forms;
 using Gardaria.MobiDic.Utils;

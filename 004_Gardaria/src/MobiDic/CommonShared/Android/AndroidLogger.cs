@@ -5,7 +5,7 @@ using Android.Content;
 using Android.Gms.Analytics.HitBuilders;
 using System;
 using System.Collections.Generic;
-using Gardaria.MobiDic.Droid.Flurry;
+using Gardaria.MobileBook.Droid.Flurry;
 
 namespace Gardaria.MobiDic.CommonShared.Android
 {
