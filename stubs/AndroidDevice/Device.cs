@@ -1,5 +1,5 @@
 // Stand-in for an Android device: loads an app built against the Mono.Android stand-in, starts its Application and
-// main launcher activity, and runs typed commands (screen, tap, type, enter, item, back, menu, intent, push, call,
+// main launcher activity, and runs typed commands (screen, tap, type, enter, item, select, back, menu, intent, push, call,
 // wait, quit), returning what the app sent to the outside and the screen after each command.
 using System;
 using System.Collections.Generic;
@@ -69,7 +69,7 @@ namespace AndroidDevice
             var top = Platform.TopActivity;
             var provider = top == null ? null : Platform.ScreenProviders.FirstOrDefault(p => p.Handles(top));
             var args = Args(cmd, rest);
-            if (provider != null && Platform.ShownDialogs.Count == 0 && ActionMode.Current == null && cmd != "intent" && cmd != "push" && cmd != "call" && cmd != "wait" && cmd != "quit" && cmd != "screen"
+            if (provider != null && Platform.ShownDialogs.Count == 0 && (ActionMode.Current == null || cmd == "select") && cmd != "intent" && cmd != "push" && cmd != "call" && cmd != "wait" && cmd != "quit" && cmd != "screen"
                 && provider.Run(top, cmd, args)) return;
             switch (cmd)
             {

@@ -722,22 +722,41 @@ namespace Android.Webkit
         public void RemoveJavascriptInterface(string name) => JsInterfaces.Remove(name);
         public void LoadUrl(string url) => LoadUrl(url, null);
         // A javascript: URL only records the script; any other URL becomes the page (started and finished at once).
+        // The device has no internet: a web page of another host than this machine fails to load ("web:" line).
         public void LoadUrl(string url, IDictionary<string, string> additionalHttpHeaders)
         {
-            if (url != null && url.StartsWith("javascript:")) { Scripts.Add(url.Substring(11)); return; }
+            if (url != null && url.StartsWith("javascript:")) { Run(url.Substring(11)); return; }
             Navigate(url, null, null);
+        }
+        // A script given to the page is printed ("script:", its end if long); a platform stand-in may act on its
+        // calls to the JavaScript interfaces (ScriptRunner).
+        internal static Action<WebView, string> ScriptRunner;
+        internal string Selection { get; set; }
+        void Run(string script)
+        {
+            Scripts.Add(script);
+            var text = System.Text.RegularExpressions.Regex.Replace(script, "\\s+", " ").Trim();
+            Platform.Emit("script", text.Length > 160 ? "..." + text.Substring(text.Length - 150) : text);
+            if (ScriptRunner != null) Platform.Post(() => ScriptRunner(this, script));
         }
         public void LoadData(string data, string mimeType, string encoding) => Navigate("data:" + mimeType, data, null);
         public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => Navigate(historyUrl ?? baseUrl ?? "about:blank", data, baseUrl);
         void Navigate(string url, string html, string baseUrl)
         {
             if (Url != null) _history.Add(Url);
-            Url = url; Html = html; BaseUrl = baseUrl; Title = null; Progress = 0;
+            Url = url; Html = html; BaseUrl = baseUrl; Title = null; Progress = 0; Selection = null;
             var title = html == null ? null : System.Text.RegularExpressions.Regex.Match(html, "<title>(.*?)</title>", System.Text.RegularExpressions.RegexOptions.Singleline | System.Text.RegularExpressions.RegexOptions.IgnoreCase).Groups[1].Value;
+            bool offline = html == null && System.Uri.TryCreate(url, UriKind.Absolute, out var uri) && uri.Scheme.StartsWith("http") && !uri.IsLoopback;
             Platform.Post(() =>
             {
                 if (Url != url) return;
                 _client.OnPageStarted(this, url, null);
+                if (offline)
+                {
+                    Platform.Emit("web", url + " (no internet)");
+                    _client.OnReceivedError(this, ClientError.HostLookup, "net::ERR_NAME_NOT_RESOLVED", url);
+                    if (Url != url) return;
+                }
                 Progress = 100; Title = string.IsNullOrEmpty(title) ? url : title;
                 _chrome?.OnProgressChanged(this, 100);
                 _client.OnPageFinished(this, url);
@@ -745,7 +764,7 @@ namespace Android.Webkit
         }
         // A link followed from the page: the client may take it over, otherwise the web view loads it.
         internal void FollowLink(string url) { if (!_client.ShouldOverrideUrlLoading(this, url)) Navigate(url, null, null); }
-        public void EvaluateJavascript(string script, IValueCallback resultCallback) { Scripts.Add(script); if (resultCallback != null) Platform.Post(() => resultCallback.OnReceiveValue(new Java.Lang.String("null"))); }
+        public void EvaluateJavascript(string script, IValueCallback resultCallback) { Run(script); if (resultCallback != null) Platform.Post(() => resultCallback.OnReceiveValue(new Java.Lang.String("null"))); }
         public void StopLoading() { }
         public void Reload() { if (Url != null) Navigate(Url, Html, BaseUrl); }
         public bool CanGoBack() => _history.Count > 0;

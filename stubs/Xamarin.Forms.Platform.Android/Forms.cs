@@ -41,6 +41,7 @@ namespace Xamarin.Forms
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             if (!Host.ScreenProviders.OfType<FormsScreen>().Any())
                 Host.ScreenProviders.Add(new FormsScreen());
+            global::Android.Webkit.WebView.ScriptRunner = (web, script) => FormsScreen.RunScript(web, script, 0, true);
             IsInitialized = true;
         }
     }

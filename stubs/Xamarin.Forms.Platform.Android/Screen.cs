@@ -1,9 +1,12 @@
 // Stand-in for Xamarin.Forms' Android platform (Xamarin.Forms.Platform.Android): the stand-in device's view of a
 // Forms activity. `screen` prints the navigation and modal stacks and the shown page's elements (labels,
 // buttons, entries, switches, sliders, list rows, and what a renderer's web view shows); `tap`, `type`, `enter`
-// and `item` act on elements found by x:Name, StyleId, AutomationId, text or type, and on the links and click
-// handlers of a web view's page (a handler runs the page's functions and its calls to the JavaScript
-// interfaces with literal arguments). `back` and `menu` go to the activity, as on a device.
+// and `item` act on elements found by x:Name, StyleId, AutomationId, text or type (`type` sets a slider's value),
+// and on the links and click handlers of a web view's page (a handler runs the page's functions and its calls to
+// the JavaScript interfaces with literal arguments). `select <text>` selects text on a web view's page, which
+// starts the web view's action mode; the calls to the JavaScript interfaces in scripts given to a web view are
+// made when their arguments are known (literals, variables only ever given literals, the selection).
+// `back` and `menu` go to the activity, as on a device.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -220,10 +223,13 @@ namespace Xamarin.Forms.Platform.Android
                     }
                 case "type":
                     {
-                        var t = Find(targets, args[0], x => x.Element is InputView);
+                        var t = Find(targets, args[0], x => x.Element is InputView || x.Element is Slider);
                         if (t == null)
                             return false;
-                        t.Element.GetType().GetProperty("Text").SetValue(t.Element, args.Length > 1 ? args[1] : "");
+                        if (t.Element is Slider slider)
+                            slider.Value = double.TryParse(args.Length > 1 ? args[1] : "", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var v) ? v : slider.Value;
+                        else
+                            t.Element.GetType().GetProperty("Text").SetValue(t.Element, args.Length > 1 ? args[1] : "");
                         ((VisualElement)t.Element).Focus();
                         return true;
                     }
@@ -237,6 +243,19 @@ namespace Xamarin.Forms.Platform.Android
                             ((ISearchBarController)bar).OnSearchButtonPressed();
                         else
                             ((IEntryController)t.Element).SendCompleted();
+                        return true;
+                    }
+                case "select":
+                    {
+                        var web = targets.Select(x => WebViewOf(p, x.Element)).FirstOrDefault(w => w != null && PageText(w.Html)?.Contains(args[0]) == true);
+                        if (web == null)
+                            AndroidHost.Platform.Emit("device", "no text \"" + args[0] + "\" on a web page");
+                        else
+                        {
+                            global::Android.Views.ActionMode.Current?.Finish();
+                            web.Selection = args[0];
+                            web.StartActionMode(new SelectionActions(web));
+                        }
                         return true;
                     }
                 case "item":
@@ -369,9 +388,26 @@ namespace Xamarin.Forms.Platform.Android
                 : baseUrl != null && Uri.TryCreate(new Uri(baseUrl), href, out var rel) ? rel.ToString() : href;
         }
 
+        // The platform's own action on a selection, for web views that keep it: copy.
+        sealed class SelectionActions : Java.Lang.Object, global::Android.Views.ActionMode.ICallback
+        {
+            readonly AWebView _web;
+            public SelectionActions(AWebView web) { _web = web; }
+            public bool OnCreateActionMode(global::Android.Views.ActionMode mode, global::Android.Views.IMenu menu) { menu.Add(0, 1, 0, "Copy"); return true; }
+            public bool OnPrepareActionMode(global::Android.Views.ActionMode mode, global::Android.Views.IMenu menu) => false;
+            public void OnDestroyActionMode(global::Android.Views.ActionMode mode) { }
+            public bool OnActionItemClicked(global::Android.Views.ActionMode mode, global::Android.Views.IMenuItem item)
+            {
+                ((global::Android.Content.ClipboardManager)_web.Context.GetSystemService(global::Android.Content.Context.ClipboardService)).Text = _web.Selection;
+                mode.Finish();
+                return true;
+            }
+        }
+
         // Runs what a click handler does that reaches outside the page: the page's own functions it calls,
-        // calls to the app's JavaScript interfaces (with literal arguments) and location changes.
-        static void RunScript(AWebView web, string script, int depth)
+        // calls to the app's JavaScript interfaces (with literal arguments) and location changes. A script given
+        // to the web view (injected) makes only the interface calls whose arguments are all known.
+        internal static void RunScript(AWebView web, string script, int depth, bool injected = false)
         {
             if (script == null || depth > 4)
                 return;
@@ -379,7 +415,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 var body = FunctionBody(web.Html, m.Groups[1].Value);
                 if (body != null)
-                    RunScript(web, body, depth + 1);
+                    RunScript(web, body, depth + 1, injected);
             }
             foreach (Match m in Regex.Matches(script, @"\b(\w+)\.(\w+)\s*\(([^()]*)\)"))
             {
@@ -388,7 +424,9 @@ namespace Xamarin.Forms.Platform.Android
                 var method = target.GetType().GetMethods().FirstOrDefault(x => (x.GetCustomAttribute<Java.Interop.ExportAttribute>()?.Name ?? x.Name) == m.Groups[2].Value);
                 if (method == null)
                     continue;
-                var values = Literals(m.Groups[3].Value);
+                var values = Literals(m.Groups[3].Value, script, web);
+                if (injected && values.Contains(null))
+                    continue;
                 var args = method.GetParameters().Select((par, i) => i < values.Count ? values[i] : null).ToArray();
                 try
                 {
@@ -420,12 +458,31 @@ namespace Xamarin.Forms.Platform.Android
             return null;
         }
 
-        static List<string> Literals(string args)
+        static List<string> Literals(string args, string script, AWebView web)
         {
             var values = new List<string>();
             foreach (Match m in Regex.Matches(args, @"'((?:[^'\\]|\\.)*)'|""((?:[^""\\]|\\.)*)""|([^,\s][^,]*)"))
-                values.Add(m.Groups[1].Success ? Regex.Unescape(m.Groups[1].Value) : m.Groups[2].Success ? Regex.Unescape(m.Groups[2].Value) : Regex.IsMatch(m.Groups[3].Value.Trim(), @"^(-?\d+(\.\d+)?|true|false)$") ? m.Groups[3].Value.Trim() : null);
+                values.Add(m.Groups[3].Success && Regex.IsMatch(m.Groups[3].Value.Trim(), @"^[A-Za-z_$][\w$]*$") && !Regex.IsMatch(m.Groups[3].Value.Trim(), "^(true|false)$")
+                    ? Variable(m.Groups[3].Value.Trim(), script, web) : Value(m.Value, web));
             return values;
+        }
+
+        // A literal's value (or the web view's selection); null for anything else.
+        static string Value(string expression, AWebView web)
+        {
+            var m = Regex.Match(expression.Trim(), @"^(?:'((?:[^'\\]|\\.)*)'|""((?:[^""\\]|\\.)*)""|(-?\d+(?:\.\d+)?|true|false)|(window\.getSelection\(\)\.toString\(\)))$");
+            return !m.Success ? null : m.Groups[1].Success ? Regex.Unescape(m.Groups[1].Value) : m.Groups[2].Success ? Regex.Unescape(m.Groups[2].Value)
+                : m.Groups[3].Success ? m.Groups[3].Value : web.Selection;
+        }
+
+        // A variable's last value, if every value the script gives it is known.
+        static string Variable(string name, string script, AWebView web)
+        {
+            string value = null;
+            foreach (Match m in Regex.Matches(script, @"(?<![\w.$])" + Regex.Escape(name) + @"\s*=(?!=)\s*([^;}\n]*)"))
+                if ((value = Value(m.Groups[1].Value, web)) == null)
+                    return null;
+            return value;
         }
     }
 }

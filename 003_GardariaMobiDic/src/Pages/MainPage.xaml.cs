@@ -42,8 +42,9 @@ namespace Gardaria.MobiDic.Pages
         }
 
         /// <summary>
-        /// On non-iOS only the iOS-specific items are dropped; on iOS every secondary item is
-        /// removed, leaving primary items only.
+        /// On non-iOS only back and home are dropped (the back key and the action bar's home do
+        /// their work); settings stays, as Android has no other way to it. On iOS every secondary
+        /// item is removed, leaving primary items only.
         /// </summary>
         private void AdjustMenuItemsForiOS()
         {
@@ -53,8 +54,6 @@ namespace Gardaria.MobiDic.Pages
                     ToolbarItems.Remove(BackiOsToolbarItem);
                 if (ToolbarItems.Contains(HomepageiOsToolbarItem))
                     ToolbarItems.Remove(HomepageiOsToolbarItem);
-                if (ToolbarItems.Contains(SettingsiOsToolbarItem))
-                    ToolbarItems.Remove(SettingsiOsToolbarItem);
                 return;
             }
 

@@ -410,12 +410,14 @@ namespace Gardaria.MobiDic.ViewModels
         }
 
         /// <summary>
-        /// A failed online page is replaced by the offline one.
+        /// A failed online page is replaced by the offline one; a retry has ended, so the panel
+        /// offers it again.
         /// </summary>
         public async void OnWebViewLoadError(object sender, EventArgs<PageLoadInfo> e)
         {
             if (!(ContentHtml is UrlWebViewSource) || CurrentPage == null)
                 return;
+            _isTryingToRestoreConnection = false;
             IsNoInternetConnection = true;
             await OpenOfflinePage();
         }
@@ -511,10 +513,13 @@ namespace Gardaria.MobiDic.ViewModels
             OpenPage();
         }
 
+        /// <summary>
+        /// Staying offline (set here or on the settings page) hides the no-connection panel.
+        /// </summary>
         private void UpdatePanels()
         {
             NoInternetInfoPanel.Text = _isTryingToRestoreConnection ? AppResources.NoInternetAvailableRetrying : AppResources.NoInternetAvailable;
-            NoInternetInfoPanel.IsVisible = _isNoInternetConnection;
+            NoInternetInfoPanel.IsVisible = _isNoInternetConnection && !Settings.StayOffline;
             OfflineModeInfoPanel.IsVisible = Settings.StayOffline;
             Infrastructure.IsWorkingOffline = _isNoInternetConnection || Settings.StayOffline;
         }
