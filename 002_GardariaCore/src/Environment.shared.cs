@@ -117,7 +117,8 @@ namespace Gardaria.Core
 
         private void SetDefaultsForNewSettings(ApplicationSettings applicationSettings)
         {
-            applicationSettings.FontSize = applicationSettings.FontSize;
+            // Settings saved before font sizes existed read back 0; they get the default size.
+            applicationSettings.FontSize = applicationSettings.FontSize > 0 ? applicationSettings.FontSize : 16;
         }
 
         /// <summary>

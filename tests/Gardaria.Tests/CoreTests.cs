@@ -191,6 +191,20 @@ namespace Gardaria.Tests
         }
 
         [Fact]
+        public void DictionarySettings_StartWithTheDefaultFontSize()
+        {
+            Storage.Put("ApplicationSettings", new ApplicationSettings());
+            Gardaria.Core.Environment.EnvironmentCreator = () => new DictionaryEnvironment();
+            Assert.Equal(16, Gardaria.Core.Environment.Current.ApplicationSettings.FontSize);
+        }
+
+        private class DictionaryEnvironment : Gardaria.Core.Environment
+        {
+            public override string BaseUrl => "file:///android_asset/";
+            protected override string GetCurrentLanguage() => "en";
+        }
+
+        [Fact]
         public void PageInfo_FromLinkKeepsTheLinkAndDecodesWordAndSource()
         {
             var page = PageInfo.FromLink("http://de.lexicon.example/Haus");
