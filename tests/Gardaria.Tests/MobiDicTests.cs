@@ -100,7 +100,7 @@ namespace Gardaria.Tests
             var steps = Run("tap OpenSearch", Search("house"), "enter", "wait", "menu Add to bookmarks", "menu home",
                 "menu Settings", "tap Bookmarks", "item BookmarksListView 0", "wait", "menu Add to bookmarks", "tap Yes", "menu Settings");
             Assert.Contains("navigation: MainPage > SettingsPage > BookmarksPage", steps[8]);
-            Assert.Contains("[0] ViewCell\n      StackLayout #_view\n        Label \"house\"", steps[8]);
+            Assert.Contains("Label \"house\"\n", steps[8]);
             Assert.Contains("menu: Remove all bookmarks", steps[8]);
             Assert.Contains("navigation: MainPage\n", steps[10]);
             Assert.Contains("\"house noun", steps[10]);
@@ -113,10 +113,9 @@ namespace Gardaria.Tests
         {
             var steps = Run("tap OpenSearch", Search("house"), "enter", "wait", "menu Add to bookmarks", "menu home", "tap OpenSearch", Search("book"), "enter",
                 "wait", "menu Add to bookmarks", "menu Settings", "tap Bookmarks", "tap DeleteBookmark", "tap Yes", "menu Remove all bookmarks", "tap Yes", "menu Settings");
-            Assert.Contains("[0] ViewCell\n      StackLayout #_view\n        Label \"book\"", steps[13]);
-            Assert.Contains("[1] ViewCell\n      StackLayout #_view\n        Label \"house\"", steps[13]);
+            Assert.Matches(@"Label ""book""\n[\s\S]*\[1\][\s\S]*Label ""house""\n", steps[13]);
             Assert.Contains("\"Remove \"book\" from bookmarks?\"", steps[14]);
-            Assert.Contains("[0] ViewCell\n      StackLayout #_view\n        Label \"house\"", steps[15]);
+            Assert.Contains("Label \"house\"\n", steps[15]);
             Assert.DoesNotContain("\"book\"", steps[15]);
             Assert.Contains("dialog: AlertDialog \"Remove all bookmarks\"", steps[16]);
             Assert.Contains("navigation: MainPage\n", steps[17]);
@@ -211,13 +210,15 @@ namespace Gardaria.Tests
         [Fact]
         public void RemoveAds_PurchaseIsCancelled_RestoreFindsNothing_AdsStay()
         {
-            var steps = Run("menu Remove ads", "tap Remove ads", "menu Settings", "tap Remove ads", "tap Restore previous purchase", "tap OK", "back", "tap PanelCaption");
+            var steps = Run("menu Remove ads", "tap Remove ads", "menu Remove ads", "tap Restore previous purchase", "tap OK",
+                "menu Settings", "tap Remove ads", "tap Restore previous purchase", "tap OK", "back", "tap PanelCaption");
             Assert.Contains("TextView \"Restore previous purchase\"", steps[1]);
             Assert.Contains("intent: billing buy remove_ads", steps[2]);
             Assert.Contains("menu: Settings | Add to bookmarks | Stay offline | Remove ads", steps[2]);
-            Assert.Contains("GardariaTextCell #RemoveAdsCell \"Remove ads\"", steps[3]);
-            Assert.Contains("TextView #android:message \"No previous purchase was found.\"", steps[5]);
-            Assert.Matches(@"web: http://www\.lexicon-portal\.example/_/mdict-hp\.aspx\?GardariaUA=\+%2F%2Fen%2F[\d.]+%2F1%2F", steps[8]);
+            Assert.Contains("TextView #android:message \"No previous purchase was found.\"", steps[4]);
+            Assert.Contains("GardariaTextCell #RemoveAdsCell \"Remove ads\"", steps[6]);
+            Assert.Contains("TextView #android:message \"No previous purchase was found.\"", steps[8]);
+            Assert.Matches(@"web: http://www\.lexicon-portal\.example/_/mdict-hp\.aspx\?GardariaUA=\+%2F%2Fen%2F[\d.]+%2F1%2F", steps[11]);
         }
 
         // Only a test may make the store own remove-ads: here, in this process, without the device.

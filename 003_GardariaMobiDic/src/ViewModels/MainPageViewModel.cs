@@ -544,6 +544,9 @@ namespace Gardaria.MobiDic.ViewModels
             {
                 Action<bool> done = result =>
                 {
+                    // A restore answers either way, as on the settings page.
+                    if (choice == restore)
+                        Device.BeginInvokeOnMainThread(() => Page.DisplayAlert(buy, GardariaLocalizer.GetString(result ? "PurchaseRestored" : "RestoreFailed"), GardariaLocalizer.GetString("Ok")));
                     if (!result || product.Sku != sku)
                         return;
                     Utility.RemoveAdsPurchased(true);
