@@ -744,6 +744,7 @@ namespace Android.Webkit
         void Navigate(string url, string html, string baseUrl)
         {
             if (Url != null) _history.Add(Url);
+            if (Selection != null) Android.Views.ActionMode.Current?.Finish(); // a new page ends the selection
             Url = url; Html = html; BaseUrl = baseUrl; Title = null; Progress = 0; Selection = null;
             var title = html == null ? null : System.Text.RegularExpressions.Regex.Match(html, "<title>(.*?)</title>", System.Text.RegularExpressions.RegexOptions.Singleline | System.Text.RegularExpressions.RegexOptions.IgnoreCase).Groups[1].Value;
             bool offline = html == null && System.Uri.TryCreate(url, UriKind.Absolute, out var uri) && uri.Scheme.StartsWith("http") && !uri.IsLoopback;
