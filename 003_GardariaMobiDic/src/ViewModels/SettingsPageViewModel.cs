@@ -112,10 +112,8 @@ namespace Gardaria.MobiDic.ViewModels
             _initialStayOffline = Settings.StayOffline;
             StayOffline = Settings.StayOffline;
 
-            // A size never set (0) shows as the pages' own, 16: the slider would raise 0 to its
-            // minimum and so shrink the text on opening.
-            _initialFontSize = Settings.FontSize > 0 ? Settings.FontSize : 16;
-            FontSizeValue = (float)_initialFontSize;
+            _initialFontSize = Settings.FontSize;
+            FontSizeValue = Settings.FontSize;
 
             InitCommands();
         }
