@@ -1,8 +1,8 @@
 // Stand-in for Xamarin.Forms' Android platform (Xamarin.Forms.Platform.Android): FormsApplicationActivity hosts a
 // Forms Application. Its platform shows the page on top (modal stack, else MainPage, down through navigation
-// pages), sends Appearing/Disappearing as the shown pages change, creates the renderers, turns the pages'
-// toolbar items into the options menu and DisplayAlert/DisplayActionSheet into Android dialogs, and hands the
-// back key to the pages.
+// pages) at the screen's size, sends Appearing/Disappearing as the shown pages change, creates the renderers,
+// turns the pages' toolbar items into the options menu and DisplayAlert/DisplayActionSheet into Android dialogs,
+// and hands the back key to the pages.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -156,6 +156,9 @@ namespace Xamarin.Forms.Platform.Android
             var now = Chain();
             foreach (var p in now)
                 Render(p);
+            // The shown pages fill the screen (portrait), as the platform lays them out.
+            foreach (var p in now.Where(p => p.Bounds.Size != Device.Info.ScaledScreenSize))
+                p.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
             foreach (var p in Enumerable.Reverse(_shown).Where(p => !now.Contains(p)).ToList())
                 ((IPageController)p).SendDisappearing();
             _shown = now;

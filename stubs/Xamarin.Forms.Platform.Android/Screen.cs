@@ -6,7 +6,8 @@
 // the JavaScript interfaces with literal arguments). `select <text>` selects text on a web view's page, which
 // starts the web view's action mode; the calls to the JavaScript interfaces in scripts given to a web view are
 // made when their arguments are known (literals, variables only ever given literals, the selection).
-// `back` and `menu` go to the activity, as on a device.
+// `back` and `menu` go to the activity, as on a device. The items of a bindable layout are printed as rows, and
+// rows and named elements show a background colour the app gave them (bg=#RRGGBB).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -62,15 +63,15 @@ namespace Xamarin.Forms.Platform.Android
         static string Title(Page p) => p.GetType().Name + (string.IsNullOrEmpty(p.Title) ? "" : " \"" + p.Title + "\"");
 
         // Walks the page's visible elements, printing them (sb) and/or gathering what can be tapped (targets).
-        static void Walk(FormsPlatform p, Element e, int depth, StringBuilder sb, List<Target> targets, XNames names)
+        static void Walk(FormsPlatform p, Element e, int depth, StringBuilder sb, List<Target> targets, XNames names, int index = -1)
         {
             if (e is VisualElement ve && !ve.IsVisible)
                 return;
             var name = names.Of(e);
             bool plain = e is Page || e is Layout || e is ContentView || e is ScrollView || e is ContentPresenter;
-            if (!plain || name != null)
+            if (!plain || name != null || index >= 0)
             {
-                sb?.Append(' ', depth * 2).Append(Describe(p, e, name)).Append('\n');
+                sb?.Append(' ', depth * 2).Append(index >= 0 ? "[" + index + "] " : "").Append(Describe(p, e, name)).Append('\n');
                 depth++;
             }
             targets?.Add(new Target { Name = name, Text = TextOf(e), Kind = e.GetType().Name, Element = e, Tap = () => Tap(e) });
@@ -107,9 +108,10 @@ namespace Xamarin.Forms.Platform.Android
             if (targets != null && WebViewOf(p, e) is AWebView web)
                 foreach (var (text, action) in Links(web))
                     targets.Add(new Target { Text = text, Kind = "link", Element = e, Tap = action });
+            int item = e is Layout && BindableLayout.GetItemsSource(e) != null ? 0 : -1;
             foreach (var child in ((IElementController)e).LogicalChildren.ToList())
                 if (!(child is Cell))
-                    Walk(p, child, depth, sb, targets, names);
+                    Walk(p, child, depth, sb, targets, names, item < 0 ? -1 : item++);
         }
 
         static string TextOf(Element e)
@@ -156,6 +158,9 @@ namespace Xamarin.Forms.Platform.Android
                 case SwitchCell sc: sb.Append(Q(sc.Text)).Append(sc.On ? " [x]" : " [ ]"); break;
                 case EntryCell ec: sb.Append(Q(ec.Label)).Append(Q(ec.Text)); break;
             }
+            var colored = e is ViewCell vc ? vc.View : e is Page ? null : e as VisualElement;
+            if (colored != null && colored.BackgroundColor != Color.Default)
+                sb.Append(" bg=#").Append(string.Concat(new[] { colored.BackgroundColor.R, colored.BackgroundColor.G, colored.BackgroundColor.B }.Select(c => ((int)Math.Round(c * 255)).ToString("X2"))));
             if (WebViewOf(p, e) is AWebView web)
             {
                 sb.Append(" url=").Append(web.Url ?? "(none)");
@@ -190,6 +195,7 @@ namespace Xamarin.Forms.Platform.Android
             public string Of(Element e)
             {
                 for (var x = e; x != null && _seen.Add(x); x = x.Parent)
+                    if (x.GetType().Assembly != typeof(Element).Assembly)
                         foreach (var f in x.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                             if (typeof(Element).IsAssignableFrom(f.FieldType) && f.GetValue(x) is Element named && !_names.ContainsKey(named))
                                 _names[named] = f.Name;

@@ -17,9 +17,11 @@ namespace Gardaria.Tests
         private const string Verbs = "\"Verbs A verb expresses an action or a state";
 
         /// <summary>The screens printed after each command, the first one being the start.</summary>
-        private static string[] Run(params string[] commands)
+        private static string[] Run(params string[] commands) => RunIn(Apps.NewDataDir(), commands);
+
+        private static string[] RunIn(string dataDir, params string[] commands)
         {
-            var output = Apps.OnDevice(App, Apps.NewDataDir(), null, commands);
+            var output = Apps.OnDevice(App, dataDir, null, commands);
             Assert.DoesNotContain("crash:", output);
             Assert.DoesNotContain("device:", output);
             return output.Split("\n> ");
@@ -89,12 +91,146 @@ namespace Gardaria.Tests
             var steps = Run("tap Verbs", "wait", "menu Add bookmark", "tap Next", "wait", "menu Add bookmark", "menu Bookmarks",
                 "item BookmarksListView 1", "wait", "menu Bookmarks", "tap DeleteBookmark", "tap Yes");
             Assert.Contains("navigation: MainPage \"Grammar\" > BookmarksPage \"Bookmarks\"", steps[7]);
-            Assert.Matches("\\[0\\] ViewCell\n.*\n *Label \"Adjectives\"\n.*\n *\\[1\\] ViewCell\n.*\n *Label \"Verbs\"", steps[7]);
+            Assert.Contains("[0] ViewCell\n      Label \"Adjectives\"\n      Label #DeleteBookmark \"✕\"\n    [1] ViewCell\n      Label \"Verbs\"", steps[7]);
             Assert.Contains("navigation: MainPage \"Grammar\"\n", steps[9]);
             Assert.Contains(Verbs, steps[9]);
             Assert.Contains("TextView #android:message \"Remove \"Adjectives\" from bookmarks?\"", steps[11]);
-            Assert.Matches("\\[0\\] ViewCell\n.*\n *Label \"Verbs\"", steps[12]);
+            Assert.Contains("[0] ViewCell\n      Label \"Verbs\"", steps[12]);
             Assert.DoesNotContain("Adjectives", steps[12]);
+        }
+
+        // ---- quiz and progress: answers and questions show their colours (bg=): green right, red wrong ----
+        [Fact]
+        public void Quiz_AnswerReviewSummary_TheResultIsShownAgainWhenReopened()
+        {
+            var dataDir = Apps.NewDataDir();
+            var steps = RunIn(dataDir, "tap Nouns", "wait", "tap Quiz", "tap happiness", "tap Next", "tap river", "tap Next",
+                "tap Which noun is a proper noun?", "tap Summary", "tap Close");
+            Assert.Contains("modal: QuizPage", steps[3]);
+            Assert.Contains("Label #QuestionInfoLabel \"Question 1 of 2\"", steps[3]);
+            Assert.Contains("Button #NextButton \"Next\" (disabled)", steps[3]);
+            Assert.Matches(@"\[1\] StackLayout bg=#CCCCCC\n *Image <option_selected.png>\n *Label ""happiness""", steps[4]);
+            Assert.Contains("Label #ScoreLabel \"Your score: 1 of 2\"\n      Label #ScorePercentageLabel \"50%\"", steps[7]);
+            Assert.Matches(@"\[0\] StackLayout bg=#81C784\n *Label ""Which word is a noun\?""\n *\[1\] StackLayout bg=#EF9A9A\n *Label ""Which noun is a proper noun\?""", steps[7]);
+            Assert.Contains("Button #CloseBackButton \"Summary\"", steps[8]);
+            Assert.Matches(@"\[0\] StackLayout bg=#EF9A9A\n *Image <option_selected.png>\n *Label ""river""\n *\[1\] StackLayout bg=#81C784\n *Image <option.png>\n *Label ""Shannon""", steps[8]);
+            Assert.Contains("Label #ScoreLabel \"Your score: 1 of 2\"", steps[9]);
+            Assert.DoesNotContain("modal:", steps[10]);
+            var again = RunIn(dataDir, "tap Nouns", "wait", "tap Quiz");
+            Assert.Contains("Label #ScoreLabel \"Your score: 1 of 2\"", again[3]);
+            Assert.Contains("[1] StackLayout bg=#EF9A9A", again[3]);
+        }
+
+        [Fact]
+        public void UserProgress_ShowsTheResults_OpensAnArticle_ClearsAll()
+        {
+            var steps = Run("tap Nouns", "wait", "tap Quiz", "tap happiness", "tap Next", "tap Shannon", "tap Next", "tap Close",
+                "menu My progress", "tap Verbs", "wait", "menu My progress", "menu Clear all results", "tap Yes");
+            Assert.Contains("navigation: MainPage \"Grammar\" > UserProgressPage \"My progress\"", steps[9]);
+            Assert.Contains("Label #TotalPercentageLabel \"100%\"\n  ProgressBar 0.5\n  Label #TestsTakenLabel \"You took 1 quizzes out of 2\"", steps[9]);
+            Assert.Contains("[0] ViewCell bg=#C8E6C9\n      Label \"Nouns\"\n      Label \"2 of 2 correct\"\n      Label \"100%\"", steps[9]);
+            Assert.Contains("[1] ViewCell bg=#F8F8F8\n      Label \"Verbs\"\n      Label \"Not taken yet\"", steps[9]);
+            Assert.Contains("navigation: MainPage \"Grammar\"\n", steps[11]);
+            Assert.Contains(Verbs, steps[11]);
+            Assert.Contains("TextView #android:message \"Clear all quiz results?\"", steps[13]);
+            Assert.Contains("Label #TotalPercentageLabel \"0%\"\n  ProgressBar 0\n  Label #TestsTakenLabel \"You took 0 quizzes out of 2\"", steps[14]);
+            Assert.Contains("[0] ViewCell bg=#F8F8F8\n      Label \"Nouns\"\n      Label \"Not taken yet\"", steps[14]);
+        }
+
+        // Closed ("later"), the prompt comes back on the 30th page; rated, it comes no more.
+        [Fact]
+        public void RatePage_OnTheFifthPage_LaterBringsItBackOnTheThirtieth_FiveStarsOpensTheStore()
+        {
+            var pages = new System.Collections.Generic.List<string> { "tap Next", "tap Next", "tap Next", "tap Next", "tap Close", "wait" };
+            for (int i = 0; i < 12; i++)
+                pages.AddRange(new[] { "tap Prev", "tap Next" });
+            pages.AddRange(new[] { "tap Prev", "tap Rate 5 stars", "wait", "tap Next", "wait" });
+            var steps = Run(pages.ToArray());
+            Assert.DoesNotContain("modal:", steps[3]);
+            Assert.Contains("modal: RatePage\n  Label \"Rate us\"", steps[4]);
+            for (int i = 6; i <= 30; i++)
+                Assert.DoesNotContain("modal:", steps[i]);
+            Assert.Contains("modal: RatePage", steps[31]);
+            Assert.Contains("intent: android.intent.action.VIEW market://details?id=ie.gardaria.book.grammar", steps[32] + steps[33]);
+            Assert.DoesNotContain("modal:", steps[33] + steps[35]);
+        }
+
+        // ---- settings, font size ----
+        [Fact]
+        public void Settings_ItsCommands_OpenPagesAndOtherApps()
+        {
+            var steps = Run("tap Nouns", "wait", "menu Settings", "tap Share app", "tap Rate us", "tap More apps", "tap Send feedback",
+                "tap My progress", "back", "tap Clear recent pages", "tap Yes", "tap Contents", "wait");
+            Assert.Contains("navigation: MainPage \"Grammar\" > SettingsPage \"Settings\"", steps[3]);
+            Assert.Contains("GardariaTextCell \"Bookmarks\" (disabled)", steps[3]);
+            Assert.Contains("intent: chooser \"Share app\" android.intent.action.SEND type=text/plain {android.intent.extra.TEXT=Complete English Grammar Rules for Android: https://play.google.com/store/apps/details?id=ie.gardaria.book.grammar}", steps[4]);
+            Assert.Contains("intent: android.intent.action.VIEW market://details?id=ie.gardaria.book.grammar", steps[5]);
+            Assert.Contains("intent: android.intent.action.VIEW market://search?q=pub:", steps[6]);
+            Assert.Contains("intent: chooser \"Send feedback\" android.intent.action.SEND type=message/rfc822 {android.intent.extra.EMAIL=[developer@publisher.example], android.intent.extra.SUBJECT=Complete English Grammar Rules feedback 1.0.0", steps[7]);
+            Assert.Contains("> SettingsPage \"Settings\" > UserProgressPage \"My progress\"", steps[8]);
+            Assert.Contains("TextView #android:message \"Clear all recent pages?\"", steps[10]);
+            Assert.Contains("GardariaTextCell \"Clear recent pages\" (disabled)", steps[11]);
+            Assert.Contains("navigation: MainPage \"Grammar\"\n", steps[13]);
+            Assert.Contains(Contents, steps[13]);
+        }
+
+        // The window's seek bar runs 0..100 for sizes 12..24: moving it previews, OK keeps, Cancel goes back.
+        [Fact]
+        public void FontSize_TheWindowAndTheSettingsSlider_SetThePagesTextSize()
+        {
+            var steps = Run("tap Nouns", "wait", "menu Font size", "type seekBar 50", "tap OK", "tap Next", "wait", "menu Font size",
+                "type seekBar 100", "tap Cancel", "menu Settings", "type FontSizeSlider 14", "back", "tap Next", "wait");
+            const string size = "script: (function() { try { if (typeof changeTextSize == 'function') changeTextSize(";
+            Assert.Contains("dialog: AlertDialog\n  TextView #android:message \"Font size\"\n  SeekBar #seekBar 33/100", steps[3]);
+            Assert.Contains(size + "18);", steps[4]);
+            Assert.DoesNotContain("dialog:", steps[5]);
+            Assert.Contains(size + "18);", steps[6]);
+            Assert.Contains("SeekBar #seekBar 50/100", steps[8]);
+            Assert.Contains(size + "24);", steps[9]);
+            Assert.Contains(size + "18);", steps[10]);
+            Assert.Contains("Slider #FontSizeSlider 18 (12..24)", steps[11]);
+            Assert.Contains(size + "14);", steps[13]);
+            Assert.Contains(size + "14);", steps[14]);
+        }
+
+        // ---- the page: find, selection, sharing, sound ----
+        // The web view runs no script: find in page is followed to the script it is given; the match
+        // count, which the script would send back, stays unknown (the arrows wait for it).
+        [Fact]
+        public void FindInPage_FromASelection_StartsAndEndsTheSearchOnThePage()
+        {
+            var steps = Run("tap Nouns", "wait", "select Common nouns", "menu Find in page", "back", "tap CloseImageButton");
+            Assert.Contains("action mode: Copy | Share | Search | Find in page", steps[3]);
+            Assert.Contains("mkSearchEngine.endSearch(); mkSearchEngine.startSearch('Common nouns');", steps[4]);
+            Assert.Contains("FindInPagePanel #FindInPageResultPanel\n    Label #SearchWord \"Common nouns\" (disabled)", steps[4]);
+            Assert.Contains("Image #GoToNextImageButton <find_next.png> (disabled)", steps[4]);
+            Assert.Contains("script: mkSearchEngine.endSearch(); document.documentElement.style.marginTop = 0;", steps[6]);
+            Assert.DoesNotContain("FindInPagePanel", steps[6]);
+        }
+
+        [Fact]
+        public void Selection_IsCopiedSharedAndLookedUp()
+        {
+            var steps = Run("tap Nouns", "wait", "select teacher", "menu Copy", "select Dublin", "menu Share", "select proper nouns", "menu Search", "wait");
+            Assert.Contains("clipboard: teacher", steps[4]);
+            Assert.Contains("intent: chooser \"Share page\" android.intent.action.SEND type=text/plain {android.intent.extra.TEXT=Dublin: http://www.dictionary.example/Nouns.htm}", steps[6]);
+            Assert.Contains("\"Nouns (Redirected from proper noun) A noun is", steps[9]);
+        }
+
+        // The contents share the app; an article shares its own address.
+        [Fact]
+        public void Share_FromTheMenu_TheAppOrThePage()
+        {
+            var steps = Run("menu Share", "tap Pronouns", "wait", "menu Share");
+            Assert.Contains("intent: chooser \"Share app\" android.intent.action.SEND type=text/plain {android.intent.extra.TEXT=Complete English Grammar Rules for Android:", steps[1]);
+            Assert.Contains("intent: chooser \"Share page\" android.intent.action.SEND type=text/plain {android.intent.extra.TEXT=Pronouns: http://www.dictionary.example/Pronouns.htm}", steps[4]);
+        }
+
+        [Fact]
+        public void Sound_OfAnArticle_IsPlayed()
+        {
+            var steps = Run("tap Verbs", "wait", "tap Listen");
+            Assert.Contains("sound: http://img.wordsite.example/pron/en/walked.mp3", steps[3]);
         }
     }
 }

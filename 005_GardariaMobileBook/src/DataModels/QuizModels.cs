@@ -158,7 +158,7 @@ namespace Gardaria.MobileBook.DataModels
 
         public string BackgroundColor
         {
-            get { return IsAnsweredCorrectly ? "#81C784" : "EF9A9A"; }
+            get { return IsAnsweredCorrectly ? "#81C784" : "#EF9A9A"; }
         }
 
         public ObservableList<QuizAnswer> Answers { get; set; }

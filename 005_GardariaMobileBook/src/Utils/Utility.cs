@@ -260,7 +260,7 @@ namespace Gardaria.MobileBook.Utils
 
         public static string GetPageShareUrl(PageInfo page)
         {
-            string url = "http://www.thefreedictionary.com/{0}.htm";
+            string url = AppConfig.ShareUrlPrefix;
             // Uses page.WordUrl as it is, with no further encoding here.
             return string.Format(url, page.WordUrl);
         }

@@ -51,13 +51,14 @@ namespace Gardaria.MobileBook.ViewModels
         }
 
         /// <summary>
-        /// A fixed count, used as the divisor for the progress bar and in the summary text.
+        /// The book's quizzes (the configured count until their list is read), used as the divisor
+        /// for the progress bar and in the summary text.
         /// </summary>
         public int TotalQuizzesCount
         {
             get
             {
-                return 177;
+                return ArticleQuizzes?.Count ?? AutoBuild.AppConfig.TotalQuizzesCount;
             }
         }
 
@@ -227,6 +228,8 @@ namespace Gardaria.MobileBook.ViewModels
             }
 
             this.OnPropertyChanged("ArticleQuizzes");
+            this.OnPropertyChanged("TestsTakenStr");
+            this.OnPropertyChanged("TotalPercentageProgressBarValue");
         }
 
         public void OnArticleQuizSelected(ArticleQuiz selectedItem)
