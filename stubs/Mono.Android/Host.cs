@@ -35,7 +35,7 @@ namespace AndroidHost
         public static string DataDir { get; private set; }
         public static string PackageName { get; private set; } = "com.example.app";
         public static Assembly AppAssembly { get; private set; }
-        public static int QuietMs = 150, SettleCapMs = 10000;
+        public static int QuietMs = 150, AfterWorkMs = 600, SettleCapMs = 10000;
         internal static ResourceTable Res = new ResourceTable(null, null);
         internal static readonly List<Activity> Stack = new List<Activity>();
         internal static readonly List<Dialog> Dialogs = new List<Dialog>();
@@ -69,7 +69,7 @@ namespace AndroidHost
         // pending, keeps Settle waiting; timer ticks and other posts from other threads run but do not.
         public static void Post(Action work, long delayMs = 0, object token = null)
         {
-            bool extends = delayMs <= 0 && (IsUiThread || Volatile.Read(ref s_busy) > 0 || Now - s_lastWorkEnd < QuietMs);
+            bool extends = delayMs <= 0 && (IsUiThread || Volatile.Read(ref s_busy) > 0 || Now - s_lastWorkEnd < AfterWorkMs);
             lock (s_queue) s_queue.Add(new Item { Due = Now + Math.Max(0, delayMs), Seq = ++s_seq, Work = work, Token = token, Extends = extends });
             s_signal.Set();
         }
@@ -111,12 +111,18 @@ namespace AndroidHost
         public static void Settle()
         {
             EnterUiThread();
-            long cap = Now + SettleCapMs, quiet = Now + QuietMs;
+            long cap = Now + SettleCapMs, quiet = Now + QuietMs, pool = ThreadPool.CompletedWorkItemCount;
             while (Now < cap)
             {
                 var it = TakeDue(out long next);
                 if (it != null) { Guard(it.Work); if (it.Extends) quiet = Math.Max(quiet, Now + QuietMs); continue; }
-                if (Volatile.Read(ref s_busy) > 0 || Now - s_lastWorkEnd < QuietMs) quiet = Math.Max(quiet, Now + QuietMs);
+                // Background work the app started (tasks between its requests) holds the device too.
+                long done = ThreadPool.CompletedWorkItemCount;
+                bool pooled = ThreadPool.PendingWorkItemCount > 0 || done != pool;
+                pool = done;
+                if (Volatile.Read(ref s_busy) > 0 || pooled) quiet = Math.Max(quiet, Now + QuietMs);
+                // What the app does with a reply (parsing it, then posting to the UI) may take a while.
+                quiet = Math.Max(quiet, Volatile.Read(ref s_lastWorkEnd) + AfterWorkMs);
                 long now = Now;
                 if (now >= quiet) break;
                 s_signal.WaitOne((int)Math.Max(1, Math.Min(Math.Min(quiet, next), cap) - now));
