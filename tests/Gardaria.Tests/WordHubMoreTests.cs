@@ -184,16 +184,17 @@ namespace Gardaria.Tests
         public void Store_ProForMoneyUnpaid_ProForCoinsNeedsMoreCoins_TrialAsTheServerAnswers()
         {
             var me = Account("Shopper");
-            var output = RunAs(me.Email, "tap btnSettings", "tap Store", "tap store_trial_switch", "back", "tap gamemenu_statistics", "back", "tap btnSettings", "tap Store",
-                "tap store_trial_switch", "tap store_btn_buy_coins", "back", "tap store_btn_buy");
+            // The switch follows the player's trial once the server has answered, hence the waits.
+            var output = RunAs(me.Email, "tap btnSettings", "tap Store", "tap store_trial_switch", "wait 1000", "back", "tap gamemenu_statistics", "back", "tap btnSettings", "tap Store",
+                "tap store_trial_switch", "wait 1000", "tap store_btn_buy_coins", "back", "tap store_btn_buy");
             var store = Step(output, "tap Store");
             Assert.Contains("TextView #store_product_title \"WordHub Pro\"", store);
             Assert.Contains("Button #store_btn_buy \"$2.99\"", store);
             Assert.Contains("ToggleButton #store_trial_switch [ ] \"OFF\"", store);
-            Assert.Contains("ToggleButton #store_trial_switch [x] \"ON\"", Step(output, "tap store_trial_switch"));
+            Assert.Contains("ToggleButton #store_trial_switch [x] \"ON\"", Step(output, "wait 1000"));
             Assert.Contains("TextView #textViewBestRating \"Best rating: ?\"", Step(output, "tap gamemenu_statistics"));
             Assert.Contains("ToggleButton #store_trial_switch [x] \"ON\"", Step(output, "tap Store", 2));
-            Assert.Contains("ToggleButton #store_trial_switch [ ] \"OFF\"", Step(output, "tap store_trial_switch", 2));
+            Assert.Contains("ToggleButton #store_trial_switch [ ] \"OFF\"", Step(output, "wait 1000", 2));
             Assert.Contains("dialog: CoinsDialog", Step(output, "tap store_btn_buy_coins"));
             Assert.Contains("billing: buy com.gardaria.wordhub.pro: unpaid", Step(output, "tap store_btn_buy"));
             var login = Api("login", "email", me.Email, "psw", "secret1");
