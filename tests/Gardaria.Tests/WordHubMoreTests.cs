@@ -63,12 +63,19 @@ namespace Gardaria.Tests
         private static readonly string[] SecondOfflineGame = { "tap L", "tap I", "tap V", "tap E", "tap L", "tap I", "tap E", "tap V", "tap I", "tap A", "tap A", "tap L", "tap I", "tap V", "tap E" };
 
         [Fact]
-        public void Leaderboard_FriendsAndEveryone_RatingAndPoints_LoadMore()
+        public void Leaderboard_FriendsAndEveryone_RatingAndTheRoundsPoints_LoadMore()
         {
             for (var i = 0; i < 30; i++)
                 Account("Ranked" + i);
             var me = Account("Leader");
-            var output = RunAs(me.Email, "tap gamemenu_ranking", "tap leaderboard_everyoneButton", "tap itemButtons_leftButton", "tap leaderboard_radioButton_thisWeek");
+            var output = RunAs(me.Email, new[] { "tap gamemenu_new_game", "tap Timed game" }.Concat(FirstOfflineGame).Concat(new[] { "tap btnDone", "tap gamemenu_statistics", "back",
+                "tap gamemenu_ranking", "tap leaderboard_everyoneButton", "tap itemButtons_leftButton", "tap leaderboard_radioButton_thisWeek" }).ToArray());
+            // The round's score is added to the player's points.
+            var round = Step(output, "tap E", 4);
+            Assert.Contains("TextView #found_words1 \"4\"\n    TextView #total_words1 \"/4\"\n", round);
+            var score = System.Text.RegularExpressions.Regex.Match(round, "#player_score1 \"([0-9]+)\"").Groups[1].Value;
+            Assert.NotEqual("0", score);
+            Assert.Contains("TextView #textViewPoints \"Points: " + score + "\"", Step(output, "tap gamemenu_statistics"));
             var friends = Step(output, "tap gamemenu_ranking");
             Assert.Contains("RadioButton #leaderboard_friendsButton [x]", friends);
             Assert.Contains("TextView #button_title \"Leader\"", friends);
@@ -80,7 +87,7 @@ namespace Gardaria.Tests
             var more = Step(output, "tap itemButtons_leftButton");
             Assert.True(Rows(more) > Rows(everyone), "More adds the ranks above");
             var week = Step(output, "tap leaderboard_radioButton_thisWeek");
-            Assert.Contains("TextView #button_description \"0 points\"", week);
+            Assert.Contains("TextView #button_description \"" + score + " points\"", week);
             Assert.DoesNotContain("Rating 1200", week);
             Assert.DoesNotContain("crash:", output);
         }

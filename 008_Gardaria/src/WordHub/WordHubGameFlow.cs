@@ -322,7 +322,8 @@ namespace Gardaria.WordHub
 
         /// <summary>
         /// Online rounds go to the server, finished offline rounds count for the level; then the
-        /// round's answers show, and the navbar's Done leads on to the game (or the menu).
+        /// round's answers show, the navbar's Done leads on to the game (or the menu), and the
+        /// round's score is added to the player's points.
         /// </summary>
         public async void OnRoundOver(RoundResult result, SeedWord seed, bool untimed, bool finished)
         {
@@ -357,6 +358,8 @@ namespace Gardaria.WordHub
             var round = new GameRoundItemViewModel(GardariaResources.Current.GetString("game_round_over")) { Seed = seed.Word, TotalWords = seed.Answers.Length, Lang = result.Lang };
             round.Update(result, SelectedGame?.Rounds?.ElementAtOrDefault(result.RoundNumber - 1)?.OpponentResult, SelectedGame?.GameInfo?.IsCompleted ?? true, SelectedGame?.Id);
             DeviceHelper(() => ShowRoundInfo(round));
+            // The round's score adds to the player's points (kept aside while offline or without an account).
+            await Infrastructure.GameManager.UpdateCurrentPlayer(result.Score);
         }
 
         /// <summary>
