@@ -55,13 +55,23 @@ namespace AndroidDevice
             var cmd = sp < 0 ? line : line.Substring(0, sp);
             var rest = sp < 0 ? "" : line.Substring(sp + 1).Trim();
             if (cmd.Length == 0 || cmd.StartsWith("#")) return "";
-            try { Execute(cmd.ToLowerInvariant(), rest); }
+            try { ExecuteWhenOnScreen(cmd.ToLowerInvariant(), rest); }
             catch (DeviceError e) { Platform.Emit("device", e.Message); }
             catch (Exception e) { Platform.Crash(e); }
             if (cmd == "wait") Platform.Pump(rest.Length > 0 && int.TryParse(rest, out int ms) ? ms : 1000);
             else Platform.Settle();
             var output = Platform.TakeOutput();
             return cmd == "quit" ? output : output + Screen();
+        }
+
+        // A view or menu item that is not on the screen yet is waited for while the app runs (it may still be handling
+        // a reply, however busy the machine), up to ScreenWaitMs.
+        public static int ScreenWaitMs = 30000;
+        void ExecuteWhenOnScreen(string cmd, string rest)
+        {
+            for (long end = Platform.Now + ScreenWaitMs; ; Platform.Pump(50))
+                try { Execute(cmd, rest); return; }
+                catch (NotOnScreen) when (Platform.Now < end) { }
         }
 
         void Execute(string cmd, string rest)
@@ -96,7 +106,7 @@ namespace AndroidDevice
                 case "item":
                     {
                         var list = FindList(args[0]);
-                        if (list == null) throw new DeviceError("no list " + args[0]);
+                        if (list == null) throw new NotOnScreen("no list " + args[0]);
                         if (!int.TryParse(args[1], out int n)) throw new DeviceError("usage: item <list> <n>");
                         if (!list.ClickRow(n)) Platform.Emit("device", "item " + n + " not clickable");
                         break;
@@ -138,7 +148,8 @@ namespace AndroidDevice
             }
         }
 
-        sealed class DeviceError : Exception { public DeviceError(string message) : base(message) { } }
+        class DeviceError : Exception { public DeviceError(string message) : base(message) { } }
+        sealed class NotOnScreen : DeviceError { public NotOnScreen(string message) : base(message) { } }
 
         static string[] Args(string cmd, string rest)
         {
@@ -192,7 +203,7 @@ namespace AndroidDevice
                 var found = all.Where(rule).ToList();
                 if (found.Count >= nth) return found[nth - 1];
             }
-            throw new DeviceError("no view \"" + target + "\"" + (nth > 1 ? " [" + nth + "]" : "") + " on the screen");
+            throw new NotOnScreen("no view \"" + target + "\"" + (nth > 1 ? " [" + nth + "]" : "") + " on the screen");
         }
 
         static AbsListView FindList(string target)
@@ -218,7 +229,7 @@ namespace AndroidDevice
                 if (v.HandlesClick) { v.PerformClick(); return; }
                 if (v.Clickable && v != found) return;
             }
-            Platform.Emit("device", Describe(found) + " takes no taps");
+            throw new NotOnScreen(Describe(found) + " takes no taps");
         }
 
         static void Back(Activity top)
@@ -239,7 +250,7 @@ namespace AndroidDevice
             IMenuItem item = title.ToLowerInvariant() == "home" || title.ToLowerInvariant() == "up"
                 ? new MenuItemRef(Android.Resource.Id.Home, title)
                 : Items(top.OptionsMenu).FirstOrDefault(i => i.IsVisible && Same(i.Title, title));
-            if (item == null) { Platform.Emit("device", "no menu item \"" + title + "\""); return; }
+            if (item == null) throw new NotOnScreen("no menu item \"" + title + "\"");
             if (!top.OnMenuItemSelected(0, item) && top is Android.Support.V4.App.FragmentActivity fa)
                 foreach (var f in fa.SupportFragmentManager.Fragments.Where(f => f.HasOptionsMenu && f.IsVisible)) if (f.OnOptionsItemSelected(item)) break;
         }

@@ -35,7 +35,7 @@ namespace AndroidHost
         public static string DataDir { get; private set; }
         public static string PackageName { get; private set; } = "com.example.app";
         public static Assembly AppAssembly { get; private set; }
-        public static int QuietMs = 150, AfterWorkMs = 600, SettleCapMs = 10000;
+        public static int QuietMs = 150, AfterWorkMs = 600, SettleCapMs = 60000;
         internal static ResourceTable Res = new ResourceTable(null, null);
         internal static readonly List<Activity> Stack = new List<Activity>();
         internal static readonly List<Dialog> Dialogs = new List<Dialog>();
@@ -116,9 +116,12 @@ namespace AndroidHost
             {
                 var it = TakeDue(out long next);
                 if (it != null) { Guard(it.Work); if (it.Extends) quiet = Math.Max(quiet, Now + QuietMs); continue; }
-                // Background work the app started (tasks between its requests) holds the device too.
+                // Background work the app started (tasks between its requests, queued or running) holds the device too;
+                // the UI thread itself may be a pool thread when the device runs inside another program.
                 long done = ThreadPool.CompletedWorkItemCount;
-                bool pooled = ThreadPool.PendingWorkItemCount > 0 || done != pool;
+                ThreadPool.GetMaxThreads(out int workers, out _);
+                ThreadPool.GetAvailableThreads(out int idle, out _);
+                bool pooled = ThreadPool.PendingWorkItemCount > 0 || done != pool || idle < workers - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
                 pool = done;
                 if (Volatile.Read(ref s_busy) > 0 || pooled) quiet = Math.Max(quiet, Now + QuietMs);
                 // What the app does with a reply (parsing it, then posting to the UI) may take a while.

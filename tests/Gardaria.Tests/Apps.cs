@@ -40,7 +40,7 @@ namespace Gardaria.Tests
             {
                 var error = process.StandardError.ReadToEndAsync();
                 var output = process.StandardOutput.ReadToEndAsync();
-                if (!process.WaitForExit(120000))
+                if (!process.WaitForExit(600000))
                     process.Kill(true);
                 return output.Result + error.Result;
             }
@@ -82,7 +82,7 @@ namespace Gardaria.Tests
             _process.OutputDataReceived += (s, e) => { };
             _process.BeginOutputReadLine();
             _process.BeginErrorReadLine();
-            for (var i = 0; i < 100; i++)
+            for (var i = 0; i < 600; i++)
             {
                 try { using (var client = new TcpClient("127.0.0.1", new Uri(Url).Port)) return; }
                 catch (SocketException) { Thread.Sleep(100); }

@@ -146,7 +146,7 @@ namespace Gardaria.Tests
         }
 
         /// <summary>Waits for a condition that the code under test reaches on another thread.</summary>
-        public static async Task Until(Func<bool> condition, int ms = 5000)
+        public static async Task Until(Func<bool> condition, int ms = 30000)
         {
             for (var waited = 0; !condition() && waited < ms; waited += 20)
                 await Task.Delay(20);

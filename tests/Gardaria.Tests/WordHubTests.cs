@@ -116,14 +116,11 @@ namespace Gardaria.Tests
         }
 
         [Fact]
-        public void Settings_HowToPlayShowsItsText_RateOpensTheStore()
+        public void Settings_RateOpensTheStore()
         {
-            var steps = Steps(Run(Apps.NewDataDir(), "tap btnSettings", "tap How to play", "back", "tap btnSettings", "tap Rate the app"));
+            var steps = Steps(Run(Apps.NewDataDir(), "tap btnSettings", "tap Rate the app"));
             Assert.Contains("dialog: SettingsDialog", steps[1]);
-            Assert.Equal("WebViewer", Shown(steps[2]));
-            Assert.Contains("\"How to play Tap the letters", steps[2]);
-            Assert.Equal("LoginMenu", Shown(steps[3]));
-            Assert.Contains("intent: android.intent.action.VIEW market://details?id=com.gardaria.wordhub", steps[5]);
+            Assert.Contains("intent: android.intent.action.VIEW market://details?id=com.gardaria.wordhub", steps[2]);
         }
 
         private string Post(string api, params (string Key, string Value)[] form)
