@@ -122,6 +122,8 @@ namespace Gardaria.Games.ViewModel.Screens
             BuyForMoneyButton.IsEnabled = false;
             BuyForCoinsButton.IsEnabled = true;
             TrialSwitchEnabled = AppEnvironment.PlayerData.Coins >= CoinsForProTrial || AppEnvironment.PlayerData.TrialOn;
+            // Set before the product query, whose answer shows this state on the switch.
+            TrialOn = AppEnvironment.PlayerData.TrialOn;
             // A trial user is not a real owner, so the store still offers the product. An owner
             // with no trial is sent back to the menu.
             if (AppEnvironment.PlayerData.TrialOn || !AppEnvironment.PlayerData.IsPro)
@@ -136,7 +138,6 @@ namespace Gardaria.Games.ViewModel.Screens
                 TrialSwitchEnabled = false;
                 _gameFlow.ShowMenu();
             }
-            TrialOn = AppEnvironment.PlayerData.TrialOn;
             _gameFlow.ViewManager.IsLoading = false;
         }
 
