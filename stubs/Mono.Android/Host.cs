@@ -116,12 +116,11 @@ namespace AndroidHost
             {
                 var it = TakeDue(out long next);
                 if (it != null) { Guard(it.Work); if (it.Extends) quiet = Math.Max(quiet, Now + QuietMs); continue; }
-                // Background work the app started (tasks between its requests, queued or running) holds the device too;
-                // the UI thread itself may be a pool thread when the device runs inside another program.
+                // Background work the app started (tasks between its requests, queued or running) holds the device too.
                 long done = ThreadPool.CompletedWorkItemCount;
                 ThreadPool.GetMaxThreads(out int workers, out _);
                 ThreadPool.GetAvailableThreads(out int idle, out _);
-                bool pooled = ThreadPool.PendingWorkItemCount > 0 || done != pool || idle < workers - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
+                bool pooled = ThreadPool.PendingWorkItemCount > 0 || done != pool || idle < workers;
                 pool = done;
                 if (Volatile.Read(ref s_busy) > 0 || pooled) quiet = Math.Max(quiet, Now + QuietMs);
                 // What the app does with a reply (parsing it, then posting to the UI) may take a while.
