@@ -73,8 +73,8 @@ namespace Gardaria.Commons.Animation
                 // Interpolates from the current value, not the start value, and CurrentValue is
                 // never updated here, so each tick measures from the same base.
                 var value = CurrentValue + fraction*(_endValue - CurrentValue);
-                // Clamps only from above, which assumes the animation rises toward _endValue.
-                value = value > _endValue ? _endValue : value;
+                // Clamps toward _endValue from whichever side the animation approaches it.
+                value = _endValue >= CurrentValue ? Math.Min(value, _endValue) : Math.Max(value, _endValue);
 
                 foreach (var i in _listeners.ToList())
                 {
@@ -91,8 +91,9 @@ namespace Gardaria.Commons.Animation
                 }
             }
 
-            // Reached when the duration has passed or after Stop; Stop never resets IsRunning to
-            // true, so Start is needed to run again.
+            // Reached when the duration has passed or after Stop; IsRunning is cleared here, so
+            // Start can run the animation again.
+            IsRunning = false;
             foreach (var i in _endListeners.ToList())
             {
                 if (i != null)
