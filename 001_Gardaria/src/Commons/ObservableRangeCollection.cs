@@ -46,9 +46,9 @@ namespace Gardaria.Commons
             }
 
             
-            // Raised as a single Replace event carrying all added and removed items, even when
-            // either list is empty.
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, addedItems, removedItems));
+            // Raised as a single Reset event, so listeners reload the whole list rather than
+            // apply a delta.
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
         public void AddRange(IEnumerable<T> collection)
@@ -61,9 +61,8 @@ namespace Gardaria.Commons
                 addedItems.Add(i);
                 Items.Add(i);
             }
-            // Enumerates the argument a second time for the event, so a one-shot or changing
-            // sequence may report items that differ from those inserted.
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, collection.ToList()));
+            // Reports exactly the items that were inserted.
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, addedItems));
         }
         public void RemoveRange(IEnumerable<T> collection)
         {
