@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 
 namespace Gardaria.Commons.Storage
@@ -189,7 +190,7 @@ namespace Gardaria.Commons.Storage
             
             // Unlike GetInt, a malformed value throws from DateTime.Parse instead of returning the
             // default.
-            return DateTime.Parse(result);
+            return DateTime.Parse(result, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
         }
 
         public int GetInt(string key, int defaultValue = 0)
