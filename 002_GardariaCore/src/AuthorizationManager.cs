@@ -508,7 +508,7 @@ namespace Gardaria.Core
 
 			if(unconmmittedCoins > 0) {
 				Storage.PutDateTime(StorageKeys.LastCoinsCommit, DateTime.UtcNow);
-				var newCoins = await _authorization.SpendCoins(unconmmittedCoins);
+				var newCoins = await Authorization.SpendCoins(unconmmittedCoins);
 				if(newCoins >= 0) {
 					// Subtracts only the amount sent and rereads the counter, so coins spent
 					// locally while the request was running are kept for the next commit; e.g. 5
