@@ -245,7 +245,7 @@ namespace Gardaria
 			_gameUpdating = true;
 			ErrorTypes errorType = ErrorTypes.NoError;
 			string errorMessage = null;
-			await Task.Run(async () =>
+			await new Func<Task>(async () =>
 			{
 				if (gameInfos == null)
 					gameInfos = await WordHubGaming.GetGames(0, 10);
@@ -299,17 +299,26 @@ namespace Gardaria
 						}
 					}
 				}
-			}).ContinueWith(async task =>
+			})().ContinueWith(async task =>
 			{
 				// Runs after the fetch task finishes, whether it faulted or not. The updating flag
 				// and the timestamp are reset here, so a failed fetch does not block later
 				// refreshes.
-				gameInfos = await CheckResult(gameInfos);
+				if (task.Exception != null && errorType == ErrorTypes.NoError)
+					errorType = ErrorTypes.Error;
+				try
+				{
+					gameInfos = await CheckResult(gameInfos);
+				}
+				catch (Exception)
+				{
+					errorType = ErrorTypes.Error;
+				}
 				_lastUpdateGames = DateTime.Now;
 				_gameUpdating = false;
 				AppEnvironment.PlayerData.UpdateLevelsStat(gameInfos?.LevelsStat);
 				OnGamesUpdated(gameInfos, errorType, errorMessage);
-			});
+			}).Unwrap();
 		}
 
 		private async Task<GameInfos> CheckResult(GameInfos gameInfos)
@@ -334,7 +343,7 @@ namespace Gardaria
 							{
 								Created = DateTime.UtcNow,
 								Total = lastRoundStat.WordsTotal,
-								Found = lastRoundStat.WordsFound.Length
+								Found = lastRoundStat.WordsFound?.Length ?? 0
 							};
 						}
 						else
@@ -483,7 +492,8 @@ namespace Gardaria
 				// values never reaches the server.
 				if (addPoints == 0 && addAchievements == Achievements.None && statistics.NumWordsLookedUpInTfd == 0)
 					return true;
-				int oldPoints = currentPlayerInfo.Points;
+				int oldPoints = currentPlayerInfo.Points - storage.GetInt("Offline_Points", 0);
+				int oldLookups = (currentPlayerInfo.Statistics?.NumWordsLookedUpInTfd ?? 0) - storage.GetInt("Offline_NumWordsLookedUpInTfd", 0);
 				if (await RenewPlayerInfo(currentPlayerInfo))
 				{
 					// The server copy can lag behind points already credited locally. Keeping the
@@ -504,11 +514,11 @@ namespace Gardaria
 						return true;
 					}
 				}
-				// Sync failed, so the totals are applied locally and the whole accumulated amount
-				// is written back as the offline values. The next call retries with everything,
-				// not just this call's part.
-				currentPlayerInfo.Points += addPoints;
-				currentPlayerInfo.Statistics.NumWordsLookedUpInTfd += statistics.NumWordsLookedUpInTfd;
+				// Sync failed, so the totals not yet counted locally are applied and the whole
+				// accumulated amount is written back as the offline values. The next call retries
+				// with everything, not just this call's part.
+				currentPlayerInfo.Points = Math.Max(currentPlayerInfo.Points, oldPoints + addPoints);
+				currentPlayerInfo.Statistics.NumWordsLookedUpInTfd = Math.Max(currentPlayerInfo.Statistics.NumWordsLookedUpInTfd, oldLookups + statistics.NumWordsLookedUpInTfd);
 				currentPlayerInfo.Statistics.Achievements |= addAchievements;
 
 				storage.PutInt("Offline_Points", addPoints);
