@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using Gardaria.WordHub;
@@ -31,6 +32,8 @@ namespace Gardaria.Core
 			public string Lang { get; set; }
 		}
 
+		private static readonly SemaphoreSlim sendLock = new SemaphoreSlim(1, 1);
+
 		public OfflineGameArchive()
 		{
 		}
@@ -39,6 +42,8 @@ namespace Gardaria.Core
 		{
 			// Keeps one entry per unfinished game: a matching unfinished entry is taken out and
 			// merged, so replays of a paused game add time instead of duplicating it.
+			sendLock.Wait();
+			try {
 			List<OfflineGame> archive = Storage.Get("OfflineGameArchive", new List<OfflineGame>());
 
 			OfflineGame offlineGame = null;
@@ -71,17 +76,21 @@ namespace Gardaria.Core
 
 			Storage.Put("OfflineGameArchive", archive);
 			Storage.PutBool("HasOfflineGameArchive", true);
+			} finally { sendLock.Release(); }
 
 			// Uploading starts right away in the background; a failure leaves the games stored for
 			// a later SendArchive call.
 			Task.Run(() =>
-				{ return SendArchive(archive); });
+				{ return SendArchive(); });
 		}
 
-		public Task<bool> SendArchive()
+		public async Task<bool> SendArchive()
 		{
+			await sendLock.WaitAsync().ConfigureAwait(false);
+			try {
          var archive = Storage.Get<List<OfflineGame>>("OfflineGameArchive", null);
-			return SendArchive(archive);
+			return await Task.Run(() => SendArchive(archive)).ConfigureAwait(false);
+			} finally { sendLock.Release(); }
 		}
 
 		private async Task<bool> SendArchive(List<OfflineGame> archive)
