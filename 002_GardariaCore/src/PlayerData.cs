@@ -38,7 +38,7 @@ namespace Gardaria.Core
             if (_lastId != Infrastructure.AuthorizationManager.CurrentPlayerInfo?.Id)
             {
                 _lastId = Infrastructure.AuthorizationManager.CurrentPlayerInfo?.Id;
-                _language = _anonymousLanguage = null;
+                _language = _anonymousLanguage = _lastKey = null;
                 // -1 can never survive SetCoins, which clamps to 0 or more. This guarantees a
                 // CoinsChangedMessage after a player switch, even when the new balance is 0.
                 Coins = -1;
