@@ -64,7 +64,7 @@ namespace Gardaria.MobiDic.Common
             }
 
             if (item != null)
-                Items.Remove(item);
+                this.Remove(item);
         }
 
         public void RemoveItemByPageInfo(PageInfo page)
@@ -88,7 +88,7 @@ namespace Gardaria.MobiDic.Common
             }
 
             if (item != null)
-                Items.Remove(item);
+                this.Remove(item);
         }
 
         public void ReadFromFile()
@@ -106,7 +106,8 @@ namespace Gardaria.MobiDic.Common
             foreach (var di in dataItems)
             {
                 var pageInfo = PageInfo.FromSettingsString(di);
-                items.Add(pageInfo);
+                if (pageInfo != null)
+                    items.Add(pageInfo);
             }
 
             // Loaded entries are appended to what is already in the list, so calling this twice
