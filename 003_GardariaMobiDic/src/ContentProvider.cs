@@ -381,7 +381,7 @@ namespace Gardaria.MobiDic
         public static async Task<GlobalIndex> GetSimilarWordIndexAsync(PageInfo page)
         {
             const bool noDiacritics = true;
-            string similarWord = page.Word.ToLower().Trim().RemoveDiacritics();
+            string similarWord = page.Word.ToLower().Trim();
 
             int index = await App.Database.GetWordIndexAsync(similarWord);
             if (index != -1)
@@ -389,12 +389,12 @@ namespace Gardaria.MobiDic
                 return new GlobalIndex{Id = index, Word = similarWord};
             }
 
-            index = await App.Database.GetWordIndexAsync(similarWord, noDiacritics);
+            index = await App.Database.GetWordIndexAsync(similarWord.RemoveDiacritics(), noDiacritics);
             if (index != -1)
             {
                 return new GlobalIndex{Id = index, Word = similarWord};
             }
-            return await GetMorphIndexAsync(similarWord);
+            return await GetMorphIndexAsync(similarWord.RemoveDiacritics());
         }
 
         private static string GetTestWordForm(string word, int removal)
