@@ -204,10 +204,14 @@ namespace Gardaria.MobiDic.Utils
                 // Online pages carry the word after the last "&word=". For example,
                 // "...mdict.aspx?h=1&word=kitab" yields "kitab" before URL decoding.
                 var marker = "&word=";
-                var start = url.LastIndexOf(marker) + marker.Length;
-                var length = url.Length - start;
+                var index = url.LastIndexOf(marker);
+                if (index >= 0)
+                {
+                    var start = index + marker.Length;
+                    var length = url.Length - start;
 
-                word = url.Substring(start, length);
+                    word = url.Substring(start, length);
+                }
             }
 
             return UrlDecodeWord(word);
