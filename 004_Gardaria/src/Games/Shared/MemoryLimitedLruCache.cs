@@ -60,6 +60,7 @@ namespace Gardaria.Games.Shared
                     size *= JNIEnv.CallIntMethod(encodedData, heightFunc);
                 }
 
+                JNIEnv.DeleteGlobalRef(bitmapClass);
                 // Integer division: a bitmap under 1024 bytes counts as 0.
                 return size / 1024;
             }
