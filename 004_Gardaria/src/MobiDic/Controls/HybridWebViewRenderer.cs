@@ -129,11 +129,16 @@ namespace Gardaria.MobiDic.Controls
 
                 webView.Settings.UserAgentString = _initialUA + Environment.Current.UserAgent;
 
+                var weakView = new WeakReference<NativeWebView>(webView);
+                var initialUA = _initialUA;
                 Gardaria.Core.Infrastructure.AdStateUpdated += (sender, args) =>
                     Device.BeginInvokeOnMainThread(() => 
                     {
-                        if (webView.Settings.UserAgentString != _initialUA + Environment.Current.UserAgent)
-                            webView.Settings.UserAgentString = _initialUA + Environment.Current.UserAgent;
+                        NativeWebView view;
+                        if (!weakView.TryGetTarget(out view) || view.Handle == IntPtr.Zero)
+                            return;
+                        if (view.Settings.UserAgentString != initialUA + Environment.Current.UserAgent)
+                            view.Settings.UserAgentString = initialUA + Environment.Current.UserAgent;
                     });
 
                 webView.ActionModeCallback = this;
@@ -601,7 +606,7 @@ namespace Gardaria.MobiDic.Controls
 
             public override void OnGeolocationPermissionsShowPrompt(string origin, GeolocationPermissions.ICallback callback)
             {
-                callback.Invoke(origin, true, false);
+                callback.Invoke(origin, false, false);
             }
         }
 
