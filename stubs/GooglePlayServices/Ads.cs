@@ -41,6 +41,7 @@ namespace Android.Gms.Ads
         public string AdUnitId { get; set; }
         public AdListener AdListener { get; set; }
         public bool IsLoaded => false;
+        public bool IsLoading => false;
         public void LoadAd(AdRequest request) { }
         public void Show() { }
     }

@@ -32,7 +32,7 @@ namespace Gardaria.MobiDic.Droid.Ads
 		{
 			// The flag stops repeat calls from starting a new load while one is pending or a
 			// loaded ad has not yet been shown.
-			if (_needRequestNewAd) {
+			if (_needRequestNewAd || (!_interstitialAd.IsLoaded && !_interstitialAd.IsLoading)) {
                 var adRequest = new AdRequest.Builder();
 				_interstitialAd.LoadAd (adRequest.Build ());
 				_needRequestNewAd = false;
@@ -41,8 +41,8 @@ namespace Gardaria.MobiDic.Droid.Ads
 
 		public override bool ShowFullScreenAd ()
 		{
-			// When the ad has not loaded, returns false and keeps the flag cleared, so no reload
-			// is requested.
+			// When the ad has not loaded, returns false; a later request reloads it if the
+			// previous load failed.
 			if (_interstitialAd.IsLoaded) {
 				_interstitialAd.Show ();
 				// A shown ad is used up, so the next request loads a new one.
