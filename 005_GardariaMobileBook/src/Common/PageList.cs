@@ -113,15 +113,18 @@ namespace Gardaria.MobileBook.Common
 				return;
 			}
 
-			// Records are joined with "|||"; empty segments are dropped, but a record that fails
-			// to parse is still added as null.
+			// Records are joined with "|||"; empty segments and records that fail to parse are
+			// dropped.
 			string[] pages = pagesString.Split(new[] { "|||" }, System.StringSplitOptions.RemoveEmptyEntries);
 			List<PageInfo> pagesList = new List<PageInfo>();
 
 			foreach (string strPage in pages)
 			{
 				PageInfo p = PageInfo.FromSettingsString(strPage);
-				pagesList.Add(p);
+				if (p != null)
+				{
+					pagesList.Add(p);
+				}
 			}
 
 			// Items are appended to whatever the list already holds, so calling this twice
