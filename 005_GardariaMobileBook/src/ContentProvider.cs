@@ -579,14 +579,14 @@ namespace Gardaria.MobileBook
         public static string GetOfflineContentDesciption(ContentInfo content)
         {
             // The short description is built only on iOS and only in acronym mode; it joins up to
-            // five numbered acronym words, or gives the single word when fewer than two exist.
+            // five numbered acronym words, or gives the single word when only one exists.
             if (Device.OS != TargetPlatform.iOS) {
                 return "";
             }
 
             var quickLook = "";
             if(Utility.IsAcronyms()) {
-                if(content.Acronyms.Count < 2) {
+                if(content.Acronyms.Count == 1) {
                     quickLook = content.Acronyms[0].Word;
                 } else {
                     for(int i = 0, n = Math.Min(content.Acronyms.Count, 5); i < n; i++) {
