@@ -131,9 +131,9 @@ namespace Gardaria.MobileBook.Utils
                 navigationPage.BarTextColor = ToolbarTextColor;
             if (!string.IsNullOrEmpty(title))
                 navigationPage.Title = title;
-            // The flag is set on the NavigationPage itself, not on the content page passed in.
+            // The flag is set on the content page passed in, not on the NavigationPage itself.
             if (hideToolbar)
-                NavigationPage.SetHasNavigationBar(navigationPage, false);
+                NavigationPage.SetHasNavigationBar(contentPage, false);
             return navigationPage;
         }
 
