@@ -54,6 +54,7 @@ namespace Gardaria.MobileBook.ViewModels
             if (!Quiz.IsCompleted) {
                 PageMode = QuizPageMode.AnswerQuestion;
                 CurrentQuestionNumber = 1;
+                Quiz.CorrectAnswers = 0;
 
                 ShowCurrentQuestion ();
             } else {
