@@ -43,6 +43,8 @@ namespace Gardaria.Games.Shared
                 // The byte count is read over JNI rather than through the binding.
                 IntPtr klass = JNIEnv.FindClass("android/graphics/Bitmap");
                 int bitmapSize;
+                try
+                {
                 // From API 12 the bitmap reports its own byte count; older versions need row bytes
                 // times height.
                 if (Build.VERSION.SdkInt >= BuildVersionCodes.HoneycombMr1)
@@ -59,6 +61,11 @@ namespace Gardaria.Games.Shared
                     // For example 1024 row bytes times 768 rows is 786432 bytes, which returns
                     // 768.
                     bitmapSize = r0 * r1;
+                }
+                }
+                finally
+                {
+                    JNIEnv.DeleteGlobalRef(klass);
                 }
 
                 // Integer division makes bitmaps under 1 KB count as zero.
