@@ -316,7 +316,7 @@ namespace Gardaria.MobileBook.Controls
 
             public override void OnGeolocationPermissionsShowPrompt(string origin, GeolocationPermissions.ICallback callback)
             {
-                callback.Invoke(origin, true, false);
+                callback.Invoke(origin, false, false);
             }
         }
 
@@ -490,8 +490,8 @@ namespace Gardaria.MobileBook.Controls
                 webView.Settings.AllowContentAccess = true;
                 webView.Settings.LoadsImagesAutomatically = true;
                 webView.Settings.AllowFileAccess = true;
-                webView.Settings.AllowFileAccessFromFileURLs = true;
-                webView.Settings.AllowUniversalAccessFromFileURLs = true;
+                webView.Settings.AllowFileAccessFromFileURLs = false;
+                webView.Settings.AllowUniversalAccessFromFileURLs = false;
                 webView.Settings.BuiltInZoomControls = true;
                 webView.Settings.DisplayZoomControls = false;
 
