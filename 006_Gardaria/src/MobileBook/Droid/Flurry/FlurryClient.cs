@@ -98,7 +98,7 @@ namespace Gardaria.MobileBook.Droid.Flurry
 		{
 			// Copies the parameters into a Java map so JNI can pass them as java.util.Map.
 			var actualParams = new JavaDictionary<string, string>(parameters);
-			ExceptionSafe(() => JNIEnv.CallStaticVoidMethod(_flurryClass, _flurryLogEventMap, new JValue(new Java.Lang.String(eventName)), new JValue(actualParams)));
+			ExceptionSafe(() => JNIEnv.CallStaticObjectMethod(_flurryClass, _flurryLogEventMap, new JValue(new Java.Lang.String(eventName)), new JValue(actualParams)));
 		}
 
 		public void setLogEnabled(bool enabled)
