@@ -14,6 +14,7 @@ namespace Gardaria.MobileBook.Droid.Platform
 		private Activity _activity;
 		private string _prevPlayedSound;
 		private MediaPlayer _mediaPlayer;
+		private MediaPlayerListener _listener;
 
 		protected MediaPlayer MediaPlayer
 		{
@@ -35,9 +36,9 @@ namespace Gardaria.MobileBook.Droid.Platform
 
 		public override void Play(string url)
 		{
-			// Same URL as last time: the player is already prepared with this source, so it only
+			// Same URL as last time and the player is already prepared with this source, so it only
 			// restarts.
-			if (url == _prevPlayedSound)
+			if (url == _prevPlayedSound && _listener != null && _listener.Prepared)
 			{
 				MediaPlayer.Start();
 				return;
@@ -45,6 +46,7 @@ namespace Gardaria.MobileBook.Droid.Platform
 			// Reset must come before SetDataSource; a player that already holds a source rejects a
 			// new one.
 			MediaPlayer.Reset();
+			_listener = null;
 			// Recorded before preparing, so a failed load still counts as the previous sound.
 			_prevPlayedSound = url;
 			try
@@ -53,6 +55,7 @@ namespace Gardaria.MobileBook.Droid.Platform
 				MediaPlayer.SetDataSource(url);
 
 				var listener = new MediaPlayerListener();
+				_listener = listener;
 				MediaPlayer.SetOnErrorListener(listener);
 				MediaPlayer.SetOnPreparedListener(listener);
 				// Preparation is asynchronous; playback starts in OnPrepared, so the caller is not
@@ -67,6 +70,8 @@ namespace Gardaria.MobileBook.Droid.Platform
 
 		private class MediaPlayerListener : Java.Lang.Object, MediaPlayer.IOnPreparedListener, MediaPlayer.IOnErrorListener
 		{
+			public bool Prepared;
+
 			public MediaPlayerListener()
 			{
 			}
@@ -75,6 +80,7 @@ namespace Gardaria.MobileBook.Droid.Platform
 
 			public bool OnError(MediaPlayer mp, MediaError what, int extra)
 			{
+				Prepared = false;
 				Logger.Error("AndroidSoundManager sound play error: " + what + " / " + extra);
 				// Returning false lets the player go on to its completion handling after the
 				// error.
@@ -83,6 +89,7 @@ namespace Gardaria.MobileBook.Droid.Platform
 
 			public void OnPrepared(MediaPlayer mp)
 			{
+				Prepared = true;
 				mp.Start();
 			}
 		}
