@@ -22,7 +22,8 @@ namespace Gardaria.Connect
         public async Task<bool> RegisterPushNotification(string deviceToken)
         {
             // Registration succeeds only when the server replies with an empty body.
-            return string.IsNullOrWhiteSpace(await Request("initNotif", "token", deviceToken));
+            var response = await Request("initNotif", "token", deviceToken);
+            return response != null && string.IsNullOrWhiteSpace(response);
         }
 
         public Task<MyPlayerInfo> Login(string email, string password)
