@@ -13,6 +13,7 @@ namespace Gardaria.Connect.Responses
     public class GameInfo : Response, IShareable
     {
         [JsonProperty("GameId")]
+        [DataMember]
         public int Id { get; set; }
 
         /// <summary>
