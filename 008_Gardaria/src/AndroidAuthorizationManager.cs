@@ -292,9 +292,13 @@ namespace Gardaria
         {
             if (requestCode == RequestCodeAuthGoogleAccount)
             {
-                // Ok means the user resolved the error, so the connection is retried unless one is
-                // running.
-                if (resultCode == Result.Ok && !GoogleApiClient.IsConnecting)
+                // Ok means the user resolved the error or granted consent, so the token fetch is
+                // retried on a connected client and the connection otherwise, unless one is running.
+                if (resultCode == Result.Ok && GoogleApiClient.IsConnected)
+                {
+                    AuthorizeGooglePlus();
+                }
+                else if (resultCode == Result.Ok && !GoogleApiClient.IsConnecting)
                 {
                     GoogleApiClient.Connect();
                 }
@@ -371,7 +375,7 @@ namespace Gardaria
                 catch (UserRecoverableAuthException e)
                 {
                     // The user must grant consent first; the result returns with
-                    // RequestCodeAuthGoogleAccount and reconnects.
+                    // RequestCodeAuthGoogleAccount and retries.
                     GardariaAndroidEnvironment.Activity.StartActivityForResult(e.Intent, RequestCodeAuthGoogleAccount);
                     return;
                 }
