@@ -50,7 +50,7 @@ namespace Gardaria.Games.Shared
                 // The duration is divided by the system animator scale. For example, 400 ms at
                 // scale 0.5 becomes 800 ms.
                 var scale = GardariaAndroidEnvironment.AnimatorScale;
-                var scaledDuration = _duration / scale;
+                var scaledDuration = scale > 0 ? _duration / scale : _duration;
                 _animator.SetDuration((long)scaledDuration);
 			}
 			_animator.Start();
