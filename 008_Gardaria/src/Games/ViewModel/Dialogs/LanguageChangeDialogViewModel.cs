@@ -34,15 +34,20 @@ namespace Gardaria.Games.ViewModel.Dialogs
         }
 
         /// <summary>
-        /// If the language change throws, IsLoading stays true, because it is reset only after a
-        /// successful await.
+        /// IsLoading is reset whether or not the language change succeeds.
         /// </summary>
         public async Task SelectLanguage(string lang)
         {
             var viewManager = TinyIoCContainer.Current.Resolve<WordHubGameFlow>().ViewManager;
             viewManager.IsLoading = true;
-            await AppEnvironment.PlayerData.ChangePrefferedGameLang(lang);
-            viewManager.IsLoading = false;
+            try
+            {
+                await AppEnvironment.PlayerData.ChangePrefferedGameLang(lang);
+            }
+            finally
+            {
+                viewManager.IsLoading = false;
+            }
         }
     }
 }
