@@ -47,6 +47,7 @@ namespace Gardaria.Games.ViewModel.Screens
                 // The flags are read again after the renew so the badges reflect the refreshed
                 // player info; the first update shows the cached state while the request is
                 // pending.
+                achievements = AuthorizationManager.CurrentPlayerInfo?.Statistics?.Achievements ?? achievements;
                 UpdateAchievements(achievements.Value);
                 OnObjectChanged(nameof(ViewWillAppear));
             }
