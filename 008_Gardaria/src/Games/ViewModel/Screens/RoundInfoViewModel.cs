@@ -97,6 +97,7 @@ namespace Gardaria.Games.ViewModel.Screens
         private bool _isOpponentAnswersVisible;
         private bool _hintsLabelVisible;
         private GameViewModel _currentGame;
+        private int _setRoundVersion;
 
         public RoundInfoViewModel(WordHubGameFlow gameFlow)
         {
@@ -158,6 +159,7 @@ namespace Gardaria.Games.ViewModel.Screens
         /// </summary>
         private async void SetCurrentRound()
         {
+            var version = ++_setRoundVersion;
             if (_currentRound == null)
             {
                 return;
@@ -167,9 +169,9 @@ namespace Gardaria.Games.ViewModel.Screens
             var resultText = " - " + GardariaResources.Current.GetString("round_foundwords");
             var pointsText = " - " + GardariaResources.Current.GetString("round_points");
             var total = _currentRound.TotalWords;
-            // The opponent is read again only while the opponent view is shown. In all-answers
+            // The opponent is read again unless all-answers mode is on. In all-answers
             // mode OpponentPlayer is the synthetic player, and its info must stay as it is.
-            if(IsOpponentAnswersVisible)
+            if(!_allAnswersVisible)
                 _opponentPlayer.PlayerInfo = _gameFlow.SelectedGame?.Opponent;
             // With no opponent, the opponent column and the extra " - " separators are left out.
             // Each label gets one extra " - " per visible column.
@@ -200,14 +202,16 @@ namespace Gardaria.Games.ViewModel.Screens
             {
                 var seed = _currentRound.Seed;
                 oppWords = await TinyIoCContainer.Current.Resolve<Games.WordHub.Connect.Connect.WordHubGaming>().GetAnswers(_currentRound.Lang, seed);
+                if (version != _setRoundVersion)
+                    return;
                 // When the answers fail to load, the code reports an error, turns all-answers off
-                // and runs again in opponent mode. The rest of this pass still runs with oppWords
-                // null.
+                // and runs again in opponent mode. The rest of this pass is skipped.
                 if (oppWords == null)
                 {
                     TinyIoCContainer.Messenger.PublishAsync(new ErrorMessage(this));
                     IsAllAnswersVisible = false;
                     SetCurrentRound();
+                    return;
                 }
             }
             else
@@ -218,7 +222,7 @@ namespace Gardaria.Games.ViewModel.Screens
             if (_currentRound.MyRoundResult != null)
             {
                 myHints = _currentRound.MyRoundResult.HintUse;
-                foreach (var foundWordViewModel in GenerateWords(_currentRound.MyRoundResult.FoundWords, oppWords, myHints, oppHints))
+                foreach (var foundWordViewModel in GenerateWords(_currentRound.MyRoundResult.FoundWords ?? Enumerable.Empty<string>(), oppWords, myHints, oppHints))
                     FoundWords.Add(foundWordViewModel);
             }
             // The hints caption shows if either player has at least one hint entry. A null list
