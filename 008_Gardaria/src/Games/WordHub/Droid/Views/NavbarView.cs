@@ -38,6 +38,7 @@ namespace Gardaria.Games.WordHub.Droid.Views
         public NavbarView(Activity activity)
         {
             _window = activity.Window;
+            _statusbarVisible = (_window.Attributes.Flags & WindowManagerFlags.Fullscreen) != WindowManagerFlags.Fullscreen;
             
             _menuLayoutTitle = activity.FindViewById<View>(Resource.Id.menuLayoutTitle);
             _navbarImage = _menuLayoutTitle.FindViewById<ImageView>(Resource.Id.imageViewTitle);
