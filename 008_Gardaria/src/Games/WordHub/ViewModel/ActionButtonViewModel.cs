@@ -188,6 +188,7 @@ namespace Gardaria.Games.WordHub.ViewModel
         public void SetPlayerInfo(PlayerInfo playerInfo)
         {
             IsEnabled = true;
+            IsVisible = true;
             _lang = null;
             _showLang = false;
             if(playerInfo.Me)
