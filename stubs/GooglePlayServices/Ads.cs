@@ -10,6 +10,7 @@ namespace Android.Gms.Ads
     {
         public virtual void OnAdClosed() { }
         public virtual void OnAdOpened() { }
+        public virtual void OnAdFailedToLoad(int errorCode) { }
     }
 
     public sealed class AdSize : Java.Lang.Object

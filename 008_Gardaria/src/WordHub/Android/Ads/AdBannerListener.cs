@@ -75,6 +75,12 @@ namespace Gardaria.WordHub.Android.Ads
             TinyIoCContainer.Current.Resolve<WordHubGameFlow>().OnPause();
         }
 
+        public override void OnAdFailedToLoad(int errorCode)
+        {
+            // Clearing the field lets the next RequestNewInterstitial start a fresh load.
+            _fullscreenAd = null;
+        }
+
         public void RequestNewInterstitial()
         {
             if (_fullscreenAd == null)
