@@ -51,10 +51,14 @@ namespace Gardaria.WordHub.Android.Fragments
 		public void ReleaseResources ()
 		{
 			_view = null;
-			_gamesView.Adapter = null;
-            _gamesListAdapter.Clear();
-            _gamesListAdapter.Dispose();
-            _gamesListAdapter = null;
+			if (_gamesView != null)
+				_gamesView.Adapter = null;
+            if (_gamesListAdapter != null)
+            {
+                _gamesListAdapter.Clear();
+                _gamesListAdapter.Dispose();
+                _gamesListAdapter = null;
+            }
         }
 	}
 }
