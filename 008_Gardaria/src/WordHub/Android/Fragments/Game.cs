@@ -323,8 +323,8 @@ namespace Gardaria.WordHub.Android.Fragments
             _wordwheel?.Dispose();
             _wordwheel = null;
 
-            _inputFieldView.Click -= _inputFieldView_Click;
-            _inputFieldView.TextChanged -= InputField_TextChanged;
+            if (_inputFieldView != null) _inputFieldView.Click -= _inputFieldView_Click;
+            if (_inputFieldView != null) _inputFieldView.TextChanged -= InputField_TextChanged;
             _inputFieldView?.Dispose();
             _inputFieldView = null;
 
@@ -345,9 +345,9 @@ namespace Gardaria.WordHub.Android.Fragments
 
             _gameScoreText = null;
 
-            // The event is detached before the reference is dropped; this line throws if
-            // OnCreateView never built the creator.
-            _wordwheelCreator.SelectedLettersChanged -= WordwheelCreator_SelectedLettersChanged;
+            // The event is detached before the reference is dropped, if OnCreateView built the
+            // creator.
+            if (_wordwheelCreator != null) _wordwheelCreator.SelectedLettersChanged -= WordwheelCreator_SelectedLettersChanged;
             _wordwheelCreator = null;
 
             _gameStatusBar?.Dispose();
