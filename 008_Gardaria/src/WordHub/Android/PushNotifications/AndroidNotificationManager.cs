@@ -111,7 +111,12 @@ namespace Gardaria.WordHub.Android.PushNotifications
             intent.AddFlags(ActivityFlags.ClearTop);
             intent.PutExtras(gameNotification);
             intent.PutExtra("test", "test1");
-            var pendingIntent = PendingIntent.GetActivity(_context, 0, intent, PendingIntentFlags.UpdateCurrent);
+            // Each notification gets the next stored id, so earlier ones are not replaced; the
+            // counter is kept in Storage.
+            int id = Storage.GetInt("PushNotifications_LatestId", 0) + 1;
+            Storage.PutInt("PushNotifications_LatestId", id);
+
+            var pendingIntent = PendingIntent.GetActivity(_context, id, intent, PendingIntentFlags.UpdateCurrent);
 
             Builder builder = (new Builder(_context)
                 .SetAutoCancel(true)
@@ -122,11 +127,6 @@ namespace Gardaria.WordHub.Android.PushNotifications
                 .SetSmallIcon(Resource.Drawable.icon)
                 .SetExtras(gameNotification)
                 .SetContentText(gameNotification.GetString("alert")));
-
-            // Each notification gets the next stored id, so earlier ones are not replaced; the
-            // counter is kept in Storage.
-            int id = Storage.GetInt("PushNotifications_LatestId", 0) + 1;
-            Storage.PutInt("PushNotifications_LatestId", id);
 
             _notificationManager.Notify(id, builder.Build());
         }
