@@ -167,9 +167,9 @@ namespace Gardaria.WordHub.Android.Views
                 int startIndex = e.OldStartingIndex;
                 for (int i = 0; i < e.OldItems.Count; i++)
                 {
-                    if (startIndex + i < _list.ChildCount)
+                    if (startIndex < _list.ChildCount)
                     {
-                        _list.RemoveViewAt(startIndex + i);
+                        _list.RemoveViewAt(startIndex);
                     }
                 }
             }
@@ -270,6 +270,7 @@ namespace Gardaria.WordHub.Android.Views
         public void OnDestroy()
         {
             _destroying = true;
+            _reusableButtons.Clear();
             if (_list == null || _list.Handle == global::System.IntPtr.Zero)
             {
                 return;
@@ -300,7 +301,7 @@ namespace Gardaria.WordHub.Android.Views
             if (_reusableButtons.Count > 0)
             {                
                 var button = _reusableButtons.Dequeue();
-                if (button != null && button.Handle != global::System.IntPtr.Zero)
+                if (button != null && button.Handle != global::System.IntPtr.Zero && context.Equals(button.Context))
                 {
                     return button;
                 }
