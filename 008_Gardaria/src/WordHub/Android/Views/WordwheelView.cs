@@ -57,11 +57,12 @@ namespace Gardaria.WordHub.Android.Views
 			// immediate one.
 			int letterSize = Resources.GetDimensionPixelSize(Resource.Dimension.letter_size);
 
-			// Runs on every resize, so a stored layout action is replayed whenever the size
-			// changes.
+			// Runs on every resize; a stored layout action is run once and then cleared.
 			if(_delayedAction != null)
 			{
-				_delayedAction(w, h, letterSize);
+				var action = _delayedAction;
+				_delayedAction = null;
+				action(w, h, letterSize);
 			}
 		}
 
@@ -100,6 +101,7 @@ namespace Gardaria.WordHub.Android.Views
 				return;
 			}
 
+			_delayedAction = null;
 			addLetters(Width, Height, letterSize);
 		}
 	}
