@@ -42,7 +42,7 @@ namespace Gardaria.WordHub.Common
         public string GetDescription()
         {
             // Returns null when no suffix is set, so no "<key>_" lookup is made.
-            return HasDescription() ? GardariaResources.Current.GetString(ResourceKey + "_" + DescriptionSuffix) : null;
+            return HasDescription() ? GardariaResources.Current?.GetString(ResourceKey + "_" + DescriptionSuffix) : null;
         }
 
         public bool HasDescription()
