@@ -157,13 +157,14 @@ namespace Gardaria.WordHub
                 // Takes the stack from the matched view up to the top; when clearing, the whole
                 // stack.
                 var startIndex = clearStack ? _viewsStack : _viewsStack.GetRange(i, _viewsStack.Count - i);
-                // The last entry is skipped, and failures from one view's unload do not stop the
-                // others.
-                for (var k = startIndex.Count - 2; k >= 0; k--) //skip the top view
+                // The view being shown is skipped, and failures from one view's unload do not stop
+                // the others.
+                for (var k = startIndex.Count - 1; k >= 0; k--) //skip the view being shown
                 {
                     try
                     {
-                        startIndex[k].ViewUnloaded();
+                        if (startIndex[k] != view)
+                            startIndex[k].ViewUnloaded();
                     }
                     catch { }
                 }
