@@ -57,6 +57,7 @@ namespace Gardaria.WordHub
             {
                 Enabled = false;
                 UnselectAll();
+                Enabled = false;
                 _view.SetNewWord(
                     delegate(int witdh, int height, int letterSize)
                     {
