@@ -102,7 +102,7 @@ namespace Gardaria.MobiDic.Utils
                 navigationPage.Title = title;
 
             if (hideToolbar)
-                NavigationPage.SetHasNavigationBar(navigationPage, false);
+                NavigationPage.SetHasNavigationBar(contentPage, false);
 
             return navigationPage;
         }
