@@ -209,10 +209,10 @@ namespace Gardaria.MobileBook.Utils
             }
             else
             {
-                // When "&word=" is missing, LastIndexOf gives -1 and paramStart becomes 5, so the
-                // word is the URL minus its first five characters and no exception is thrown.
+                // When "&word=" is missing, the URL carries no word.
                 var paramStart = url.LastIndexOf("&word=") + 6;
-                word = url.Substring(paramStart, url.Length - paramStart);
+                if (paramStart >= 6)
+                    word = url.Substring(paramStart, url.Length - paramStart);
             }
             return UrlDecodeWord(word);
         }

@@ -832,7 +832,10 @@ namespace Gardaria.MobileBook.ViewModels {
             }
             else
             {
-                CurrentPage = Utility.GetPageFromUrl(e.Url);
+                var page = Utility.GetPageFromUrl(e.Url);
+                if (page == null)
+                    return;
+                CurrentPage = page;
             }
             OpenPage();
         }
