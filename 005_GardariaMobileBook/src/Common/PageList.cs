@@ -75,7 +75,7 @@ namespace Gardaria.MobileBook.Common
 
 			if (deleteItem != null)
 			{
-				Items.Remove(deleteItem);
+				this.Remove(deleteItem);
 			}
 		}
 
@@ -101,7 +101,7 @@ namespace Gardaria.MobileBook.Common
 
 			if (deleteItem != null)
 			{
-				Items.Remove(deleteItem);
+				this.Remove(deleteItem);
 			}
 		}
 
