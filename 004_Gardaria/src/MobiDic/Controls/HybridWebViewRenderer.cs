@@ -112,7 +112,7 @@ namespace Gardaria.MobiDic.Controls
                 webView.Settings.AllowContentAccess = true;
                 webView.Settings.LoadsImagesAutomatically = true;
                 webView.Settings.AllowFileAccess = true;
-                webView.Settings.AllowFileAccessFromFileURLs = true;
+                webView.Settings.AllowFileAccessFromFileURLs = false;
                 webView.Settings.AllowUniversalAccessFromFileURLs = false;
                 webView.Settings.BuiltInZoomControls = true;
                 webView.Settings.DisplayZoomControls = false;
