@@ -161,9 +161,7 @@ namespace Gardaria.WordHub.Android.Fragments
             _view?.Dispose();
             _view = null;
 
-            // The handler is removed before the null-conditional dispose, so this line throws if
-            // OnCreateView never set the avatar view.
-            _avatarView.Click -= AvatarView_Click;
+            if (_avatarView != null) _avatarView.Click -= AvatarView_Click;
             _avatarView?.Dispose();
             _avatarView = null;
 
