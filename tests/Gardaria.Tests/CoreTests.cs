@@ -134,6 +134,22 @@ namespace Gardaria.Tests
         }
 
         [Fact]
+        public async Task Points_AfterAFailedSyncTheNextSyncSendsEachPointOnce()
+        {
+            var player = Player(7, "Ann").Replace("{", "{\"GMPoints\":10,\"GMStat\":\"{}\",");
+            Server.Reply("login", player);
+            Assert.True(await Auth.SignIn("ann@example.com", "secret"));
+            Assert.False(await Infrastructure.GameManager.UpdateCurrentPlayer(5));
+            Assert.Equal(15, Auth.CurrentPlayerInfo.Points);
+
+            Server.Reply("player/get", player);
+            Server.Replies["player/update"] = c => player.Replace("10", c.Form["GMPoints"]);
+            Assert.True(await Infrastructure.GameManager.UpdateCurrentPlayer(3));
+            Assert.Equal("18", Server.Last("player/update").Form["GMPoints"]);
+            Assert.Equal(18, Auth.CurrentPlayerInfo.Points);
+        }
+
+        [Fact]
         public async Task Pro_APremiumCodeThatDoesNotFitThePlayerLeavesHimNotPro()
         {
             await SignIn(7, premium: 1234);
