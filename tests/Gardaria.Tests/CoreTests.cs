@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Gardaria.Connect;
+using Gardaria.Connect.Responses;
 using Gardaria.Core;
 using Gardaria.Core.Messages;
 using Gardaria.Games.WordHub.Connect.Connect;
@@ -147,6 +148,22 @@ namespace Gardaria.Tests
             Assert.True(await Infrastructure.GameManager.UpdateCurrentPlayer(3));
             Assert.Equal("18", Server.Last("player/update").Form["GMPoints"]);
             Assert.Equal(18, Auth.CurrentPlayerInfo.Points);
+        }
+
+        [Fact]
+        public async Task Games_AnArchivedRoundWithNoWordsFoundStillEndsTheUpdate()
+        {
+            await SignIn(7);
+            Storage.Put("OfflineGameArchive", new List<OfflineGameArchive.OfflineGame> { new OfflineGameArchive.OfflineGame { SeedWord = "stone", Answers = 3, Lang = "en" } });
+            Storage.PutBool("HasOfflineGameArchive", true);
+            Server.Reply("wordhub/endGame", "null");
+            Server.Reply("wordhub/getLastRoundStat", "{\"wordsTotal\":3}");
+            SavedGame saved = null;
+            Infrastructure.GameManager.GamesUpdated += (s, e) => saved = (e.GameInfos as GameInfosWithStat)?.SavedGame ?? saved;
+            await Infrastructure.GameManager.UpdateGames(new GameInfosWithStat());
+            await Until(() => saved != null);
+            Assert.Equal((0, 3), (saved.Found, saved.Total));
+            Assert.Equal("stone", Server.Last("wordhub/endGame").Form["seed"]);
         }
 
         [Fact]
