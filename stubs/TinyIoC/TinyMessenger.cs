@@ -1,6 +1,6 @@
 // Stand-in for the TinyMessenger hub library: written from this project's callers.
 // Message base classes, the subscription token and a hub implementing ITinyMessengerHub
-// (declared with the other interfaces in 002_GardariaCore/src/TinyMessenger/mobilecore.cs).
+// (declared with the other interfaces in Gardaria.Core/src/TinyMessenger/mobilecore.cs).
 
 using System;
 using System.Collections.Generic;

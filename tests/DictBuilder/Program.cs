@@ -1,9 +1,9 @@
 // Builds MobiDic's sample offline dictionary from a text file, in the format the app's DbContext reads:
 // GlobalIndex(Word, Id, IsHeadWord, HeadWord, WordA) maps each word (WordA: lower case, no diacritics) to its
 // entry id; Word(Txt) row n holds entries 64(n-1)+1..64n joined by tabs, GZip-compressed, AES-encrypted, Base64.
-// usage (from the repository root): dotnet run --project tests/DictBuilder [tests/DictBuilder/dict.txt] [004_Gardaria/Assets/Dict.db3]
+// usage (from the repository root): dotnet run --project tests/DictBuilder [tests/DictBuilder/dict.txt] [Gardaria.MobiDic.Droid/Assets/Dict.db3]
 // With "book" first it builds MobileBook's sample book instead (see Book below):
-//   dotnet run --project tests/DictBuilder book [tests/DictBuilder/book.txt] [006_Gardaria/Resources/drawable/dict.db3]
+//   dotnet run --project tests/DictBuilder book [tests/DictBuilder/book.txt] [Gardaria.MobileBook.Droid/Resources/drawable/dict.db3]
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -24,7 +24,7 @@ namespace DictBuilder
             if (args.Length > 0 && args[0] == "book")
                 return Book(args.Skip(1).ToArray());
             var source = args.Length > 0 ? args[0] : "tests/DictBuilder/dict.txt";
-            var target = args.Length > 1 ? args[1] : "004_Gardaria/Assets/Dict.db3";
+            var target = args.Length > 1 ? args[1] : "Gardaria.MobiDic.Droid/Assets/Dict.db3";
             var entries = File.ReadAllLines(source).Where(l => l.Trim().Length > 0 && !l.StartsWith("#"))
                 .Select(l => l.Split('|', 3)).ToList();
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(target)));
@@ -62,7 +62,7 @@ namespace DictBuilder
         static int Book(string[] args)
         {
             var source = args.Length > 0 ? args[0] : "tests/DictBuilder/book.txt";
-            var target = args.Length > 1 ? args[1] : "006_Gardaria/Resources/drawable/dict.db3";
+            var target = args.Length > 1 ? args[1] : "Gardaria.MobileBook.Droid/Resources/drawable/dict.db3";
             var articles = File.ReadAllLines(source).Where(l => l.Trim().Length > 0 && !l.StartsWith("#"))
                 .Select(l => l.Split('|', 3).Select(f => f.Trim()).ToArray()).ToList();
             File.Delete(target);

@@ -16,7 +16,7 @@ namespace Gardaria.Tests
     /// </summary>
     public class MobiDicTests
     {
-        private static readonly string App = Apps.Bin("004_Gardaria", "Gardaria.MobiDic.Droid.dll");
+        private static readonly string App = Apps.Bin("Gardaria.MobiDic.Droid", "Gardaria.MobiDic.Droid.dll");
 
         /// <summary>The screens printed after each command, the first one being the start.</summary>
         private static string[] Run(params string[] commands) => RunIn(Apps.NewDataDir(), commands);

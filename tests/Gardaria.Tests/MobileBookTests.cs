@@ -9,7 +9,7 @@ namespace Gardaria.Tests
     /// </summary>
     public class MobileBookTests
     {
-        private static readonly string App = Apps.Bin("006_Gardaria", "Gardaria.MobileBook.Droid.dll");
+        private static readonly string App = Apps.Bin("Gardaria.MobileBook.Droid", "Gardaria.MobileBook.Droid.dll");
 
         private const string Contents = "\"Complete English Grammar Rules Search the book... Contents Nouns Pronouns Verbs Adjectives Adverbs";
         private const string Nouns = "\"Nouns A noun is a word that names a person";

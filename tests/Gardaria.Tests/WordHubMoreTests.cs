@@ -14,7 +14,7 @@ namespace Gardaria.Tests
     /// </summary>
     public class WordHubMoreTests : IClassFixture<GameServerProcess>
     {
-        private static readonly string App = Apps.Bin("008_Gardaria", "Gardaria.WordHub.dll");
+        private static readonly string App = Apps.Bin("Gardaria.WordHub", "Gardaria.WordHub.dll");
         private static readonly HttpClient Http = new HttpClient();
         private readonly GameServerProcess _server;
 

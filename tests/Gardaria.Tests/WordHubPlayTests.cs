@@ -16,7 +16,7 @@ namespace Gardaria.Tests
     /// </summary>
     public class WordHubPlayTests : IClassFixture<GameServerProcess>
     {
-        private static readonly string App = Apps.Bin("008_Gardaria", "Gardaria.WordHub.dll");
+        private static readonly string App = Apps.Bin("Gardaria.WordHub", "Gardaria.WordHub.dll");
         private static readonly HttpClient Http = new HttpClient();
         private static readonly int[] ScoreByLength = { 0, 0, 0, 2, 3, 5, 8, 13, 21, 34, 55, 89 };
         private static readonly string[] WordList = File.ReadAllLines(Path.Combine(Apps.Root, "stubs", "GameServer", "words", "en.txt"))

@@ -13,7 +13,7 @@ namespace Gardaria.Tests
     /// </summary>
     public class WordHubTests : IClassFixture<GameServerProcess>
     {
-        private static readonly string App = Apps.Bin("008_Gardaria", "Gardaria.WordHub.dll");
+        private static readonly string App = Apps.Bin("Gardaria.WordHub", "Gardaria.WordHub.dll");
         private readonly GameServerProcess _server;
 
         public WordHubTests(GameServerProcess server)
