@@ -43,40 +43,45 @@ namespace Gardaria.Core
 			// Keeps one entry per unfinished game: a matching unfinished entry is taken out and
 			// merged, so replays of a paused game add time instead of duplicating it.
 			sendLock.Wait();
-			try {
-			List<OfflineGame> archive = Storage.Get("OfflineGameArchive", new List<OfflineGame>());
-
-			OfflineGame offlineGame = null;
-			for (int i = 0; i < archive.Count; i++)
+			try
 			{
-				if (!archive[i].Finished && archive[i].IsUntimed == isUntimed && archive[i].SeedWord == seedWord.Word)
+				List<OfflineGame> archive = Storage.Get("OfflineGameArchive", new List<OfflineGame>());
+
+				OfflineGame offlineGame = null;
+				for (int i = 0; i < archive.Count; i++)
 				{
-					// Entries saved without a language are treated as English.
-					if (archive[i].Lang == lang || (archive[i].Lang == null && lang == "en"))
+					if (!archive[i].Finished && archive[i].IsUntimed == isUntimed && archive[i].SeedWord == seedWord.Word)
 					{
-						offlineGame = archive[i];
-						archive.RemoveAt(i);
-						break;
+						// Entries saved without a language are treated as English.
+						if (archive[i].Lang == lang || (archive[i].Lang == null && lang == "en"))
+						{
+							offlineGame = archive[i];
+							archive.RemoveAt(i);
+							break;
+						}
 					}
 				}
-			}
 		
-			offlineGame = offlineGame ?? new OfflineGame(){ Lang = lang };
-			offlineGame.Finished = finished;
-			offlineGame.IsUntimed = isUntimed;
-			offlineGame.SeedWord = seedWord.Word;
-			offlineGame.FoundWords = foundWords;
-			// Time is accumulated across sessions of the same game, while the found words are
-			// replaced with the latest list.
-			offlineGame.ElapsedTime += elapsedSecond;
-			offlineGame.Answers = seedWord.Answers.Length;
-			offlineGame.Lang = offlineGame.Lang ?? lang;
-			// The newest game goes to the front, so it is sent first.
-			archive.Insert(0, offlineGame);
+				offlineGame = offlineGame ?? new OfflineGame(){ Lang = lang };
+				offlineGame.Finished = finished;
+				offlineGame.IsUntimed = isUntimed;
+				offlineGame.SeedWord = seedWord.Word;
+				offlineGame.FoundWords = foundWords;
+				// Time is accumulated across sessions of the same game, while the found words are
+				// replaced with the latest list.
+				offlineGame.ElapsedTime += elapsedSecond;
+				offlineGame.Answers = seedWord.Answers.Length;
+				offlineGame.Lang = offlineGame.Lang ?? lang;
+				// The newest game goes to the front, so it is sent first.
+				archive.Insert(0, offlineGame);
 
-			Storage.Put("OfflineGameArchive", archive);
-			Storage.PutBool("HasOfflineGameArchive", true);
-			} finally { sendLock.Release(); }
+				Storage.Put("OfflineGameArchive", archive);
+				Storage.PutBool("HasOfflineGameArchive", true);
+			}
+			finally
+			{
+				sendLock.Release();
+			}
 
 			// Uploading starts right away in the background; a failure leaves the games stored for
 			// a later SendArchive call.
@@ -87,10 +92,15 @@ namespace Gardaria.Core
 		public async Task<bool> SendArchive()
 		{
 			await sendLock.WaitAsync().ConfigureAwait(false);
-			try {
-         var archive = Storage.Get<List<OfflineGame>>("OfflineGameArchive", null);
-			return await Task.Run(() => SendArchive(archive)).ConfigureAwait(false);
-			} finally { sendLock.Release(); }
+			try
+			{
+				var archive = Storage.Get<List<OfflineGame>>("OfflineGameArchive", null);
+				return await Task.Run(() => SendArchive(archive)).ConfigureAwait(false);
+			}
+			finally
+			{
+				sendLock.Release();
+			}
 		}
 
 		private async Task<bool> SendArchive(List<OfflineGame> archive)
