@@ -1,5 +1,5 @@
 using Gardaria.Connect.Responses;
-using JsonResponse = Newtonsoft.Json.JsonPropertyAttribute;
+using Newtonsoft.Json;
 
 namespace Gardaria.Games.WordHub.Connect.Responses
 {
@@ -8,7 +8,7 @@ namespace Gardaria.Games.WordHub.Connect.Responses
     /// </summary>
     public class WordHubGame : WordHubRound
     {
-        [JsonResponse("player")]
+        [JsonProperty("player")]
         public MyPlayerInfo Player { get; set; }
     }
 }

@@ -1,5 +1,5 @@
 using Gardaria.Connect.Responses;
-using JsonResponse = Newtonsoft.Json.JsonPropertyAttribute;
+using Newtonsoft.Json;
 
 namespace Gardaria.Games.WordHub.Connect.Responses
 {
@@ -8,10 +8,10 @@ namespace Gardaria.Games.WordHub.Connect.Responses
     /// </summary>
     public class WordHubRound : Response
     {
-        [JsonResponse("game")]
+        [JsonProperty("game")]
         public GameInfo GameInfo { get; set; }
 
-        [JsonResponse("seed")]
+        [JsonProperty("seed")]
         public string[] Seed { get; set; }
     }
 }

@@ -1,5 +1,5 @@
 using Gardaria.Connect.Responses;
-using JsonResponse = Newtonsoft.Json.JsonPropertyAttribute;
+using Newtonsoft.Json;
 
 
 namespace Gardaria.Games.WordHub.Connect.WordHub.Responses
@@ -9,19 +9,19 @@ namespace Gardaria.Games.WordHub.Connect.WordHub.Responses
     /// </summary>
     public class WordHubLastRound : Response
     {
-        [JsonResponse("seed")]
+        [JsonProperty("seed")]
         public string Seed { get; set; }
 
-        [JsonResponse("wordsTotal")]
+        [JsonProperty("wordsTotal")]
         public int WordsTotal { get; set; }
 
         /// <summary>
         /// Words the player had already found when the round was left.
         /// </summary>
-        [JsonResponse("wordsFound")]
+        [JsonProperty("wordsFound")]
         public string[] WordsFound { get; set; }
 
-        [JsonResponse("lang")]
+        [JsonProperty("lang")]
         public string Lang { get; set; }
     }
 }
