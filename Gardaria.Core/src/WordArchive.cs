@@ -117,7 +117,7 @@ namespace Gardaria.Core
             {
                 // Compares only each entry's first string, ignoring case; returns the 1-based
                 // level of the first match.
-                if (_archive[i].Any(s1 => word.Equals(s1[0], StringComparison.OrdinalIgnoreCase)))
+                if (_archive[i].Any(entry => word.Equals(entry[0], StringComparison.OrdinalIgnoreCase)))
                     return i + 1;
             }
 

@@ -9,7 +9,7 @@ namespace Gardaria.Commons
     public class HashTable<TKey, TValue>
     {
         private object lockObj = new object();
-        private Dictionary<TKey, TValue> hashset = new Dictionary<TKey, TValue>();
+        private Dictionary<TKey, TValue> dictionary = new Dictionary<TKey, TValue>();
 
         /// <summary>
         /// Inserts or overwrites; an existing key is replaced rather than throwing.
@@ -18,12 +18,12 @@ namespace Gardaria.Commons
         {
             lock (lockObj)
             {
-                if (hashset.ContainsKey(key))
+                if (dictionary.ContainsKey(key))
                 {
-                    hashset[key] = value;
+                    dictionary[key] = value;
                     return;
                 }
-                hashset.Add(key, value);
+                dictionary.Add(key, value);
             }
         }
 
@@ -33,22 +33,22 @@ namespace Gardaria.Commons
         /// </summary>
         public TValue Get(TKey key)
         {
-            var o = default(TValue);
+            var value = default(TValue);
             lock (lockObj)
             {
-                if (hashset.ContainsKey(key))
+                if (dictionary.ContainsKey(key))
                 {
-                    o = hashset[key];
+                    value = dictionary[key];
                 }
             }
-            return o;
+            return value;
         }
 
         public void Remove(TKey key)
         {
             lock (lockObj)
             {
-                hashset.Remove(key);
+                dictionary.Remove(key);
             }
         }
     }

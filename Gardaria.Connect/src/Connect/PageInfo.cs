@@ -181,8 +181,8 @@ namespace Gardaria.Connect
             while ((reEncoding = new Regex("\\%[A-Fa-f0-9]{2}")).IsMatch(unescaped))
             {
                 var m = reEncoding.Match(unescaped);
-                var key = Byte.Parse(m.Value.Substring(1), NumberStyles.HexNumber);
-                var bytes = new[] { key };
+                var byteValue = Byte.Parse(m.Value.Substring(1), NumberStyles.HexNumber);
+                var bytes = new[] { byteValue };
                 var repl = Encoding.GetEncoding("Windows-1252").GetString(bytes, 0, bytes.Length);
                 unescaped = unescaped.Substring(0, m.Index) + repl + unescaped.Substring(m.Index + m.Length);
             }

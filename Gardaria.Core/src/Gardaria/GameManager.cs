@@ -326,8 +326,8 @@ namespace Gardaria
 			// Only a successful response carrying stats is cached as the latest snapshot. Any
 			// other result falls back to that snapshot, using fresh games and invitations when
 			// some arrived.
-			var gameInfo = gameInfos as GameInfosWithStat;
-			if (gameInfo != null && !gameInfos.IsError)
+			var gameInfosWithStat = gameInfos as GameInfosWithStat;
+			if (gameInfosWithStat != null && !gameInfos.IsError)
 			{
 				await Infrastructure.Storage.PutAsync("LatestGameInfos", Newtonsoft.Json.JsonConvert.SerializeObject(gameInfos));
 				// After offline games are archived to the server, the saved-game summary is
@@ -339,7 +339,7 @@ namespace Gardaria
 						var lastRoundStat = await WordHubGaming.GetLastRoundStat(true, AppEnvironment.PlayerData.CurrentLanguage.PrefferedGameLang);
 						if (lastRoundStat != null)
 						{
-							gameInfo.SavedGame = new SavedGame
+							gameInfosWithStat.SavedGame = new SavedGame
 							{
 								Created = DateTime.UtcNow,
 								Total = lastRoundStat.WordsTotal,
@@ -347,17 +347,17 @@ namespace Gardaria
 							};
 						}
 						else
-							gameInfo.SavedGame = null;
+							gameInfosWithStat.SavedGame = null;
 					}
 				}
 				await UpdateCurrentPlayer(0);
 			}
 			else
 			{
-				var medGameInfosJson = Infrastructure.Storage.Get("LatestGameInfos");
-				if (!string.IsNullOrWhiteSpace(medGameInfosJson))
+				var latestGameInfosJson = Infrastructure.Storage.Get("LatestGameInfos");
+				if (!string.IsNullOrWhiteSpace(latestGameInfosJson))
 				{
-					var savedGameInfos = Newtonsoft.Json.JsonConvert.DeserializeObject<GameInfosWithStat>(medGameInfosJson, new Newtonsoft.Json.JsonSerializerSettings()
+					var savedGameInfos = Newtonsoft.Json.JsonConvert.DeserializeObject<GameInfosWithStat>(latestGameInfosJson, new Newtonsoft.Json.JsonSerializerSettings()
 						{
 							NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore
 						});
@@ -376,14 +376,14 @@ namespace Gardaria
 					gameInfos = savedGameInfos;
 				}
 			}
-			gameInfo = gameInfos as GameInfosWithStat;
+			gameInfosWithStat = gameInfos as GameInfosWithStat;
 			// A missing or undated saved game is filled from the per-language stored value, if one
 			// exists.
-			if (gameInfo != null && (gameInfo.SavedGame == null || gameInfo.SavedGame.Created == null))
+			if (gameInfosWithStat != null && (gameInfosWithStat.SavedGame == null || gameInfosWithStat.SavedGame.Created == null))
 			{
 				var savedGame = await Infrastructure.Storage.GetAsync<SavedGame>(StorageKeys.SavedGames(AppEnvironment.PlayerData.CurrentLanguage.PrefferedGameLang));
 				if (savedGame != null)
-					gameInfo.SavedGame = savedGame;
+					gameInfosWithStat.SavedGame = savedGame;
 			}
 
 			return gameInfos;
@@ -612,16 +612,16 @@ namespace Gardaria
 			var offlineResult = Infrastructure.AuthorizationManager.CurrentPlayerInfo != null ? await WordHubGaming.GetLastRoundStat(isUntimed, lang) : null;
 			if (offlineResult == null || offlineResult.WordsFound == null)
 			{
-				var r = Infrastructure.Storage.Get<RoundResult>(StorageKeys.RoundResult(lang));
+				var storedResult = Infrastructure.Storage.Get<RoundResult>(StorageKeys.RoundResult(lang));
 				// Stored results without a language are treated as English.
-				if (r != null && String.IsNullOrWhiteSpace(r.Lang))
-					r.Lang = "en";
-				return r;
+				if (storedResult != null && String.IsNullOrWhiteSpace(storedResult.Lang))
+					storedResult.Lang = "en";
+				return storedResult;
 			}
-			var savedRound = Infrastructure.Storage.Get<SeedWord>(StorageKeys.SeedWord(lang));
+			var savedSeedWord = Infrastructure.Storage.Get<SeedWord>(StorageKeys.SeedWord(lang));
 			// Stores the seed word again whenever the stored one differs from the server's seed,
 			// so the resumed round matches the returned words.
-			if (savedRound == null || savedRound.Word != offlineResult.Seed)
+			if (savedSeedWord == null || savedSeedWord.Word != offlineResult.Seed)
 				Infrastructure.Storage.Put(StorageKeys.SeedWord(lang), new SeedWord(offlineResult.Seed, null));
 			// Splits the found words into three tiers, capped at about a third and two thirds of
 			// the total, then weights them 1, 2 and 3. With 12 found of 30 total, medium is

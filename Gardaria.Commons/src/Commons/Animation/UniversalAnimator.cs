@@ -76,9 +76,9 @@ namespace Gardaria.Commons.Animation
                 // Clamps toward _endValue from whichever side the animation approaches it.
                 value = _endValue >= CurrentValue ? Math.Min(value, _endValue) : Math.Max(value, _endValue);
 
-                foreach (var i in _listeners.ToList())
+                foreach (var listener in _listeners.ToList())
                 {
-                    i.Invoke(value);
+                    listener.Invoke(value);
                 }
 
                 if (_elapsed <= _duration)
@@ -94,11 +94,11 @@ namespace Gardaria.Commons.Animation
             // Reached when the duration has passed or after Stop; IsRunning is cleared here, so
             // Start can run the animation again.
             IsRunning = false;
-            foreach (var i in _endListeners.ToList())
+            foreach (var endListener in _endListeners.ToList())
             {
-                if (i != null)
+                if (endListener != null)
                 {
-                    i.Invoke();
+                    endListener.Invoke();
                 }
             }
         }
