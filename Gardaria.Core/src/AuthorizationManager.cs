@@ -66,7 +66,7 @@ namespace Gardaria.Core
 				// Reference comparison, so assigning the same instance again neither writes
 				// Storage nor raises change notifications; an equal but different instance still
 				// does.
-				if ((object)_currentPlayerInfo == (object)value)
+				if (_currentPlayerInfo == value)
 					return;
 
 				// Persisted before the field changes so listeners reacting to the notification
@@ -113,7 +113,7 @@ namespace Gardaria.Core
 
 			// Only bits set in the new flags and absent from the old ones count as new; e.g. old
 			// 0b0101 and new 0b0111 gives 0b0010. Lost flags are never reported.
-			Achievements newAchievements = 0;
+			Achievements newAchievements = Achievements.None;
 
 			if (CurrentPlayerInfo.Statistics != null)
 			{
@@ -128,7 +128,7 @@ namespace Gardaria.Core
 			TinyIoCContainer.Messenger.PublishAsync(new CurrentPlayerUpdated(this));
 
 			//check for new achievements
-			if (newAchievements != 0 && NewAchievementsReceived != null)
+			if (newAchievements != Achievements.None && NewAchievementsReceived != null)
 				NewAchievementsReceived(this, new NewAchievementsEventArgs(newAchievements));
 		}
 
@@ -448,8 +448,7 @@ namespace Gardaria.Core
 			}
 
          CurrentPlayerInfo.PreferredGameLang = lang;
-			MyPlayerInfo info = await Authorization.GetUser(null);
-			Update(info);
+			Update(await Authorization.GetUser(null));
 
 			return true;
 		}

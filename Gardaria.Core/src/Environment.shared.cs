@@ -154,8 +154,7 @@ namespace Gardaria.Core
             // is empty.
             if (LastActivity != null && (DateTime.UtcNow - LastActivity.Value).TotalHours > 8)
             {
-                var unixLastActivity = (int)LastActivity.Value.GetUnixTimestamp();
-                activityBlock += unixLastActivity + "/";
+                activityBlock += (int)LastActivity.Value.GetUnixTimestamp() + "/";
             }
             else
             {

@@ -85,10 +85,9 @@ namespace Gardaria.Core
                 TinyIoCContainer.Messenger.PublishAsync(new PrefferedLangChangedMessage(this, lang));
             }
 
-            var current = CurrentLanguage;
             // Runs on every call, so server level values overwrite local ones. For an anonymous
             // player both become 1.
-            current.SetCurrentLevel(Infrastructure.AuthorizationManager.CurrentPlayerInfo?.CurrentLevel ?? 1, Infrastructure.AuthorizationManager.CurrentPlayerInfo?.AvailableLevel ?? 1);
+            CurrentLanguage.SetCurrentLevel(Infrastructure.AuthorizationManager.CurrentPlayerInfo?.CurrentLevel ?? 1, Infrastructure.AuthorizationManager.CurrentPlayerInfo?.AvailableLevel ?? 1);
         }
 
         public void RefreshPremiumStatus()

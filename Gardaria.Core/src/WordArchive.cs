@@ -82,8 +82,7 @@ namespace Gardaria.Core
             // Answers are fetched only when missing; the same object is changed and returned.
             if (seedWord != null && !seedWord.HasAnswers)
             {
-                var answers = await TinyIoCContainer.Current.Resolve<WordHubGaming>().GetAnswers(lang, seedWord.Word);
-                seedWord.Answers = answers;
+                seedWord.Answers = await TinyIoCContainer.Current.Resolve<WordHubGaming>().GetAnswers(lang, seedWord.Word);
             }
             return seedWord;
         }

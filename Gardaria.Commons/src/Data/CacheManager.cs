@@ -47,8 +47,7 @@ namespace Gardaria.Data
         /// </summary>
         public void Add<T>(int id, T entity)
         {
-            var t = typeof(T);
-            GetObjects(t)[id] = entity;
+            GetObjects(typeof(T))[id] = entity;
         }
 
         /// <summary>

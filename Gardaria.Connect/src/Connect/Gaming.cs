@@ -22,8 +22,7 @@ namespace Gardaria.Connect
             if (stat != null)
             {
                 // The stat object is sent as a JSON string inside a single form field.
-                string statStr = JsonConvert.SerializeObject(stat);
-                parameters.Add("GMStat", statStr);
+                parameters.Add("GMStat", JsonConvert.SerializeObject(stat));
             }
             return Request<PlayerInfo>("player/update", parameters);
         }

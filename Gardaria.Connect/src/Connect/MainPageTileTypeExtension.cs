@@ -39,8 +39,7 @@ namespace Gardaria.Connect
             var enumValues = new List<MainPageTileType>();
             // Backing fields of an enum also appear here; the TryParse filter keeps only the named
             // members.
-            IEnumerable<FieldInfo> fieldInfos = e.GetType().GetRuntimeFields();
-            foreach (FieldInfo fieldInfo in fieldInfos)
+            foreach (FieldInfo fieldInfo in e.GetType().GetRuntimeFields())
             {
                 MainPageTileType enumValue;
                 if (Enum.TryParse<MainPageTileType>(fieldInfo.Name, false, out enumValue))

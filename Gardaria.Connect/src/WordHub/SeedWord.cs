@@ -28,8 +28,7 @@ namespace Gardaria.WordHub
 
         public void AddAnswers(string wordsString)
         {
-            string[] words = wordsString.Split(',');
-            Answers = words;
+            Answers = wordsString.Split(',');
         }
 
         [DataMember]

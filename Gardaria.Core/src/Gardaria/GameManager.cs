@@ -107,8 +107,7 @@ namespace Gardaria
 
 		public async Task<PlayerInfo> GetPlayerInfoById(int id)
 		{
-			var playerInfo = await GameConnect.GetPlayerInfo(id);
-			return AttachPlayerInfo(playerInfo);
+			return AttachPlayerInfo(await GameConnect.GetPlayerInfo(id));
 		}
 
 		public PlayerInfo AttachPlayerInfo(PlayerInfo updatedInfo)
@@ -530,8 +529,7 @@ namespace Gardaria
 			{
 				// With no signed-in player, points only build up under a separate key and nothing
 				// is sent.
-				int points = storage.GetInt("NotRegistred_Points", 0) + addPoints;
-				storage.PutInt("NotRegistred_Points", points);
+				storage.PutInt("NotRegistred_Points", storage.GetInt("NotRegistred_Points", 0) + addPoints);
 			}
 			return true;
 		}
@@ -554,8 +552,7 @@ namespace Gardaria
 				var gameInfo = result.GameInfo;
 				if (result.Player != null)
 				{
-					var newerMyPlayerInfo = result.Player;
-					AuthorizationManager.Update(newerMyPlayerInfo);
+					AuthorizationManager.Update(result.Player);
 				}
 				OnGameUpdated(gameInfo);
 				return true;

@@ -42,8 +42,7 @@ namespace Gardaria.Commons.Storage
         /// </summary>
         public string Get(string key, string defaultValue)
         {
-            var result = Get(key);
-            return result ?? defaultValue;
+            return Get(key) ?? defaultValue;
         }
 
         public bool HasKey(string key)
@@ -100,30 +99,26 @@ namespace Gardaria.Commons.Storage
         /// </summary>
         public void Put<T>(string key, T value)
         {
-            var valString = SerializeObject(value);
-            Put(key, valString);
+            Put(key, SerializeObject(value));
         }
 
         public void PutDateTime(string key, DateTime value)
         {
             // Round-trip "o" format keeps the DateTime kind and full precision for GetDateTime to
             // parse.
-            var valString = value.ToString("o");
-            Put(key, valString);
+            Put(key, value.ToString("o"));
         }
 
         public void PutInt(string key, int value)
         {
-            var valString = value.ToString();
-            Put(key, valString);
+            Put(key, value.ToString());
         }
 
         public void PutBool(string key, bool value)
         {
             // Booleans are stored as "1" or "0"; the readers treat anything other than "1" as
             // false.
-            var valString = value? "1" : "0";
-            Put(key, valString);
+            Put(key, value? "1" : "0");
         }
         /// <summary>
         /// If type is null, uses the runtime type of the value instead.
@@ -136,8 +131,7 @@ namespace Gardaria.Commons.Storage
                 // null.
                 type = value.GetType();
             }
-            var valString = SerializeObject(value, type);
-            Put(key, valString);
+            Put(key, SerializeObject(value, type));
         }
 
         public async Task<T> GetAsync<T>(string key)

@@ -53,7 +53,7 @@ namespace Gardaria.Connect.Responses
         public Achievements Update(PlayerInfo playerInfo)
         {
             // Always stays None, so callers of Update never receive any achievement flags.
-            Achievements achiv = 0;
+            Achievements achiv = Achievements.None;
             AvatarNumber = playerInfo.AvatarNumber;
             Name = playerInfo.Name;
             Rank = playerInfo.Rank;

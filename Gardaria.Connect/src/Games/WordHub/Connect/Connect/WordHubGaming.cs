@@ -13,8 +13,7 @@ namespace Gardaria.Games.WordHub.Connect.Connect
         public GameInfosWithStat GetGames(string raw)
         {
             // Null fields in the payload are skipped instead of overwriting defaults.
-            var gameInfos = JsonConvert.DeserializeObject<GameInfosWithStat>(raw, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
-            return gameInfos;
+            return JsonConvert.DeserializeObject<GameInfosWithStat>(raw, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
         }
 
         public Task<GameInfosWithStat> GetGames(int fromId = 0, int limit = 100)
@@ -165,9 +164,7 @@ namespace Gardaria.Games.WordHub.Connect.Connect
             {
                 parameters["untimed"] = "1";
             }
-            var lastRoundStatData = await Request<WordHubLastRound>("wordhub/getLastRoundStat", parameters);
-
-            return lastRoundStatData;
+            return await Request<WordHubLastRound>("wordhub/getLastRoundStat", parameters);
         }
 
         public async Task<bool> EndOfflineGame(string seed, TimeSpan roundTime, string[] wordsFound, int wordsTotal, bool isUntimed, bool finished, string lang)
