@@ -91,10 +91,10 @@ namespace Gardaria
             }
             else
             {
-                var url2 = GardariaResources.Current.GetString("twitter_tweet_url", message);
+                var tweetUrl = GardariaResources.Current.GetString("twitter_tweet_url", message);
 
                 var intent = new Intent(Intent.ActionView);
-                intent.SetData(Uri.Parse(url2));
+                intent.SetData(Uri.Parse(tweetUrl));
                 GardariaAndroidEnvironment.Activity.StartActivity(intent);
             }
             // Reported as successful once the intent starts; whether the tweet was posted is
@@ -186,12 +186,9 @@ namespace Gardaria
             GardariaAndroidEnvironment.ApplicationContext.StartActivity(intent);
         }
 
-        /// <summary>
-        /// The first parameter is the request code despite its name.
-        /// </summary>
-        public void OnActivityResult(int resultCode, Android.App.Result result, Intent data)
+        public void OnActivityResult(int requestCode, Android.App.Result result, Intent data)
         {
-            if (resultCode == AndroidAuthorizationManager.RequestCodeGoogleSharing)
+            if (requestCode == AndroidAuthorizationManager.RequestCodeGoogleSharing)
             {
                 OnSharingCompleted(SocialNetworks.Google, result != Android.App.Result.Canceled, _lastTag);
             }

@@ -77,9 +77,7 @@ namespace Gardaria.CommonShared {
 
                 if(memberExpression.Expression != null) {
                     var instanceToExpression = (Func<object>)Expression.Lambda(memberExpression.Expression).Compile();
-                    var sss = instanceToExpression();
-
-                    info.Instance = ((INotifyPropertyChanged)sss);
+                    info.Instance = (INotifyPropertyChanged)instanceToExpression();
                 }
             }
 

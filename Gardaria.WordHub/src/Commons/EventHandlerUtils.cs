@@ -10,9 +10,9 @@ namespace Gardaria.Commons {
             TDelegate handler = null;
 
             handler = converter((s, e) => {
-                var s1 = subs_weak_ref.Target as S;
-                if(s1 != null) {
-                    action(s1, e);
+                var subscriber = subs_weak_ref.Target as S;
+                if(subscriber != null) {
+                    action(subscriber, e);
                 } else {
                     remove(handler);
                     handler = null;
@@ -33,9 +33,9 @@ namespace Gardaria.Commons {
             TDelegate handler = null;
 
             handler = converter((s, e) => {
-                var s1 = subs_weak_ref.Target as S;
-                if(s1 != null) {
-                    action(s1, e);
+                var subscriber = subs_weak_ref.Target as S;
+                if(subscriber != null) {
+                    action(subscriber, e);
                 } else {
                     remove(handler);
                     handler = null;

@@ -57,14 +57,14 @@ namespace Gardaria.Games
         public static void ShareGameResult(this ITinyMessengerHub messenger, object sender, SocialNetworks socialNetwork, GameInfo game)
         {
             var backUrl = AuthorizationManager.CurrentPlayerInfo == null ? GardariaResources.Current.GetString("app_url") : GardariaResources.Current.GetString("app_player_url");
-            int res = 0;
+            int totalScore = 0;
             if (game?.Rounds != null)
             {
                 // Null rounds and rounds without a result count as zero. A game with rounds
                 // scoring 30, null and 45 shares 75.
-                res = game.Rounds.Sum(gameRound => gameRound?.MyResult?.Score ?? 0);
+                totalScore = game.Rounds.Sum(gameRound => gameRound?.MyResult?.Score ?? 0);
             }
-            var text = GardariaResources.Current.GetString("sharing_game", res);
+            var text = GardariaResources.Current.GetString("sharing_game", totalScore);
             var message = new ShareEventMessage(sender, socialNetwork)
             {
                 BackUrl = backUrl,

@@ -51,16 +51,14 @@ namespace SplashScreen
                 // data, so the receiver can read it either way.
                 if (Intent.Data != null)
                 {
-                    var pageUri = Intent.Data.ToString();
-                    mainIntent.PutExtra("Data", pageUri);
+                    mainIntent.PutExtra("Data", Intent.Data.ToString());
                     mainIntent.SetData(Intent.Data);
                 }
                 // Extras such as push payloads are copied as a whole; a null bundle is skipped
                 // because there is nothing to forward.
                 if (Intent.Extras != null)
                 {
-                    var extras = Intent.Extras;
-                    mainIntent.PutExtras(extras);
+                    mainIntent.PutExtras(Intent.Extras);
                 }
                 // ClearTop makes an already running MainActivity come to the top instead of
                 // stacking another copy.

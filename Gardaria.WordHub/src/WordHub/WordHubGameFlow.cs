@@ -38,7 +38,7 @@ namespace Gardaria.WordHub
             ViewManager.ViewShow += (sender, args) => CurrentViewModel = args.View?.ViewModel;
             TinyIoCContainer.Messenger.Subscribe<ErrorMessage>(OnError);
             TinyIoCContainer.Messenger.Subscribe<SignInCompletedMessage>(OnSignInCompleted);
-            TinyIoCContainer.Messenger.Subscribe<SignOutCompletedMessage>(message => DeviceHelper(() => Show<MainMenuViewModel>()));
+            TinyIoCContainer.Messenger.Subscribe<SignOutCompletedMessage>(message => RunOnUiThread(() => Show<MainMenuViewModel>()));
             TinyIoCContainer.Messenger.Subscribe<ShareCompletedMessage>(OnShareCompleted);
         }
 
@@ -192,7 +192,7 @@ namespace Gardaria.WordHub
             if (status.Success)
             {
                 if (!status.Restored)
-                    DeviceHelper(() => Show<GameMenuViewModel>());
+                    RunOnUiThread(() => Show<GameMenuViewModel>());
             }
             else if (status.NoInternet)
                 OnMessage(GardariaResources.Current.GetString("error_no_internet"));
@@ -340,13 +340,13 @@ namespace Gardaria.WordHub
                     _rateUsReminder.GameOver(gameInfo.WinnerId == Infrastructure.AuthorizationManager.CurrentPlayerInfo?.Id, false);
                 if (!sent)
                 {
-                    DeviceHelper(() => ShowGameInfo(SelectedGame));
+                    RunOnUiThread(() => ShowGameInfo(SelectedGame));
                     return;
                 }
             }
             else if (!finished)
             {
-                DeviceHelper(ShowMenu);
+                RunOnUiThread(ShowMenu);
                 return;
             }
             else
@@ -357,7 +357,7 @@ namespace Gardaria.WordHub
             }
             var round = new GameRoundItemViewModel(GardariaResources.Current.GetString("game_round_over")) { Seed = seed.Word, TotalWords = seed.Answers.Length, Lang = result.Lang };
             round.Update(result, SelectedGame?.Rounds?.ElementAtOrDefault(result.RoundNumber - 1)?.OpponentResult, SelectedGame?.GameInfo?.IsCompleted ?? true, SelectedGame?.Id);
-            DeviceHelper(() => ShowRoundInfo(round));
+            RunOnUiThread(() => ShowRoundInfo(round));
             // The round's score adds to the player's points (kept aside while offline or without an account).
             await Infrastructure.GameManager.UpdateCurrentPlayer(result.Score);
         }
@@ -478,7 +478,7 @@ namespace Gardaria.WordHub
                 return;
             }
             var gameInfo = notification.GameId > 0 ? await Infrastructure.GameManager.GetGame(notification.GameId) : null;
-            DeviceHelper(() =>
+            RunOnUiThread(() =>
             {
                 if (gameInfo == null)
                 {
@@ -493,7 +493,7 @@ namespace Gardaria.WordHub
 
         #endregion
 
-        private static void DeviceHelper(Action action)
+        private static void RunOnUiThread(Action action)
         {
             Gardaria.CommonShared.DeviceHelper.RunOnUiThread(action);
         }

@@ -156,15 +156,15 @@ namespace Gardaria.WordHub
             {
                 // Takes the stack from the matched view up to the top; when clearing, the whole
                 // stack.
-                var startIndex = clearStack ? _viewsStack : _viewsStack.GetRange(i, _viewsStack.Count - i);
+                var viewsToUnload = clearStack ? _viewsStack : _viewsStack.GetRange(i, _viewsStack.Count - i);
                 // The view being shown is skipped, and failures from one view's unload do not stop
                 // the others.
-                for (var k = startIndex.Count - 1; k >= 0; k--) //skip the view being shown
+                for (var k = viewsToUnload.Count - 1; k >= 0; k--) //skip the view being shown
                 {
                     try
                     {
-                        if (startIndex[k] != view)
-                            startIndex[k].ViewUnloaded();
+                        if (viewsToUnload[k] != view)
+                            viewsToUnload[k].ViewUnloaded();
                     }
                     catch { }
                 }

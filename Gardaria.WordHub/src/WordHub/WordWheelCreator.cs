@@ -84,14 +84,14 @@ namespace Gardaria.WordHub
             randomizedWord = randomizedWord.ToUpper();
             if (_WordHubLetters == null)
             {
-                var llocation = width / 2;
-                var clocation = height / 2;
+                var centerX = width / 2;
+                var centerY = height / 2;
 
                 _WordHubLetters = new List<ILetter>();
                 var lettersCount = randomizedWord.Length;
                 // The first letter sits at the center and the rest share the circle, so 7 letters
                 // give 6 outer slots 60 degrees apart.
-                var corner = Math.PI * 2 / (lettersCount - 1); // angle between letters
+                var angleStep = Math.PI * 2 / (lettersCount - 1); // angle between letters
                 for (int i = 0; i < lettersCount; i++)
                 {
                     var letter = _view.CreateLetter(lettersCount < 7 ? i : _WordHubLettersMapping[i],
@@ -99,20 +99,20 @@ namespace Gardaria.WordHub
 
                     //calculate location
                     var distanceFromCenter = (width / 2) - (((width - (letterSize * 3)) / 4) + (letterSize * 0.5));
-                    var llloction = llocation - letterSize / 2;
-                    var clloction = clocation - letterSize / 2;
+                    var left = centerX - letterSize / 2;
+                    var top = centerY - letterSize / 2;
                     if (i == 0)
                     {
                         // Arguments pass the height-derived value first, as with the other
                         // letters.
-                        letter.SetXY(clloction, llloction);
+                        letter.SetXY(top, left);
                     }
                     else
                     {
-                        double y = Math.Cos((corner * i)) * distanceFromCenter;
-                        double x = Math.Sin((corner * i)) * distanceFromCenter;
+                        double y = Math.Cos((angleStep * i)) * distanceFromCenter;
+                        double x = Math.Sin((angleStep * i)) * distanceFromCenter;
 
-                        letter.SetXY(clloction - ((int)(x)), llloction - ((int)(y)));
+                        letter.SetXY(top - ((int)(x)), left - ((int)(y)));
                     }
 
                     // Char is read by Position, not by i, so the mapping decides which letter of

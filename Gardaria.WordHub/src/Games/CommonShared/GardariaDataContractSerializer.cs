@@ -58,8 +58,7 @@ namespace Gardaria.Games.CommonShared
             using (var stream = new MemoryStream(Convert.FromBase64String(str)))
             {
                 var serializer = new DataContractSerializer(typeof(T));
-                var result = (T)serializer.ReadObject(stream);
-                return result;
+                return (T)serializer.ReadObject(stream);
             }
         }
     }

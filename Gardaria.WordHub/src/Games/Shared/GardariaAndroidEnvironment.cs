@@ -48,15 +48,15 @@ namespace Gardaria.Games.Shared
             // Package info is read only once per instance; later calls reuse the cached version
             // and install time.
             if (_packageInfoInitialized) return;
-            var container = ApplicationContext;
-            var packageInfo = container.PackageManager.GetPackageInfo(container.PackageName, 0);
+            var context = ApplicationContext;
+            var packageInfo = context.PackageManager.GetPackageInfo(context.PackageName, 0);
             _appVersion = packageInfo.VersionName;
             // FirstInstallTime is Unix time in milliseconds, converted by FromUnixTime.
             _firstStart = packageInfo.FirstInstallTime.FromUnixTime();
             _packageInfoInitialized = true;
         }
 
-        public static bool IsIceCreamSandwich => (int)Build.VERSION.SdkInt >= 14; //4.0
+        public static bool IsIceCreamSandwich => Build.VERSION.SdkInt >= BuildVersionCodes.IceCreamSandwich; //4.0
         public static float AnimatorScale
         {
             get
@@ -65,15 +65,15 @@ namespace Gardaria.Games.Shared
                 // is not cached, so turning them back on takes effect at once.
                 if (!Gardaria.Core.AppEnvironment.Current.ApplicationSettings.AnimationOn) return 0;
                 // Below API 12 nothing is cached and 0 is returned on every call.
-                if (!_animatorScale.HasValue && (int)Build.VERSION.SdkInt >= 12) //3.1
+                if (!_animatorScale.HasValue && Build.VERSION.SdkInt >= BuildVersionCodes.HoneycombMr1) //3.1
                 {
-                    if ((int)Build.VERSION.SdkInt >= 17) //4.2
+                    if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBeanMr1) //4.2
                     {
                         // From API 17 the scale lives in global settings. It defaults to 1 when
                         // the setting is absent.
                         _animatorScale = Settings.Global.GetFloat(ApplicationContext.ContentResolver, Settings.Global.AnimatorDurationScale, 1);
                     }
-                    else if ((int)Build.VERSION.SdkInt >= 16)
+                    else if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBean)
                     {
                         // On API 16 the same setting is read from system settings instead.
                         _animatorScale = Settings.System.GetFloat(ApplicationContext.ContentResolver, Settings.System.AnimatorDurationScale, 1);

@@ -64,7 +64,7 @@ namespace Gardaria.WordHub.ViewModel
             result.ActionButton.Title = GardariaResources.Current.GetString("games_play");
             result.ActionButton.ButtonType = ActionButtonViewModel.ActionButtonType.Play;
             // The random entry has no Opponent, so clicking it starts a random game.
-            result.ActionButton.ClickCommand = (Action)result.OnActionClick;
+            result.ActionButton.ClickCommand = result.OnActionClick;
             result.Section = Sections.Random;
             result.Id = RandomGameId;
             result.Order = RandomGameId;
@@ -89,7 +89,7 @@ namespace Gardaria.WordHub.ViewModel
             result.ActionButton = button;
             result.Icon = ResourceHelper.GetIconByFriendRank(invitationInfo.Opponent.FriendRank);
 
-            result.ActionButton.ClickCommand = (Action)result.OnActionClick;
+            result.ActionButton.ClickCommand = result.OnActionClick;
             result.Id = invitationInfo.Opponent.Id;
             result.Uid = MenuButtonViewModel.GetUid(invitationInfo);
             // The order is the creation time in Unix seconds, narrowed to int.

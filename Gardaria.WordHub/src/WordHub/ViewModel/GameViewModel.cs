@@ -32,7 +32,7 @@ namespace Gardaria.WordHub.ViewModel
         private string _durationText;
         private bool _isVisible;
         private bool _isActionButtonVisible;
-        private Sections _sections;
+        private Sections _section;
         private bool _objectChanged;
         private bool _isExpandable;
         private bool _roundsLoaded;
@@ -307,8 +307,8 @@ namespace Gardaria.WordHub.ViewModel
                     }
                     else
                     {
-                        var str = gameInfo.NextRoundAvailable ? "game_round" : "game_round_opponent_turn";
-                        text = GardariaResources.Current.GetString(str, gameInfo.RoundNumber);
+                        var roundTextKey = gameInfo.NextRoundAvailable ? "game_round" : "game_round_opponent_turn";
+                        text = GardariaResources.Current.GetString(roundTextKey, gameInfo.RoundNumber);
                     }
                 }
                 else if (gameInfo.GameStatus == GameStatus.GivenUp)
@@ -337,8 +337,7 @@ namespace Gardaria.WordHub.ViewModel
             // status lookup failed. An exception here is not caught.
             if (gameInfo.IsCompleted)
             {
-                var dateString = gameInfo.LastDateTime.GetDurationText();
-                text += " " + dateString;
+                text += " " + gameInfo.LastDateTime.GetDurationText();
             }
             return text;
         }
@@ -346,12 +345,12 @@ namespace Gardaria.WordHub.ViewModel
 
         public Sections Section
         {
-            get { return _sections; }
+            get { return _section; }
             set
             {
-                if (_sections == value)
+                if (_section == value)
                     return;
-                _sections = value;
+                _section = value;
                 OnPropertyChanged();
             }
         }

@@ -58,11 +58,11 @@ namespace Gardaria.Games.ViewModel.Screens
             }
 
             // Follows the selected game in the flow, so a new selection rebinds this screen.
-            _gameFlow.PropertyChanged += GameViewModel_PropertyChanged;
+            _gameFlow.PropertyChanged += GameFlow_PropertyChanged;
             CurrentGame = _gameFlow.SelectedGame;
         }
 
-        private void GameViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void GameFlow_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(_gameFlow.SelectedGame))
             {

@@ -177,11 +177,10 @@ namespace Gardaria.Games.ViewModel.Screens
             // minutes. For example, 90000 ms is shown, while 150000 ms clears ElapsedTime to null.
             if (gameInfos.RandomGameCreatedDelta != null)
             {
-                // 1000 * 60 * 2 = 120000 ms, which is two minutes despite the name.
-                var minuteInMillic = 1000 * 60 * 2;
+                var twoMinutesInMillis = 1000 * 60 * 2;
 
                 var value = gameInfos.RandomGameCreatedDelta.Value;
-                if (value > minuteInMillic)
+                if (value > twoMinutesInMillis)
                 {
                     ElapsedTime = null;
                 }

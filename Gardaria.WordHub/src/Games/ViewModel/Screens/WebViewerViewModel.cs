@@ -37,10 +37,10 @@ namespace Gardaria.Games.ViewModel.Screens
             OpenLinks = true;
             // Files are read from the bundled "texts/" asset folder. A missing file throws from
             // this method.
-            using (var sr = AssetManager.OpenFile("texts/" + filename))
-            using (TextReader tr = new StreamReader(sr))
+            using (var stream = AssetManager.OpenFile("texts/" + filename))
+            using (TextReader reader = new StreamReader(stream))
             {
-                Content = tr.ReadToEnd();
+                Content = reader.ReadToEnd();
             }
         }
 

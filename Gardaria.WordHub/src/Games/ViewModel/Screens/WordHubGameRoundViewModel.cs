@@ -50,7 +50,7 @@ namespace Gardaria.Games.ViewModel.Screens
 		private float _elapsedMillisecond;
 		private bool _running;
 		private bool _isMultiplayer;
-		private int _stopWatch;
+		private int _elapsedSeconds;
 		private string _scoreLabel;
 		private string _wordsLabel;
 		private Timer _hintAnimationTimer;
@@ -78,8 +78,7 @@ namespace Gardaria.Games.ViewModel.Screens
 
 		void GameFlow_PropertyChanged (object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
-			var propName = e.PropertyName;
-			switch (propName) {
+			switch (e.PropertyName) {
 				case nameof (_gameFlow.PlayingRound):
 					break;
 			}
@@ -218,7 +217,7 @@ namespace Gardaria.Games.ViewModel.Screens
 
 			// Counts whole seconds of play while _isPlaying holds, starting again from zero on
 			// every Start.
-			_stopWatch = 0;
+			_elapsedSeconds = 0;
 			StopWatchTick ();
 		}
 
@@ -253,7 +252,7 @@ namespace Gardaria.Games.ViewModel.Screens
 		private void StopWatchTick ()
 		{
 			if (_isPlaying) {
-				_stopWatch++;
+				_elapsedSeconds++;
 				// Reschedules itself every second. The chain stops at the first tick after
 				// _isPlaying turns false.
 				Task.Delay (TimeSpan.FromSeconds (1)).ContinueWith (_ => {
@@ -371,7 +370,7 @@ namespace Gardaria.Games.ViewModel.Screens
 			}
 			ResetHintAnimation ();
 			if(!_isMultiplayer)
-				Core.Infrastructure.GameManager.SaveGame (_seedWord, RoundResult, _isUntimed, _stopWatch, finished);
+				Core.Infrastructure.GameManager.SaveGame (_seedWord, RoundResult, _isUntimed, _elapsedSeconds, finished);
 
 			//remove the saved games if finished
 		    if (_isUntimed && finished)
@@ -622,7 +621,7 @@ namespace Gardaria.Games.ViewModel.Screens
 			_isPlaying = false;
 			if (!_isMultiplayer) {
 				if(_isUntimed)
-					Core.Infrastructure.GameManager.SaveGame (_seedWord, RoundResult, _isUntimed, _stopWatch, false);
+					Core.Infrastructure.GameManager.SaveGame (_seedWord, RoundResult, _isUntimed, _elapsedSeconds, false);
 				//send trial period
 				Core.Infrastructure.AuthorizationManager.RegTrial();
 			}

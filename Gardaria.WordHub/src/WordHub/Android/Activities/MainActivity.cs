@@ -212,8 +212,8 @@ namespace Gardaria.WordHub.Android.Activities
          var google = TinyIoCContainer.Current.Resolve<IInAppPurchases>() as GooglePlayInAppPurchases;
          google?.OnActivityResult(requestCode, resultCode, data);
 
-         var comet = Infrastructure.AuthorizationManager as AndroidAuthorizationManager;
-         comet?.OnActivityResult(requestCode, resultCode, data);
+         var authorizationManager = Infrastructure.AuthorizationManager as AndroidAuthorizationManager;
+         authorizationManager?.OnActivityResult(requestCode, resultCode, data);
       }
 
       protected override void OnPause()

@@ -25,7 +25,7 @@ namespace Gardaria.WordHub.Android.Ads
         private int MAX_ATTEMPS = 5;
         private InterstitialAd _fullscreenAd;
 
-        public AdBannerListener(Context context, ViewGroup bottomBanner)
+        public AdBannerListener(Context context, ViewGroup bannerContainer)
         {
             _context = context;
             // Width is in dp. Screens wider than 728dp get the leaderboard size; all others get
@@ -37,7 +37,7 @@ namespace Gardaria.WordHub.Android.Ads
             else
                 _bottomBanner.AdSize = AdSize.Banner;
             _bottomBanner.AdUnitId = PlatformConfiguration.BottomBannerId;
-            bottomBanner.AddView(_bottomBanner);
+            bannerContainer.AddView(_bottomBanner);
         }
 
         public void Start()

@@ -43,7 +43,7 @@ namespace Gardaria.WordHub.Android.Fragments
 		/// <summary>
 		/// This assumes ViewModel.Rounds has at least three entries, one per row.
 		/// </summary>
-		RoundInfoItemView[] _roundItems = new RoundInfoItemView[3];
+		RoundInfoItemView[] _roundItems = new RoundInfoItemView[GameInfoViewModel.ROUND_COUNT];
 
 		public GameInfo ()
 		{

@@ -86,15 +86,15 @@ namespace Gardaria.WordHub.Android.Fragments
 
 				_myRatingFooter = _footer.FindViewById<Button> (Resource.Id.itemButtons_rightButton);
 				_myRatingFooter.Configure(ViewModel.FooterRightButton);
-				_myRatingFooter.Click += MyRatingFooter;
+				_myRatingFooter.Click += MyRatingFooter_Click;
 
 				_moreButtonHeader = _header.FindViewById<Button> (Resource.Id.itemButtons_leftButton);
 				_moreButtonHeader.Configure(ViewModel.HeaderLeftButton);
-				_moreButtonHeader.Click += MoreButtonHeader;
+				_moreButtonHeader.Click += MoreButtonHeader_Click;
 
 				_topButtonHeader = _header.FindViewById<Button> (Resource.Id.itemButtons_rightButton);
 				_topButtonHeader.Configure(ViewModel.HeaderRightButton);
-				_topButtonHeader.Click += TopButtonHeader;
+				_topButtonHeader.Click += TopButtonHeader_Click;
 
 				_view.FindViewById<RadioGroup> (Resource.Id.leaderboard_segmentedControl).CheckedChange += LeaderboardType_CheckedChange;
 
@@ -143,17 +143,17 @@ namespace Gardaria.WordHub.Android.Fragments
 			ViewModel.AdditionalButton.ClickCommand.Invoke();
 		}
 		
-		async void TopButtonHeader (object sender, EventArgs e)
+		async void TopButtonHeader_Click (object sender, EventArgs e)
 		{
 			await ViewModel.LoadMore(LeaderboardViewModel.LoadButton.Top);
 		}
 
-		async void MoreButtonHeader (object sender, EventArgs e)
+		async void MoreButtonHeader_Click (object sender, EventArgs e)
 		{
 			await ViewModel.LoadMore(LeaderboardViewModel.LoadButton.Upper);
 		}
 
-		async void MyRatingFooter (object sender, EventArgs e)
+		async void MyRatingFooter_Click (object sender, EventArgs e)
 		{
 			await ViewModel.LoadMore(LeaderboardViewModel.LoadButton.Me);
 		}

@@ -18,7 +18,7 @@ namespace Gardaria.WordHub.Android.Helpers
     {
         public static void SetAssetTypeface (this TextView textview, int resourceFontName)
         {
-            var fontAsset = textview.Context.ApplicationContext.GetString ((int)resourceFontName);
+            var fontAsset = textview.Context.ApplicationContext.GetString (resourceFontName);
             var fontTypeface = Typeface.CreateFromAsset (textview.Context.Assets, fontAsset);
             textview.SetTypeface (fontTypeface, TypefaceStyle.Normal);
         }
@@ -122,7 +122,7 @@ namespace Gardaria.WordHub.Android.Helpers
 
 		public static void SetBackground (this View view, Drawable drawable)
 		{
-			if ((int)Build.VERSION.SdkInt > 16)
+			if (Build.VERSION.SdkInt > BuildVersionCodes.JellyBean)
 			{
 				view.Background = drawable;
 			} 

@@ -56,8 +56,7 @@ namespace Gardaria.WordHub.Android.Views
         public ButtonsContainer(Context context, IAttributeSet attrs)
             : base(context, attrs)
         {
-            var styleable = Resource.Styleable.ButtonsContainer;
-            var array = context.ObtainStyledAttributes(attrs, styleable);
+            var array = context.ObtainStyledAttributes(attrs, Resource.Styleable.ButtonsContainer);
             var title = GardariaTypedArrayHelper.GetGardariaString(array, Resource.Styleable.ButtonsContainer_title);
             var actionStyle = array.GetBoolean(Resource.Styleable.ButtonsContainer_actionStyle, false);
             Init(title, actionStyle: actionStyle);

@@ -35,8 +35,7 @@ namespace Gardaria.WordHub.Android.Views
         public RoundedImageView(Context context, IAttributeSet attrs)
             : base(context, attrs)
         {
-            var styleablesResource = Resource.Styleable.RoundedImageView;
-            TypedArray attributes = context.ObtainStyledAttributes(attrs, styleablesResource);
+            TypedArray attributes = context.ObtainStyledAttributes(attrs, Resource.Styleable.RoundedImageView);
             // -1 is the "not set" marker that OnSizeChanged replaces with a size-derived radius.
             Radius = attributes.GetInteger(Resource.Styleable.RoundedImageView_radius, -1);
         }
@@ -45,8 +44,7 @@ namespace Gardaria.WordHub.Android.Views
                                      int defStyle)
             : base(context, attrs, defStyle)
         {
-            var styleablesResource = Resource.Styleable.RoundedImageView;
-            TypedArray attributes = context.ObtainStyledAttributes(attrs, styleablesResource);
+            TypedArray attributes = context.ObtainStyledAttributes(attrs, Resource.Styleable.RoundedImageView);
             Radius = attributes.GetInteger(Resource.Styleable.RoundedImageView_radius, -1);
         }
 

@@ -73,15 +73,13 @@ namespace Gardaria.WordHub.Android.Views
 		{
 			// Attributes are read before Init so the layout is inflated once, then the values are
 			// applied to the inflated children.
-			var attr = Resource.Styleable.WordhubButton;
-						
-			var a = context.ObtainStyledAttributes(attrs, attr);
-			string title = a.GetGardariaString(Resource.Styleable.WordhubButton_title);
-			string text =  a.GetGardariaString(Resource.Styleable.WordhubButton_text);
-			var image = a.GetDrawable(Resource.Styleable.WordhubButton_image);
-			var isExpandable = a.GetBoolean(Resource.Styleable.WordhubButton_isExpandable, false);
-			var showImageHolder = a.GetBoolean(Resource.Styleable.WordhubButton_showImageHolder, false);
-			IsToggleButton = a.GetBoolean(Resource.Styleable.WordhubButton_isToggleButton, false);
+			var attributes = context.ObtainStyledAttributes(attrs, Resource.Styleable.WordhubButton);
+			string title = attributes.GetGardariaString(Resource.Styleable.WordhubButton_title);
+			string text =  attributes.GetGardariaString(Resource.Styleable.WordhubButton_text);
+			var image = attributes.GetDrawable(Resource.Styleable.WordhubButton_image);
+			var isExpandable = attributes.GetBoolean(Resource.Styleable.WordhubButton_isExpandable, false);
+			var showImageHolder = attributes.GetBoolean(Resource.Styleable.WordhubButton_showImageHolder, false);
+			IsToggleButton = attributes.GetBoolean(Resource.Styleable.WordhubButton_isToggleButton, false);
 
 			Init();
 		
@@ -237,12 +235,12 @@ namespace Gardaria.WordHub.Android.Views
 				return;
 			}
 
-			var gameButton = _viewModel as MenuButtonViewModel;
+			var menuButton = _viewModel as MenuButtonViewModel;
 			// HideAvatar only hides the image; when the view model also clears HideAvatar, this
 			// branch reloads the avatar.
 			if (propertyName == null || propertyName == "AvatarUrl" || propertyName == "Image")
 			{
-                if (gameButton?.HideAvatar == true)
+                if (menuButton?.HideAvatar == true)
                 {
                     _image.Visibility = ViewStates.Gone;
                 }
@@ -276,17 +274,17 @@ namespace Gardaria.WordHub.Android.Views
 			{
 				// When ShowIconInNumber is set, the icon goes into the number bubble below
 				// instead, so the side icon stays hidden.
-				Icon = _viewModel.ShowIcon && (gameButton == null || !gameButton.ShowIconInNumber)
+				Icon = _viewModel.ShowIcon && (menuButton == null || !menuButton.ShowIconInNumber)
 					? _viewModel.Icon
 					: null;
 			}
 			if (propertyName == null || propertyName == "Flag")
 			{
-				Flag = gameButton?.Flag;
+				Flag = menuButton?.Flag;
 			}
 			if (propertyName == null || propertyName == "Number")
 			{
-				if (gameButton != null && gameButton.ShowIconInNumber)
+				if (menuButton != null && menuButton.ShowIconInNumber)
 				{
 					// With no icon, "" keeps the bubble's space (Invisible) while a number exists,
 					// and null removes it (Gone).
@@ -334,16 +332,16 @@ namespace Gardaria.WordHub.Android.Views
 			}
 			if (propertyName == null || propertyName == "IsCheckable" ||  propertyName == "IsChecked")
 			{
-				if (gameButton != null)
+				if (menuButton != null)
 				{
-					SetToggleButton(gameButton.IsCheckable, gameButton.IsChecked);
+					SetToggleButton(menuButton.IsCheckable, menuButton.IsChecked);
 				}
 			}
 			// Background runs on every refresh, whatever property changed; the default Color means
 			// no background set, which clears it.
-			if (gameButton != null && gameButton.Background != default(Color))
+			if (menuButton != null && menuButton.Background != default(Color))
             {
-				SetBackgroundColor(gameButton.Background);
+				SetBackgroundColor(menuButton.Background);
             }
 			else
             {
@@ -374,7 +372,7 @@ namespace Gardaria.WordHub.Android.Views
 					_toggleButton.CheckedChange += ToggleButton_CheckedChange;
 
 					var layoutParams = new LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
-					((RelativeLayout.LayoutParams)layoutParams).RightMargin = ConvertDpToPixels(3);
+					layoutParams.RightMargin = ConvertDpToPixels(3);
 					layoutParams.AddRule(LayoutRules.AlignParentRight);
 					layoutParams.AddRule(LayoutRules.CenterVertical);
 					_view.AddView(_toggleButton, layoutParams);

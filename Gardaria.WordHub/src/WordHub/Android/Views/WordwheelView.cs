@@ -75,11 +75,11 @@ namespace Gardaria.WordHub.Android.Views
 		{
 			using (var layout = new LayoutParams (size, size))
 			{
-				var l = letter as Letter;
+				var letterView = letter as Letter;
 				// Letters are positioned by margins from the top-left corner using coordinates
 				// computed by the caller.
-				layout.LeftMargin = l.PositionX;
-				layout.TopMargin = l.PositionY;
+				layout.LeftMargin = letterView.PositionX;
+				layout.TopMargin = letterView.PositionY;
 
 				_wordwheel.AddView (letter as View, layout);
 			}

@@ -80,7 +80,7 @@ namespace Gardaria.Games.WordHub.Droid.Views
             // Languages after that are not reflected.
             if (_container.ChildCount == 0)
             {
-                var padY = (int)Context.Resources.GetDimension(Resource.Dimension.language_dialog_item_height);
+                var itemHeight = (int)Context.Resources.GetDimension(Resource.Dimension.language_dialog_item_height);
                 for (var i = 0; i < ViewModel.Languages.Count; i++)
                 {
                     var language = ViewModel.Languages[i];
@@ -92,7 +92,7 @@ namespace Gardaria.Games.WordHub.Droid.Views
                     item.TextFormatted = Html.FromHtml(language.Item2, this, null);
                     item.Tag = language.Item1;
                     item.SetOnClickListener(this);
-                    _container.AddView(item, ViewGroup.LayoutParams.MatchParent, padY);
+                    _container.AddView(item, ViewGroup.LayoutParams.MatchParent, itemHeight);
                 }
             }
             (_container.Parent as ScrollView)?.ScrollTo(0, 0);
