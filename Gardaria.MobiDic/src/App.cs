@@ -88,23 +88,23 @@ namespace Gardaria.MobiDic
 
         public static void SearchText(string text, bool isDeepLink = false)
         {
-            bool res = false; //fixes compiler warning
-            var c = (App)Current;
+            bool isDbInitialized = false; //fixes compiler warning
+            var app = (App)Current;
             // The flag is read under a lock on the App instance. The check and the subscription
             // below are separate steps, so an initialization that finishes between them can leave
             // the handler waiting.
-            lock (c)
+            lock (app)
             {
-                res = c.IsDbInitialized;
+                isDbInitialized = app.IsDbInitialized;
             } 
-            if(res)
+            if(isDbInitialized)
                 InternalSearchText(text, isDeepLink);
             else
             {
                 // If the database is not ready, the search is queued as a handler on DbInitialized
                 // and runs when OnDbInitialized fires. Each queued handler stays subscribed, so it
                 // runs again on every later raise.
-                c.DbInitialized += new EventHandler((o, e) =>
+                app.DbInitialized += new EventHandler((o, e) =>
                 {
                     InternalSearchText(text, isDeepLink);
                 });

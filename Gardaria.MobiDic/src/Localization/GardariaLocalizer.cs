@@ -35,8 +35,8 @@ namespace Gardaria.MobiDic.Localization
 
             // Lookup falls back to the key itself when no resource matches, so a missing entry
             // shows its name and never null.
-            var ress = new ResourceManager(ResourceId, typeof(LocalizerExtension).GetTypeInfo().Assembly);
-            string val = ress.GetString(name, _ci);
+            var resourceManager = new ResourceManager(ResourceId, typeof(LocalizerExtension).GetTypeInfo().Assembly);
+            string val = resourceManager.GetString(name, _ci);
             if (val == null)
                 val = name;
 
@@ -62,11 +62,11 @@ namespace Gardaria.MobiDic.Localization
         /// </summary>
         static void InitLocale()
         {
-            string androidLocale = AppConfig.AvailableCultures[0];
+            string cultureName = AppConfig.AvailableCultures[0];
             _language = AppConfig.AvailableLangs[0];
             try
             {
-                _ci = new CultureInfo(androidLocale);
+                _ci = new CultureInfo(cultureName);
                 if (Device.OS != TargetPlatform.WinPhone)
                     AppResources.Culture = _ci; //Set the .NET Resources culture
             }

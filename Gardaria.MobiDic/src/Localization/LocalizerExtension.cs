@@ -15,7 +15,7 @@ namespace Gardaria.MobiDic.Localization
         public object ProvideValue(IServiceProvider serviceProvider)
         {
             if (Text == null) return "";
-            return (string)GardariaLocalizer.GetString(Text);
+            return GardariaLocalizer.GetString(Text);
         }
     }
 }

@@ -80,9 +80,7 @@ namespace Gardaria.MobiDic.Utils
             try
             {
                 bool animated = Xamarin.Forms.Device.OS == TargetPlatform.iOS;
-                var r = await MainPageNavigation.PopModalAsync(animated);
-
-                return r;
+                return await MainPageNavigation.PopModalAsync(animated);
 
             }
             catch (Exception)

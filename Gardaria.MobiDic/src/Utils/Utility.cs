@@ -252,16 +252,12 @@ namespace Gardaria.MobiDic.Utils
 
         public static string UrlDecodeWord(string word)
         {
-            var decoded = UrlDecode(word);
-
-            return decoded;
+            return UrlDecode(word);
         }
 
         public static string UrlEncodeWord(string word)
         {
-            var decoded = word;
-
-            return WebUtility.UrlEncode(decoded);
+            return WebUtility.UrlEncode(word);
         }
 
         public static string GetPageShareUrl(PageInfo page)
@@ -574,12 +570,12 @@ namespace Gardaria.MobiDic.Utils
                 // A date word without a comma gets the current UTC year appended, so "March 5" is
                 // parsed as "March 5, <current year>". Any parse failure or exception falls back
                 // to today in UTC.
-                string format = currentPage.Word.IndexOf(",") != -1 ? currentPage.Word : currentPage.Word + ", " + DateTime.UtcNow.Year;
+                string dateText = currentPage.Word.IndexOf(",") != -1 ? currentPage.Word : currentPage.Word + ", " + DateTime.UtcNow.Year;
                 // The parse uses the localizer culture when one is set, otherwise invariant month
                 // names.
                 var culture = GardariaLocalizer.Culture ?? System.Globalization.CultureInfo.InvariantCulture;
                 DateTime result;
-                return DateTime.TryParseExact(format, HolidayCalendarDateFormat, culture, System.Globalization.DateTimeStyles.None, out result) 
+                return DateTime.TryParseExact(dateText, HolidayCalendarDateFormat, culture, System.Globalization.DateTimeStyles.None, out result) 
                     ? result 
                     : DateTime.UtcNow; // or today
             }

@@ -432,8 +432,7 @@ namespace Gardaria.MobileBook.DB
 
         public string GetBookContents()
         {
-            string result = GetContentByIndex(1);
-            return result;
+            return GetContentByIndex(AutoBuild.AppConfig.ContentsIndex);
         }
 
         /// <summary>
@@ -479,8 +478,8 @@ namespace Gardaria.MobileBook.DB
                 InitWordsIndex();
                 // This is a linear scan over the cached headwords, so index entries that point to
                 // a headword are not found here.
-                var idx = WordsIndex.Where(d => d.Value.Id == index);
-                return idx.Any() ? idx.First().Value : null;
+                var matches = WordsIndex.Where(d => d.Value.Id == index);
+                return matches.Any() ? matches.First().Value : null;
             });
         }
 

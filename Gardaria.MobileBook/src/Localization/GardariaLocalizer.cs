@@ -36,8 +36,8 @@ namespace Gardaria.MobileBook.Localization
             if (_ci == null)
                 InitLocale();
 
-            ResourceManager temp = new ResourceManager(ResourceId, typeof(LocalizerExtension).GetTypeInfo().Assembly);
-            string found = temp.GetString(name, _ci);
+            ResourceManager resourceManager = new ResourceManager(ResourceId, typeof(LocalizerExtension).GetTypeInfo().Assembly);
+            string found = resourceManager.GetString(name, _ci);
             if (found == null)
                 found = name;
             

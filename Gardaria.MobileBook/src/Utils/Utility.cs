@@ -248,21 +248,18 @@ namespace Gardaria.MobileBook.Utils
 
         public static string UrlDecodeWord(string word)
         {
-            string result = UrlDecode(word);
-            return result;
+            return UrlDecode(word);
         }
 
         public static string UrlEncodeWord(string word)
         {
-            string res = word;
-            return WebUtility.UrlEncode(res);
+            return WebUtility.UrlEncode(word);
         }
 
         public static string GetPageShareUrl(PageInfo page)
         {
-            string url = AppConfig.ShareUrlPrefix;
             // Uses page.WordUrl as it is, with no further encoding here.
-            return string.Format(url, page.WordUrl);
+            return string.Format(AppConfig.ShareUrlPrefix, page.WordUrl);
         }
 
         public static string GetPageShareMessage(PageInfo page)
@@ -354,9 +351,9 @@ namespace Gardaria.MobileBook.Utils
         {
             // The resource name is prefixed with the assembly's root namespace. A missing resource
             // gives a null stream, and the StreamReader constructor then throws.
-            Stream resFilenameStream = typeof(Utility).GetTypeInfo().Assembly.GetManifestResourceStream("Gardaria.MobileBook." + fileName);
+            Stream resourceStream = typeof(Utility).GetTypeInfo().Assembly.GetManifestResourceStream("Gardaria.MobileBook." + fileName);
             var content = "";
-            using (var reader = new StreamReader(resFilenameStream))
+            using (var reader = new StreamReader(resourceStream))
             {
                 content = reader.ReadToEnd();
             }
@@ -634,9 +631,9 @@ namespace Gardaria.MobileBook.Utils
 
         public static string GetOfflineCopyright()
         {
-            var footerPolicy = "<strong style='margin-top:25px'>Copyright © %year% <br><a href='http://publisher.example'>Gardaria International</a></strong>";
+            var copyright = "<strong style='margin-top:25px'>Copyright © %year% <br><a href='http://publisher.example'>Gardaria International</a></strong>";
             // The year comes from local time, unlike the date helpers above, which use UTC.
-            return footerPolicy.Replace("%year%", DateTime.Now.Year.ToString());
+            return copyright.Replace("%year%", DateTime.Now.Year.ToString());
         }
 
         public static string GetSearchBarPlaceholder()
@@ -689,10 +686,10 @@ namespace Gardaria.MobileBook.Utils
             var confirm = await page.DisplayAlert(string.Empty, AppResources.ClearAllRecentPagesPrompt, AppResources.Yes, AppResources.No);
             if (confirm)
             {
-                var App = (App)Application.Current;
+                var app = (App)Application.Current;
                 // Clear is done before SaveToFile so the emptied list is what gets persisted.
-                App.Recent.Clear();
-                App.Recent.SaveToFile();
+                app.Recent.Clear();
+                app.Recent.SaveToFile();
                 callback();
             }
         }
@@ -702,10 +699,10 @@ namespace Gardaria.MobileBook.Utils
             var confirm = await page.DisplayAlert(string.Empty, AppResources.ClearAllQuizResultsPrompt, AppResources.Yes, AppResources.No);
             if (confirm)
             {
-                var App = (App) Application.Current;
+                var app = (App) Application.Current;
                 // The same order applies here: clear first, then persist, then run the callback.
-                App.QuizResults.Clear();
-                App.QuizResults.SaveToFile();
+                app.QuizResults.Clear();
+                app.QuizResults.SaveToFile();
                 callback();
             }
         }

@@ -1214,11 +1214,11 @@ namespace Gardaria.MobileBook.ViewModels {
             IsFindInPagePanelVisible = true;
 			
 			var js = Utility.FindInPageScript;
-			const int pageChunk = 40;
+			const int findPanelTopMargin = 40;
 			// Quote and backslash are escaped so the term can sit inside a single-quoted JS
 			// string; backslash goes first so the quote escapes it adds are not doubled. The top
 			// margin of 40 pixels keeps the page content clear of the find panel.
-			js += string.Format(" ; document.documentElement.style.marginTop = '{0}px'; mkSearchEngine.endSearch(); mkSearchEngine.startSearch('{1}'); ", pageChunk, text.Replace("\\", "\\\\").Replace("'", "\\'"));
+			js += string.Format(" ; document.documentElement.style.marginTop = '{0}px'; mkSearchEngine.endSearch(); mkSearchEngine.startSearch('{1}'); ", findPanelTopMargin, text.Replace("\\", "\\\\").Replace("'", "\\'"));
 
             Device.BeginInvokeOnMainThread(() => Page.PerformFindOnPage(js));
         }

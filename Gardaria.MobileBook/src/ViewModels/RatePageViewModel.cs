@@ -63,9 +63,9 @@ namespace Gardaria.MobileBook.ViewModels {
         public bool ShowHeader { get { return _showHeader; } }
 
         public void OrientationUpdated(double width, double height) {
-            bool mode = width < height;
+            bool isPortrait = width < height;
             // The header shows in portrait, on tablets, or when the landscape height is over 450.
-            _showHeader = mode || Device.Idiom == TargetIdiom.Tablet || height > 450;
+            _showHeader = isPortrait || Device.Idiom == TargetIdiom.Tablet || height > 450;
             OnPropertyChanged("ShowHeader");
         }
     }

@@ -273,17 +273,17 @@ namespace Gardaria.MobileBook.ViewModels {
 			_recent.Clear ();
 			// Copied in reverse so the newest recent entry is listed first.
 			for (int i = ApplicationInstance.Recent.Count - 1; i >= 0; --i) {
-				var r = ApplicationInstance.Recent [i];
+				var recentPage = ApplicationInstance.Recent [i];
 
 				_recent.Add(new GlobalIndex () {
-					Word = r.Word,
-					Id = r.Id,
-					Url = r.WordUrl,
+					Word = recentPage.Word,
+					Id = recentPage.Id,
+					Url = recentPage.WordUrl,
 					IsFromRecent = true,
-					ArticleId = r.ArticleId,
-					PrevArticleId = r.PrevArticleId,
-					NextArticleId = r.NextArticleId,
-					ArticleNumber = r.ArticleNumber
+					ArticleId = recentPage.ArticleId,
+					PrevArticleId = recentPage.PrevArticleId,
+					NextArticleId = recentPage.NextArticleId,
+					ArticleNumber = recentPage.ArticleNumber
 				});
 			}
 		}

@@ -193,8 +193,7 @@ namespace Gardaria.MobileBook.ViewModels
             }
             // Mean score, rounded. For example, scores of 80, 90 and 95 give 265 / 3 = 88.33,
             // which rounds to 88.
-            var res = (int)Math.Round((double)total / (double)results.Count);
-            TotalPercentage = res;
+            TotalPercentage = (int)Math.Round((double)total / (double)results.Count);
         }
 
         /// <summary>

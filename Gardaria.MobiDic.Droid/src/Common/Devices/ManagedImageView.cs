@@ -67,10 +67,10 @@ namespace Gardaria.Common.Devices
         {
             if (drawable is LayerDrawable)
             {
-                var stateful = ((LayerDrawable)drawable);
-                for (var i = 0; i < stateful.NumberOfLayers; i++)
+                var layerDrawable = ((LayerDrawable)drawable);
+                for (var i = 0; i < layerDrawable.NumberOfLayers; i++)
                 {
-                    UpdateDrawableDisplayedState(stateful.GetDrawable(i), isDisplayed);
+                    UpdateDrawableDisplayedState(layerDrawable.GetDrawable(i), isDisplayed);
                 }
             }
         }

@@ -21,20 +21,20 @@ namespace Gardaria.Games.Shared
         {
             try
             {
-                IntPtr encodedData = IntPtr.Zero;
+                IntPtr bitmapHandle = IntPtr.Zero;
 
                 if (value is BitmapDrawable)
                 {
-                    Bitmap b = ((BitmapDrawable)value).Bitmap;
-                    if (b != null)
+                    Bitmap bitmap = ((BitmapDrawable)value).Bitmap;
+                    if (bitmap != null)
                     {
-                        encodedData = b.Handle;
+                        bitmapHandle = bitmap.Handle;
                     }
-                    b = null;
+                    bitmap = null;
                 }
                 else if (value is Bitmap)
                 {
-                    encodedData = value.Handle;
+                    bitmapHandle = value.Handle;
                 }
                 else
                 {
@@ -47,17 +47,17 @@ namespace Gardaria.Games.Shared
                 int size;
                 // API 12 added getByteCount; older levels compute rowBytes × height, e.g. 400
                 // bytes × 300 rows = 120000 bytes, 117 KB.
-                if ((int)Build.VERSION.SdkInt >= 12)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.HoneycombMr1)
                 {
                     IntPtr method = JNIEnv.GetMethodID(bitmapClass, "getByteCount", "()I");
-                    size = JNIEnv.CallIntMethod(encodedData, method);
+                    size = JNIEnv.CallIntMethod(bitmapHandle, method);
                 }
                 else
                 {
                     IntPtr rowBytesFunc = JNIEnv.GetMethodID(bitmapClass, "getRowBytes", "()I");
                     IntPtr heightFunc = JNIEnv.GetMethodID(bitmapClass, "getHeight", "()I");
-                    size = JNIEnv.CallIntMethod(encodedData, rowBytesFunc);
-                    size *= JNIEnv.CallIntMethod(encodedData, heightFunc);
+                    size = JNIEnv.CallIntMethod(bitmapHandle, rowBytesFunc);
+                    size *= JNIEnv.CallIntMethod(bitmapHandle, heightFunc);
                 }
 
                 JNIEnv.DeleteGlobalRef(bitmapClass);

@@ -502,9 +502,9 @@ namespace Gardaria.MobiDic.Controls
                 {
                     if (webHybrid.Element != null)
                     {
-                        var cManager = (ClipboardManager)Forms.Context.GetSystemService(Context.ClipboardService);
-                        var myClip = ClipData.NewPlainText("text", selection);
-                        cManager.PrimaryClip = myClip;
+                        var clipboard = (ClipboardManager)Forms.Context.GetSystemService(Context.ClipboardService);
+                        var clipData = ClipData.NewPlainText("text", selection);
+                        clipboard.PrimaryClip = clipData;
                     }
                 }
             }
@@ -631,7 +631,7 @@ namespace Gardaria.MobiDic.Controls
 
             public override ActionMode StartActionMode(ActionMode.ICallback callback)
             {
-                if ((int)Build.VERSION.SdkInt < (int)BuildVersionCodes.Kitkat)
+                if (Build.VERSION.SdkInt < BuildVersionCodes.Kitkat)
                     return base.StartActionMode(callback);
 
                 if (Parent == null)

@@ -45,23 +45,23 @@ namespace Gardaria.Games.Shared
                 int bitmapSize;
                 try
                 {
-                // From API 12 the bitmap reports its own byte count; older versions need row bytes
-                // times height.
-                if (Build.VERSION.SdkInt >= BuildVersionCodes.HoneycombMr1)
-                {
-                    var method = JNIEnv.GetMethodID(klass, "getByteCount", "()I");
-                    bitmapSize = JNIEnv.CallIntMethod(valueHandle, method);
-                }
-                else
-                {
-                    var method0 = JNIEnv.GetMethodID(klass, "getRowBytes", "()I");
-                    var method1 = JNIEnv.GetMethodID(klass, "getHeight", "()I");
-                    var r0 = JNIEnv.CallIntMethod(valueHandle, method0);
-                    var r1 = JNIEnv.CallIntMethod(valueHandle, method1);
-                    // For example 1024 row bytes times 768 rows is 786432 bytes, which returns
-                    // 768.
-                    bitmapSize = r0 * r1;
-                }
+                    // From API 12 the bitmap reports its own byte count; older versions need row bytes
+                    // times height.
+                    if (Build.VERSION.SdkInt >= BuildVersionCodes.HoneycombMr1)
+                    {
+                        var method = JNIEnv.GetMethodID(klass, "getByteCount", "()I");
+                        bitmapSize = JNIEnv.CallIntMethod(valueHandle, method);
+                    }
+                    else
+                    {
+                        var rowBytesMethod = JNIEnv.GetMethodID(klass, "getRowBytes", "()I");
+                        var heightMethod = JNIEnv.GetMethodID(klass, "getHeight", "()I");
+                        var rowBytes = JNIEnv.CallIntMethod(valueHandle, rowBytesMethod);
+                        var height = JNIEnv.CallIntMethod(valueHandle, heightMethod);
+                        // For example 1024 row bytes times 768 rows is 786432 bytes, which returns
+                        // 768.
+                        bitmapSize = rowBytes * height;
+                    }
                 }
                 finally
                 {

@@ -368,7 +368,7 @@ namespace Gardaria.MobileBook.Controls
 
             public override ActionMode StartActionMode(ActionMode.ICallback callback)
             {
-                if ((int)Build.VERSION.SdkInt < 19) 
+                if (Build.VERSION.SdkInt < BuildVersionCodes.Kitkat) 
                     return base.StartActionMode(callback);
 
                 if (Parent == null)

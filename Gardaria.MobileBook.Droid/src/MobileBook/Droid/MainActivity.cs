@@ -194,8 +194,7 @@ namespace Gardaria.MobileBook.Droid
         void AndroidEnvironment_UnhandledExceptionRaiser(object sender, RaiseThrowableEventArgs e)
         {
             if (Insights.IsInitialized) {
-				var ex = e.Exception;
-				Insights.Report (ex);
+				Insights.Report (e.Exception);
 			}
         }
 

@@ -39,9 +39,9 @@ namespace Gardaria.MobiDic.CommonShared.Android
         public void TrackGoogleAnalyticsEvent (TrackEvent ev, string extra = null)
         {
             // The event name is used for both action and label; extra is ignored.
-            IDictionary<string, string> b = new EventBuilder().SetCategory("General").SetAction(ev.ToString()).SetLabel(ev.ToString()).Build();
-            _appTracker.Send(b);
-            _generalTracker.Send(b);
+            IDictionary<string, string> eventData = new EventBuilder().SetCategory("General").SetAction(ev.ToString()).SetLabel(ev.ToString()).Build();
+            _appTracker.Send(eventData);
+            _generalTracker.Send(eventData);
         }
 
         public void TrackGoogleAnalyticsCampaign (string urlString)
@@ -68,12 +68,12 @@ namespace Gardaria.MobiDic.CommonShared.Android
             {
                 // The dictionary is built but never sent; only the message reaches the Android
                 // log.
-                Dictionary<string, string> ss = new Dictionary<string, string>
+                Dictionary<string, string> errorData = new Dictionary<string, string>
                 {
                     {"Description:", "custom error"}
                 };
                 if (extra != null)
-                    ss.Add("Data:", extra);
+                    errorData.Add("Data:", extra);
                 // An exception with a null exc reaches the catch and is silently ignored.
                 Error(appName, exc.Message);
             }
@@ -84,12 +84,12 @@ namespace Gardaria.MobiDic.CommonShared.Android
         {
             try
             {
-                Dictionary<string, string> ss = new Dictionary<string, string>
+                Dictionary<string, string> errorData = new Dictionary<string, string>
                 {
                     {"Description:", "custom error"}
                 };
                 if (extra != null)
-                    ss.Add("Data:", extra);
+                    errorData.Add("Data:", extra);
                 global::Android.Util.Log.Error(appName, message);
             }
             catch { }

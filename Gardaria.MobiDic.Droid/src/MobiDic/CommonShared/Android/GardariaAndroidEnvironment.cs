@@ -31,8 +31,8 @@ namespace Gardaria.MobiDic.CommonShared.Android
 		{
 			ApplicationContext = applicationContext;
 
-			var randomInt = new Random();
-			_debugInfo = randomInt.Next ().ToString ("X") + " ac=" + (ApplicationContext != null ? ApplicationContext.ToString() : "null");
+			var random = new Random();
+			_debugInfo = random.Next ().ToString ("X") + " ac=" + (ApplicationContext != null ? ApplicationContext.ToString() : "null");
 
 			DeviceAndPlatform = "GooglePlay Android";
 			AppMarketName = "Google Play";

@@ -39,14 +39,14 @@ namespace Gardaria.MobileBook.CommonShared.Android
 
         public void TrackGoogleAnalyticsEvent(TrackEvent ev, string extra = null)
         {
-            var d = new EventBuilder()
+            var eventData = new EventBuilder()
                 .SetCategory("General")
                 .SetAction(ev.ToString())
                 .SetLabel(ev.ToString())
                 .Build();
 
-            _appTracker.Send(d);
-            _generalTracker.Send(d);
+            _appTracker.Send(eventData);
+            _generalTracker.Send(eventData);
         }
 
         public void TrackGoogleAnalyticsCampaign(string urlString)

@@ -44,7 +44,7 @@ namespace Gardaria.MobileBook.CommonShared.Android
 
             var packageInfo = applicationContext.PackageManager.GetPackageInfo(applicationContext.PackageName, 0);
             // SDK 19 is KitKat.
-            IsKitKatOrAbove = (int)Build.VERSION.SdkInt >= 19;
+            IsKitKatOrAbove = Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat;
             DeviceName = Build.Model;
             OsVersion = Build.VERSION.Release;
             AppVersion = packageInfo.VersionName;
@@ -60,14 +60,13 @@ namespace Gardaria.MobileBook.CommonShared.Android
         {
             // The install time is milliseconds since epoch; its conversion depends on
             // FromUnixTime's unit.
-            var flurrySerialData = context.PackageManager.GetPackageInfo(context.PackageName, 0).FirstInstallTime.FromUnixTime();
-            return flurrySerialData;
+            return context.PackageManager.GetPackageInfo(context.PackageName, 0).FirstInstallTime.FromUnixTime();
         }
 
         /// <summary>
         /// SDK 14 is Ice Cream Sandwich.
         /// </summary>
-        public static bool IsIceCreamSandwich { get { return ((int)Build.VERSION.SdkInt) >= 14; } }
+        public static bool IsIceCreamSandwich { get { return Build.VERSION.SdkInt >= BuildVersionCodes.IceCreamSandwich; } }
 
         protected override string GetCurrentLanguage()
         {

@@ -42,9 +42,7 @@ namespace Gardaria.MobileBook.Droid.Platform
 		public SQLiteConnection GetConnection()
 		{	 
 			Console.WriteLine(DbFilePath);
-			var conn = new SQLiteConnection(new SQLitePlatformAndroid(), DbFilePath);
-
-			return conn;
+			return new SQLiteConnection(new SQLitePlatformAndroid(), DbFilePath);
 		}
 		
 		public void CopyDbFile()
@@ -126,7 +124,7 @@ namespace Gardaria.MobileBook.Droid.Platform
 				var statFs = new StatFs(DocumentsPath);
 				// The Long variants appear at API 18; older devices multiply int values widened to
 				// long to avoid overflow.
-				if ((int)Build.VERSION.SdkInt >= 18)
+				if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBeanMr2)
 				{
 					threshold = statFs.FreeBlocksLong * statFs.BlockSizeLong;
 				}
