@@ -323,8 +323,11 @@ namespace Gardaria.WordHub.Android.Fragments
             _wordwheel?.Dispose();
             _wordwheel = null;
 
-            if (_inputFieldView != null) _inputFieldView.Click -= _inputFieldView_Click;
-            if (_inputFieldView != null) _inputFieldView.TextChanged -= InputField_TextChanged;
+            if (_inputFieldView != null)
+            {
+                _inputFieldView.Click -= _inputFieldView_Click;
+                _inputFieldView.TextChanged -= InputField_TextChanged;
+            }
             _inputFieldView?.Dispose();
             _inputFieldView = null;
 
