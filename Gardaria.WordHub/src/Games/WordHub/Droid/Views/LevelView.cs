@@ -434,14 +434,14 @@ namespace Gardaria.Games.WordHub.Droid.Views
             }
             if (_playUntimedButton != null)
             {
-                _playUntimedButton.Dispose();
                 _playUntimedButton.Click -= PlayUntimedButton_Click;
+                _playUntimedButton.Dispose();
                 _playUntimedButton = null;
             }
             if (_playTimedButton != null)
             {
-                _playTimedButton.Dispose();
                 _playTimedButton.Click -= PlayTimedButton_Click;
+                _playTimedButton.Dispose();
                 _playTimedButton = null;
             }
 
