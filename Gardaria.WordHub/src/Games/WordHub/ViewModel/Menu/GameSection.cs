@@ -133,7 +133,7 @@ namespace Gardaria.Games.WordHub.ViewModel.Menu
             base.SetItem(index, item);
             
             // Only a change of Order triggers a re-sort; the new position is looked up before the
-            // old entry is removed from _gameButtonsOrder.
+            // old entry is removed from _gameButtonsOrder, so a position past it moves up by one.
             if (_gameButtonsOrder.Count > index && _gameButtonsOrder[index] != item.Order)
             {
                 int newIndex = 0;
@@ -143,6 +143,10 @@ namespace Gardaria.Games.WordHub.ViewModel.Menu
                     {
                         break;
                     }
+                }
+                if (newIndex > index)
+                {
+                    newIndex--;
                 }
 
                 // Items[index] already holds the new item after base.SetItem, so the handler
