@@ -188,6 +188,16 @@ namespace Gardaria.Tests
         }
 
         [Fact]
+        public void Levels_AGameQuitWithNoWordsFound_CountsItsWordsInTheTotal()
+        {
+            var me = Account("Quitter");
+            var output = RunAs(me.Email, "tap gamemenu_statistics", "tap singlePlayerGamesRow", "tap layoutButtonPlayTimed", "back", "tap Yes", "back");
+            var levels = Step(output, "back", 2);
+            Assert.Contains("TextView #textDescription \"1 of 50 games played\"", levels);
+            Assert.Contains("TextView #tv_words_label \"words found of 4 (0%)\"", levels);
+        }
+
+        [Fact]
         public void Store_ProForMoneyUnpaid_ProForCoinsNeedsMoreCoins_TrialAsTheServerAnswers()
         {
             var me = Account("Shopper");

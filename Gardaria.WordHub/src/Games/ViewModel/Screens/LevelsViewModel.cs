@@ -207,8 +207,9 @@ namespace Gardaria.Games.ViewModel.Screens
             // compute labels
             LevelsCompleted = Core.AppEnvironment.PlayerData.CurrentLanguage.LevelsCompleted;
             // WordsFound goes last because its label uses _totalWords, which is complete only
-            // after the loop.
+            // after the loop; -1 makes its setter rebuild the label when only the total changed.
             GamesPlayed = gamesPlayed;
+            _wordsFound = -1;
             WordsFound = wordsFound;
             OnObjectChanged();
             viewManager.IsLoading = false;
