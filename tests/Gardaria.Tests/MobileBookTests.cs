@@ -1,3 +1,5 @@
+using System.Diagnostics;
+using System.IO;
 using Xunit;
 
 namespace Gardaria.Tests
@@ -25,6 +27,15 @@ namespace Gardaria.Tests
             Assert.DoesNotContain("crash:", output);
             Assert.DoesNotContain("device:", output);
             return output.Split("\n> ");
+        }
+
+        /// <summary>Builds the sample book, changed, over the copy that the first start made.</summary>
+        private static void ReplaceBook(string dataDir, System.Func<string, string> change)
+        {
+            var source = Path.Combine(dataDir, "book.txt");
+            File.WriteAllText(source, change(File.ReadAllText(Path.Combine(Apps.Root, "tests", "DictBuilder", "book.txt"))));
+            var db = Path.Combine(dataDir, "ie.gardaria.book.grammar", "files", "Documents", "Dict.db3");
+            Process.Start("dotnet", new[] { Apps.Bin("tests/DictBuilder", "DictBuilder.dll"), "book", source, db }).WaitForExit();
         }
 
         [Fact]
@@ -119,6 +130,20 @@ namespace Gardaria.Tests
             var again = RunIn(dataDir, "tap Nouns", "wait", "tap Quiz");
             Assert.Contains("Label #ScoreLabel \"Your score: 1 of 2\"", again[3]);
             Assert.Contains("[1] StackLayout bg=#EF9A9A", again[3]);
+        }
+
+        // A stored quiz with a blank answer: a blank answer is left out, and so is the question whose fields an empty
+        // answer shifts.
+        [Fact]
+        public void Quiz_AnAnswerOrQuestionThatDoesNotParseIsLeftOut()
+        {
+            var dataDir = Apps.NewDataDir();
+            RunIn(dataDir);
+            ReplaceBook(dataDir, book => book.Replace("a noun?$$$$quickly", "a noun?$$$$ ").Replace("noun?$$$$river", "noun?$$$$"));
+            var steps = RunIn(dataDir, "tap Nouns", "wait", "tap Quiz", "tap happiness", "tap Next");
+            Assert.Contains("Label #QuestionInfoLabel \"Question 1 of 1\"", steps[3]);
+            Assert.Matches(@"\[0\] StackLayout bg=#EBEBEB\n *Image <option.png>\n *Label ""happiness""", steps[3]);
+            Assert.Contains("Label #ScoreLabel \"Your score: 1 of 1\"", steps[5]);
         }
 
         [Fact]

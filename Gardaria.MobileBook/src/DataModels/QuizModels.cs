@@ -190,8 +190,9 @@ namespace Gardaria.MobileBook.DataModels
                 for (int c = 1; c < qsplitted.Length; c += 2)
                 {
                     QuizAnswer answer = QuizAnswer.FromSettinsStrings(qsplitted[c], qsplitted[c + 1]);
-                    // A null answer from a blank field is still added to the list.
-                    question.Answers.Add(answer);
+                    // A null answer from a blank field is left out.
+                    if (answer != null)
+                        question.Answers.Add(answer);
                 }
                 return question;
             }
@@ -320,8 +321,9 @@ namespace Gardaria.MobileBook.DataModels
                 foreach (string qustr in questions)
                 {
                     QuizQuestion question = QuizQuestion.FromSettingsString(qustr);
-                    // A question that fails to parse is added as null.
-                    data.Questions.Add(question);
+                    // A question that fails to parse is left out.
+                    if (question != null)
+                        data.Questions.Add(question);
                 }
                 return data;
             }
